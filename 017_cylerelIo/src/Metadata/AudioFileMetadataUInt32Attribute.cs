@@ -1,0 +1,70 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+namespace cylerel.Io.Metadata
+{
+    /// <summary>
+    /// Marks a UInt32 metadata property; Data chooses continuous, quantized or discrete checking by
+    /// which constructor ran.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class AudioFileMetadataUInt32Attribute : AudioFileMetadataAttribute
+    {
+        AudioFileMetadataNumericData<UInt32> data;
+
+        public AudioFileMetadataUInt32Attribute(string name, UInt32 defaultValue, UInt32 minimum, UInt32 maximum, UInt32 quantizeStep)
+            : base(name)
+        {
+            this.Data = new AudioFileMetadataNumericData<UInt32>(defaultValue, minimum, maximum, quantizeStep);
+        }
+
+        public AudioFileMetadataUInt32Attribute(string name, UInt32 defaultValue, UInt32[] discreetValues)
+            : base(name)
+        {
+            this.Data = new AudioFileMetadataNumericData<UInt32>(defaultValue, discreetValues);
+        }
+
+        public AudioFileMetadataUInt32Attribute(string name, UInt32 defaultValue, UInt32 minimum, UInt32 maximum)
+            : base (name)
+        {
+            this.Data = new AudioFileMetadataNumericData<UInt32>(defaultValue, minimum, maximum);
+        }
+
+        /// <summary>
+        /// Returns only name, default, minimum and maximum, matching the continuous constructor; a
+        /// step or value list is not included.
+        /// </summary>
+        public override object[] GetConstructorParameters()
+        {
+            return new object[4] {  this.Name, 
+                                                   this.Data.Default, 
+                                                   this.Data.Minimum, 
+                                                   this.Data.Maximum };
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool Validate(object value) { return this.Data.Validate(value); }
+
+        /// <summary>
+        /// Writes the default into the property on object value, wrapped as set when the property
+        /// is the wrapper type.
+        /// </summary>
+        protected override void SetToDefault(object value, PropertyInfo propertyInfo)
+        {
+            if (propertyInfo.PropertyType == typeof(AudioFileMetadataValue<UInt32>))
+            {
+                // The implicit conversion marks the default IsSet, so a reset property reads as
+                // set.
+                AudioFileMetadataValue<UInt32> v = (AudioFileMetadataValue<UInt32>)this.Data.Default;
+                propertyInfo.SetValue(value, v, null);
+            }
+            else
+            {
+                propertyInfo.SetValue(value, this.Data.Default, null);
+            }
+        }
+
+        public AudioFileMetadataNumericData<UInt32> Data { get { return data; } set { this.data = value; } }
+    }
+}

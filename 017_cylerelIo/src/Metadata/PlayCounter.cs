@@ -1,0 +1,42 @@
+namespace cylerel.Io.Metadata
+{
+    /// <summary>
+    /// Holds a play count as a raw byte array, so its length is not fixed.
+    /// </summary>
+    public class PlayCounter
+    {
+        public PlayCounter(PlayCounter other)
+        {
+            op_Assign(other);
+        }
+        public PlayCounter()
+        {
+        }
+        /// <summary>
+        /// Clones the count bytes into a new array. rhs.Count must not be null, or reading Length
+        /// throws.
+        /// </summary>
+        public PlayCounter op_Assign(PlayCounter rhs)
+        {
+            if (this != rhs)
+            {
+                m_Count = new byte[rhs.m_Count.Length];
+                rhs.m_Count.CopyTo(m_Count, 0);
+            }
+            return this;
+        }
+        public byte[] Count
+        {
+            get
+            {
+                return m_Count;
+            }
+
+            set
+            {
+                m_Count = value;
+            }
+        }
+        byte[] m_Count;
+    }
+}
