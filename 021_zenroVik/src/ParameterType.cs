@@ -9,5 +9,11 @@ namespace zenroVik
         Float,
         Enum,
         MultiSegmentsEnvelope,
+
+        // The names each synth plug-in uses for the same four types.
+        Int = Integer, Boolean = Integer, INTEGER = Integer,
+        Numeric = Float, FLOAT = Float,
+        Choice = Enum, List = Enum, ListOfValues = Enum, Enumerated = Enum, VALUE_LIST = Enum,
+        Envelope = MultiSegmentsEnvelope, ENVELOPE = MultiSegmentsEnvelope,
     }
 }

@@ -1116,6 +1116,9 @@ namespace zenroVik
             Integer,
             Float,
             String,
+            // The program's names.
+            Real = Float,
+            Descrete = String,
         }
         private StepType m_stepType;
 

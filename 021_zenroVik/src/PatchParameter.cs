@@ -33,5 +33,10 @@ namespace zenroVik
             m_valueNames = valueNames;
             m_object = userObject;
         }
+
+        public PatchParameter(string name, string group, string subGroup, string unit, ParameterType type, float def, float min, float max, params string[] valueNames)
+            : this(name, group, subGroup, unit, type, def, min, max, valueNames, null)
+        {
+        }
     }
 }

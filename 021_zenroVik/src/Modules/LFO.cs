@@ -22,7 +22,8 @@ namespace zenroVik.Modules
 		{
 			Both,
 			Negative,
-			Positive}
+			Positive,
+			BiPolar = Both, Bipolar = Both}
 
 		;
 

@@ -14,6 +14,8 @@ namespace zenroVik.Modules
             Lowpass24dB,
             Highpass,
             Bandpass,
+            Lpf_2pole_12db = Lowpass12dB,
+            LOWPASS_24dB = Lowpass24dB,
         }
 
         /// <summary>
