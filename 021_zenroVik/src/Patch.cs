@@ -879,23 +879,23 @@ namespace zenroVik
                         {
                             if (variation.ParameterName == definition.m_name)
                             {
-                                // The mapping changes valueToApply in place, so every later
-                                // variation of the same meta-parameter starts from the value
-                                // already mapped.
-                                Mapping (ref valueToApply, variation.ParameterMapping);
+                                // Each variation maps the step's position through its own curve.
+                                float mapped = valueToApply;
+                                Mapping (ref mapped, variation.ParameterMapping);
 
                                 switch (definition.m_type)
                                 {
                                     case ParameterType.Integer:
-                                        this[index] = (int)(variation.MinRange + (variation.MaxRange - variation.MinRange) * valueToApply);
+                                        this[index] = (int)(variation.MinRange + (variation.MaxRange - variation.MinRange) * mapped);
                                         break;
                                     case ParameterType.Float:
-                                        this[index] = variation.MinRange + (variation.MaxRange - variation.MinRange) * valueToApply;
+                                        this[index] = variation.MinRange + (variation.MaxRange - variation.MinRange) * mapped;
                                         break;
                                     case ParameterType.Enum:
                                         // The position picks an entry from the valid list by
-                                        // scaling. With 3 values, a position of 0.5 picks index 1.
-                                        int indexEnum = (int)(variation.ValidEnumValues.Count * valueToApply);
+                                        // scaling. With 3 values, a position of 0.5 picks index 1,
+                                        // and the last step picks the last value.
+                                        int indexEnum = Math.Min((int)(variation.ValidEnumValues.Count * mapped), variation.ValidEnumValues.Count - 1);
                                         int enumToApply = variation.ValidEnumValues[indexEnum];
 
                                         PropertyInfo info2 = GetParameter(index);
@@ -907,7 +907,7 @@ namespace zenroVik
                                         break;
 
                                     case ParameterType.MultiSegmentsEnvelope:
-                                        int indexObject = (int)(variation.ValidObjects.Count * valueToApply);
+                                        int indexObject = Math.Min((int)(variation.ValidObjects.Count * mapped), variation.ValidObjects.Count - 1);
                                         this[index] = (MultiSegmentEnvelope)variation.ValidObjects[indexObject];
                                         break;
                                 }
@@ -945,10 +945,10 @@ namespace zenroVik
                                         this[index] = (int)(variation.MinRange + (variation.MaxRange - variation.MinRange) * value);
                                         break;
                                     case ParameterType.Float:
-                                        this[index] = (float)value;
+                                        this[index] = variation.MinRange + (variation.MaxRange - variation.MinRange) * value;
                                         break;
                                     case ParameterType.Enum:
-                                        int indexEnum = (int)(variation.ValidEnumValues.Count * value);
+                                        int indexEnum = Math.Min((int)(variation.ValidEnumValues.Count * value), variation.ValidEnumValues.Count - 1);
                                         int enumToApply = variation.ValidEnumValues[indexEnum];
 
                                         PropertyInfo info2 = GetParameter(index);

@@ -63,7 +63,7 @@ namespace zenroVik.Modules
             {
                 float env = 1.0f - ((float)m_index / (float)m_chirpLength);
                 float freq = 20.0f + (7000.0f * env);
-                chirp = env * (float)Math.Sin(2.0f * Math.PI * freq * m_index);
+                chirp = env * (float)Math.Sin(2.0f * Math.PI * freq * m_index / Settings.SampleRate);
             }
 
             float sample = noise + chirp;

@@ -59,6 +59,9 @@ namespace jallaTec.Impacts
         /// <summary>
         /// Scales mode damping; the impact duration is inversely proportional to it.
         /// </summary>
+        // Damping 0 would ring forever: the modes decay at least this fast.
+        public const float MinModalDamping = 0.1f;
+
         [PatchParameter("ModalDamping", "Impact", "Modal", "[0...4]", ParameterType.Float, 1, 0, 4)]
         public float ModalDamping
         {
@@ -250,7 +253,7 @@ namespace jallaTec.Impacts
                 // 5s / damping gives the t60
                 // dur = 1/Damping * 5
 
-                dur = (float)(1.0 / (minDamping * m_modalDamping)) * 5;
+                dur = (float)(1.0 / (minDamping * Math.Max(m_modalDamping, MinModalDamping))) * 5;
             }
 
             // For an impact, a slowest damping of 5 and ModalDamping 2 give 5 / (5 * 2) = 0.5 s.

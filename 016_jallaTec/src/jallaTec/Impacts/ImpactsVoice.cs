@@ -63,7 +63,7 @@ namespace jallaTec.Impacts
             m_modalOsc = new ModalResonator(m_modes);
             m_modalOsc.AuxAmpScale = 1.0f;
             m_modalOsc.AuxFreqScale = 1.0f;
-            m_modalOsc.AuxDampScale = m_patch.ModalDamping;
+            m_modalOsc.AuxDampScale = Math.Max(m_patch.ModalDamping, ImpactsPatch.MinModalDamping);
 
            
             // Duration is fixed here from the contact switch at Init; changing the switch later
@@ -388,14 +388,14 @@ namespace jallaTec.Impacts
                     // reduce level at lower damping
                     if (m_patch.ContactSwitch == Switch.Off)
                     {
-                        // E.g. damping 1 divides by 3 and damping 3 by 1.
-                        smpNum = smpNum / (4.0f - m_patch.ModalDamping);
+                        // E.g. damping 1 divides by 3, and damping 3 or more by 1.
+                        smpNum = smpNum / Math.Max(4.0f - m_patch.ModalDamping, 1.0f);
                     }
 
                     data[i * 2] += smpNum * leftLevel;
                     data[i * 2 + 1] += smpNum * rightLevel;
 
-                    if (m_index == m_numVoiceSamples)
+                    if (m_index == m_numVoiceSamples - 1)
                     {
                         m_patch.RaiseEvent("patch", "end voice", null);
                     }
