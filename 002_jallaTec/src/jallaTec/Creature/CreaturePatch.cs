@@ -1072,8 +1072,10 @@ namespace jallaTec.Creature
 			m_osc1AmpEnvelope.SetEventHandler("osc amp env", new Patch.PatchEventHandler(EventHandler));
 			m_osc1FreqEnvelope.SetEventHandler("osc freq env", new Patch.PatchEventHandler(EventHandler));
 			
-			m_osc1AmpEnvelope.SetEventHandler("osc2 amp env", new Patch.PatchEventHandler(EventHandler));
-			m_osc1FreqEnvelope.SetEventHandler("osc2 freq env", new Patch.PatchEventHandler(EventHandler));
+			m_osc2AmpEnvelope.SetEventHandler("osc2 amp env", new Patch.PatchEventHandler(EventHandler));
+			m_osc2FreqEnvelope.SetEventHandler("osc2 freq env", new Patch.PatchEventHandler(EventHandler));
+			m_osc2OpeningEnvelope.SetEventHandler("osc2 opening time env", new Patch.PatchEventHandler(EventHandler));
+			m_osc2ClosingEnvelope.SetEventHandler("osc2 closing time env", new Patch.PatchEventHandler(EventHandler));
 			
 			m_amAmpEnvelope.SetEventHandler("am amount env", new Patch.PatchEventHandler(EventHandler));
 			m_amFreqEnvelope.SetEventHandler("am freq env", new Patch.PatchEventHandler(EventHandler));

@@ -8,7 +8,7 @@ namespace jallaTec.Creature
     /// <summary>
     /// Renders one creature call per Start: a wavetable or noise source plus a glottal pulse,
     /// shaped by the shared patch's envelopes, then formants, low-pass, reverb and pan. Stops
-    /// adding output after Duration seconds' worth of frames and raises "sound finished" once.
+    /// adding output after the patch duration (reverb tail included) and raises "sound finished" once.
     /// </summary>
     public class CreatureVoice : Voice
     {
@@ -59,8 +59,9 @@ namespace jallaTec.Creature
             // CreatureVoice instance, and all voices share and tick the same envelope objects.
             m_patch = (CreaturePatch)patch;
 
-            //duration in samples of the sound that will be played
-            m_numSamples = (int)(Settings.SampleRate * m_patch.Duration);
+            //duration in samples of the sound that will be played: the envelopes end after
+            //Duration, and the reverb rings on over the tail that GetPatchDuration adds
+            m_numSamples = (int)(Settings.SampleRate * m_patch.GetPatchDuration());
 
             //Set oscillator shape
 #region switch
