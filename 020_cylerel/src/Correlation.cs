@@ -60,7 +60,7 @@ namespace cylerel
                  3. Caclulate the IDFT.
                  */
 
-                ushort N = (ushort) data.Length;
+                int N = data.Length;
 
                 // The FFT buffers are twice the input length. The zero padding to 2N stops the
                 // circular correlation from wrapping around and keeps the result equal to the
@@ -90,9 +90,9 @@ namespace cylerel
 
                 for (int i = 0; i < 2 * N; i++)
                 {
-                    // Only Re is set to the power. Im keeps the transform's imaginary part when
-                    // the inverse transform runs.
+                    // The power spectrum is real, so Im is cleared before the inverse transform.
                     Yr[i].Re = Zr[i].Re * Zr[i].Re + Zr[i].Im * Zr[i].Im; // Squared magnitude
+                    Yr[i].Im = 0;
                 }
 
                 Fourier.FFT(Yr, 2 * N, TransformDirection.Backwards);

@@ -114,9 +114,7 @@ namespace cylerel
                     }
                     else
                     {
-                        // The value returned by Clamp is discarded, so tweakPercent is still used
-                        // as passed in.
-                        DSP.MathUtils.Clamp ((float) tweakPercent, 0, 100);
+                        tweakPercent = DSP.MathUtils.Clamp ((float) tweakPercent, 0, 100);
 
                         if (this is PolynomialModel)
                         {
@@ -268,13 +266,30 @@ namespace cylerel
                     return null;
                 }
 
+                /// <summary>
+                /// Reads the coefficients (attributes P0, P1, ...) that WriteXml writes, into a
+                /// model of the same kind, and moves past the element.
+                /// </summary>
                 public void ReadXml(System.Xml.XmlReader reader)
                 {
-                    
+                    for (int i = 0; i < m_regressionParameters.Length; i++)
+                    {
+                        string value = reader["P" + i];
+                        if (value != null)
+                            m_regressionParameters[i] = new Parameter(XmlConvert.ToDouble(value));
+                    }
+                    Finished = true;
+                    reader.Skip();
                 }
 
                 public void WriteXml(System.Xml.XmlWriter writer)
                 {
+                    writer.WriteAttributeString("type", GetType().ToString());
+                    for (int i = 0; i < m_regressionParameters.Length; i++)
+                    {
+                        if (m_regressionParameters[i] != null)
+                            writer.WriteAttributeString("P" + i, XmlConvert.ToString(m_regressionParameters[i].Value));
+                    }
                 }
 
                 #endregion

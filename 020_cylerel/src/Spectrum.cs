@@ -213,15 +213,13 @@ namespace cylerel
             Debug.Assert(x != null);
             Debug.Assert(s != 0);
 
-            // This constructor shares x's arrays, so scaling also changes x in place; x and the
-            // result hold the same data.
-            Spectrum spec = new Spectrum(x.m_magnitudes, x.m_phases);
+            // The result works on copies of x's arrays, so x is left as it is.
+            Spectrum spec = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 
             for (int i = 0; i < x.m_magnitudes.Length; i++)
             {
-                // The compound *= already writes the value, so the outer assignment stores the
-                // same number again. Magnitudes are scaled whatever the scale, so for a dB
-                // spectrum this multiplies dB values.
+                // Magnitudes are scaled whatever the scale, so for a dB spectrum this multiplies
+                // dB values.
                 spec.m_magnitudes[i] = spec.m_magnitudes[i] *= s;
             }
 
@@ -240,9 +238,8 @@ namespace cylerel
             Debug.Assert(x.Type == y.Type);
             Debug.Assert(x.Scale == y.Scale);
 
-            // The result shares x's arrays, so x's magnitudes are replaced by the products. Phases
-            // are left as x's phases.
-            Spectrum spec = new Spectrum(x.m_magnitudes, x.m_phases);
+            // The result takes copies of x's arrays; its phases are x's phases.
+            Spectrum spec = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 
             for (int i = 0; i < x.m_magnitudes.Length; i++)
             {
@@ -268,8 +265,7 @@ namespace cylerel
             Debug.Assert(x !=null);
             Debug.Assert(s != 0);
 
-            // The result shares x's arrays, so x is divided in place as well.
-            Spectrum spec = new Spectrum(x.m_magnitudes, x.m_phases);
+            Spectrum spec = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 
             for (int i = 0; i < x.m_magnitudes.Length; i++)
             {
@@ -297,13 +293,12 @@ namespace cylerel
             Debug.Assert(x.Type == y.Type);
             Debug.Assert(x.Scale == y.Scale);
 
-            Spectrum spec = new Spectrum(x.m_magnitudes, x.m_phases);
+            Spectrum spec = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 
             for (int i = 0; i < x.m_magnitudes.Length; i++)
             {
                 // Bins where the divisor is zero are set to 0 instead of producing infinity or
-                // NaN. Like the other operators, this also changes x because the arrays are
-                // shared.
+                // NaN.
                 if (y.m_magnitudes[i] == 0)
                     spec.m_magnitudes[i] = 0;
                 else
@@ -654,10 +649,10 @@ namespace cylerel
                     // if first peak set its width
                     if (widthCount > 0 && peaks[widthCount - 1].binWidth == 0)
                     {
-                        // SpectralPeak is a struct, so p is a copy and assigning its binWidth does
-                        // not change the stored list element.
+                        // SpectralPeak is a struct, so the changed copy is stored back.
                         SpectralPeak p = peaks[widthCount - 1];
                         p.binWidth = width;
+                        peaks[widthCount - 1] = p;
                     }
 
                     // increase width
@@ -673,6 +668,7 @@ namespace cylerel
                         {
                             SpectralPeak p = peaks[widthCount - 1];
                             p.binWidth = width;
+                            peaks[widthCount - 1] = p;
                         }
 
                         width = 0;
@@ -703,6 +699,7 @@ namespace cylerel
                             int subsBin = (int)(p.frequency * 2 * (size - 1) / m_sampleRate);
                             tempWidth = width - (int)((lastCompBin - subsBin) / 2.0);
                             p.binWidth = tempWidth;
+                            peaks[widthCount - 1] = p;
                             width = (int)((lastCompBin - subsBin) / 2.0);
                         }
 
@@ -713,8 +710,7 @@ namespace cylerel
                             peakL = peaks[widthCount - 1];
 
                             // For a flat top (middle equals left), the previous peak's position is
-                            // moved to the midpoint between it and the current bin. peakL is a
-                            // struct copy, so these changes do not reach the list.
+                            // moved to the midpoint between it and the current bin.
                             binPosL = (float)(peakL.binPos + 0.5 * (i + 1 - peakL.binPos));
 
                             peakL.frequency = binPosL * m_sampleRate / 2 / (size - 1);
@@ -722,6 +718,7 @@ namespace cylerel
                             peakL.phase = GetPhase(peakL.frequency);
                             peakL.binWidth = (int)(lastCompBin - peakL.binPos);
                             peakL.binPos = binPosL;
+                            peaks[widthCount - 1] = peakL;
                         }
                         // quadratic interpolation can be performed
                         else
@@ -803,14 +800,14 @@ namespace cylerel
 
             if (widthCount > 0 && peaks[widthCount - 1].binWidth == 0) 
             {
-                // Unlike the loop above, this uses size, not size-1, for the bin conversion, and
-                // the result is written to a struct copy.
+                // Unlike the loop above, this uses size, not size-1, for the bin conversion.
                 int lastCompBin = (int)(peaks[widthCount - 1].frequency * 2 * size / (float)m_sampleRate);
                 
                 int tempWidth = width - (int)((i - lastCompBin) / 2f);
                 
                 var peaksToEdit = peaks[widthCount - 1];
                 peaksToEdit.binWidth = tempWidth;
+                peaks[widthCount - 1] = peaksToEdit;
                 width = (int)((i - lastCompBin) / 2f);
             }
 
@@ -1046,11 +1043,10 @@ namespace cylerel
             {
                 if ((m_magnitudes[i] >= threshold) && (m_magnitudes[i + 1] < threshold))
                 {
-                    // Scans down from the top for the last downward crossing. The fraction is
-                    // measured from bin i+1 but then added to bin i, so the offset runs in the
-                    // opposite direction to GetMinExtent.
+                    // Scans down from the top for the last downward crossing and interpolates
+                    // linearly from bin i towards bin i+1.
                     val = (this.GetBinCenterFrequency(i + 1) - this.GetBinCenterFrequency(i)) * 
-                        ((threshold - m_magnitudes[i + 1]) / (m_magnitudes[i] - m_magnitudes[i + 1]));
+                        ((m_magnitudes[i] - threshold) / (m_magnitudes[i] - m_magnitudes[i + 1]));
                     val = val + this.GetBinCenterFrequency(i);
 
                     return val;

@@ -167,8 +167,8 @@ namespace cylerel.DSP
             // sample rate
             float sampleRate = m_spectrum.SampleRate;
 
-            // delta frequency               
-            float deltaFreq = sampleRate / specSize;
+            // delta frequency: the bins run from 0 Hz to Nyquist
+            float deltaFreq = (sampleRate / 2) / (specSize - 1);
 
             // lower index
             m_lowIndex = (int)((m_lowFreq / deltaFreq) + 1.5f);
@@ -222,7 +222,7 @@ namespace cylerel.DSP
                     melFreq = Converter.HertzToMel(j * deltaFreq);
                     // Walks forward monotonically, since j grows and the mel value grows with it,
                     // so ii is never reset between bins.
-                    while (melX[ii] < melFreq && ii < numMel)
+                    while (ii < numMel && melX[ii] < melFreq)
                         ii++;
 
                     // Minus one means the bin lies below the first edge and feeds only band 0,

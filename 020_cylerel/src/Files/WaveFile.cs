@@ -684,7 +684,7 @@ namespace cylerel.Files
                         v += (UInt32)buffer[n + 1] << 8;
                         v += (UInt32)buffer[n + 2] << 16;
                         v += (UInt32)buffer[n + 3] << 24;
-                        ave += ((Int32)v / 4294967296F);
+                        ave += ((Int32)v / 2147483648F);
                     }
                     m_data[i] = ave / m_channels;
                 }
@@ -748,30 +748,32 @@ namespace cylerel.Files
             // change member variables
             m_bitDepth = bitDepth;
 
-            // Bytes per frame, the channel count times bytes per sample; mono 24-bit gives 3.
-            // Write also leaves BitDepth set to the depth just written.
-            UInt32 bytesMono = (UInt32)(m_channels * (m_bitDepth / 8));
+            // The data holds one (mixed-down) value per frame, so the file is mono: a frame is
+            // one sample; mono 24-bit gives 3 bytes. Write also leaves BitDepth set to the depth
+            // just written.
+            UInt32 bytesMono = (UInt32)(m_bitDepth / 8);
+            UInt32 frames = (UInt32)m_data.Length;
 
             // write to the file
             // A canonical format pcm file
             writer.Write(ChunkRiff);
             // The RIFF size is the data bytes plus 36: 4 for WAVE, 8 for the fmt header, 16 for
             // the fmt body, and 8 for the data header.
-            writer.Write(m_numFrames * bytesMono + 36);
+            writer.Write(frames * bytesMono + 36);
             writer.Write(ChunkType);
             writer.Write(ChunkFmt);
             writer.Write((UInt32)16);
             // Format tag 1 marks integer PCM, and the fmt body is the 16-byte form with no
             // extension.
             writer.Write((UInt16)1);
-            writer.Write(m_channels);
+            writer.Write((UInt16)1);
             writer.Write(m_sampleRate);
             // Byte rate is sample rate times block align. For 44100 Hz mono 16-bit that is 88200.
             writer.Write(m_sampleRate * bytesMono);
             writer.Write((UInt16)bytesMono);
             writer.Write(m_bitDepth);
             writer.Write(ChunkData);
-            writer.Write(m_numFrames * bytesMono);
+            writer.Write(frames * bytesMono);
 
             // write out the data in the proper bit depth format
             for (int i = 0; i < m_data.Length; i++)
@@ -797,8 +799,8 @@ namespace cylerel.Files
                         writer.Write((byte)((ts & 0x00FF0000) >> 16));
                         break;
                     case 32:
-                        // this is a not too bad place to use 32 bit floating point
-                        writer.Write(m_data[i]);
+                        // 32-bit integer PCM, as the format tag says and ReadData reads it.
+                        writer.Write((Int32)(-0.5 + 2147483647.5 * m_data[i]));
                         break;
                 }
             }

@@ -78,7 +78,7 @@ namespace cylerel.Modelling.Curve_Fitting
                 models[i].Regress(ref dataX, ref dataY);
 
             // Compute the best pearson out of all the models
-            double bestPearson = 0.0;
+            double bestPearson = double.MinValue;
             int indexOfBestModel = 0;
 
             for (int j = 0; j < numModels; ++j)

@@ -35,8 +35,6 @@ namespace cylerel.Modelling.Curve_Fitting
 
         public PolynomialModel() : base() 
         { 
-            // Only this constructor sets CurveType. The degree constructor leaves it as the base
-            // constructor set it.
             CurveType = CurveType.Polynomial;
             
             m_numObservedParameters = 1;
@@ -72,6 +70,7 @@ namespace cylerel.Modelling.Curve_Fitting
         public PolynomialModel(int degree) : base() 
         {
             m_degree = degree;
+            CurveType = CurveType.Polynomial;
 
             m_numObservedParameters = 1;
             m_numRegressionParameters = m_degree + 1;

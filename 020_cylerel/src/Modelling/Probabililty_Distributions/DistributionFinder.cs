@@ -349,7 +349,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
             float minVal = 1;
             
             // normalized to next lowest number above 0 (assuming 1 not in data)
-            for (int i = 1; i < data.Length; i++)
+            for (int i = 0; i < data.Length; i++)
             {
                 if (data[i] != 0)
                 {

@@ -36,10 +36,9 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
         public override void WriteXml(XmlWriter writer)
         {
-            // The element is named after the full type name.
-            writer.WriteStartElement(GetType().ToString());
+            // Attributes of the current element, where ReadXml reads them.
+            writer.WriteAttributeString("type", GetType().ToString());
             writer.WriteAttributeString("Lambda", Lambda.ToString());
-            writer.WriteEndElement();
         }
 
         public override void Write(ref EndianBinaryWriter writer)
