@@ -23,20 +23,24 @@ namespace cylerel.Io {
 		Mp3 = 3,
 		OggVorbis = 4,
 		Wave = 5,
-		Raw = 6
+		Raw = 6,
+		Ogg = OggVorbis
 	}
 	
 	public enum Mp3Modes : int {
 		Mono = 0,
 		Stereo = 1,
 		Joint = 2,
-		Dual = 3
+		Dual = 3,
+		J_Stereo = Joint
 	}
 	
 	public enum VbrModes : int {
 		Constant, 
 		Variable, 
-		Average
+		Average,
+		CBR = Constant,
+		Bitrate = Constant
 	}
 
 	/// <summary>
@@ -48,12 +52,22 @@ namespace cylerel.Io {
 		Signed24,
 		Signed32,
 		Float,
-		Double
+		Double,
+		Float32 = Float,
+		Float64 = Double,
+		BitDepth8Uint = Unsigned8,
+		BitDepth16Int = Signed16,
+		BitDepth24Int = Signed24,
+		BitDepth32Int = Signed32,
+		BitDepth32Float = Float,
+		BitDepth64Float = Double
 	}
 
 	public enum PropertySetState : int {
 		NotSet,
-		IsSet
+		IsSet,
+		IsNotSet = NotSet,
+		Unset = NotSet
 	}
 
 	/// <summary>
@@ -67,7 +81,8 @@ namespace cylerel.Io {
 
 	public enum UnsupportedNumChannelsBehaviour : int {
 		DontAdapt,
-		Adapt
+		Adapt,
+		Fail = DontAdapt
 	}
 
 	public enum TextEncoding {

@@ -63,7 +63,7 @@ namespace cylerel.Io {
 			{
 				throw new System.ArgumentNullException("AudioFile::AudioFile - newFileInfo is null");
 			}
-			if (newFileInfo.Format == cylerel.Io.AudioFileFormat.Unidentified)
+			if (newFileInfo.Format == cylerel.Io.AudioFormat.Unknown)
 			{
 				throw new System.ArgumentException("AudioFile::AudioFile - newFileInfo must have a valid format set");
 			}

@@ -5,16 +5,14 @@ using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using cylerel;
 using cylerel.Io.Metadata;
-using cylerel.Io.Metadata.AudioFileMetadataFormatGeneric;
-using libflac;
-using libflac.FLAC;
+using static cylerel.Io.Metadata.AudioFileMetadataFormatGeneric;
 namespace cylerel.Io
 {
 	/// <summary>
 	/// FLAC file type. Metadata is stored in both the FLAC form and a Vorbis comment form, and both
 	/// are kept in step on write.
 	/// </summary>
-	internal class AudioFileFlac : AudioFile
+	internal class AudioFileFlac : AudioFileLibSndFile
 	{
 		/// <summary>
 		/// Native encoder and decoder pointers start null. If allocation fails, the base is
@@ -24,7 +22,6 @@ namespace cylerel.Io
 			: base()
 		{
 			m_pEncoder =		null;
-			m_pDecoder =		null;
 			
 			bool ret =		false;
 			
@@ -41,7 +38,39 @@ namespace cylerel.Io
 			}
 		}
 		
+		public AudioFileFlac(Stream stream, FileAccess fileAccess, AudioFileInfo newFileInfo, MultichannelBehaviour multichannelBehaviour)
+			: base(stream, fileAccess, newFileInfo, multichannelBehaviour)
+		{
+		}
+
+		public AudioFileFlac(Stream stream, FileAccess fileAccess, MultichannelBehaviour multichannelBehaviour)
+			: base(stream, fileAccess, multichannelBehaviour)
+		{
+		}
+
 		private unsafe void CleanUp()
+		{
+		}
+
+		/// <summary>
+		/// libsndfile ends the FLAC stream itself on Close, so the last block needs no flag.
+		/// </summary>
+		public UInt32 Write(Single[] audio, UInt32 numFrames, Progress progressCallback, bool isLastBlock, out bool wasCancelled)
+		{
+			return base.Write(audio, numFrames, progressCallback, out wasCancelled);
+		}
+
+		protected override void LoadMetadata()
+		{
+			LoadVorbisComments(AudioFileMetadataFormatType.Flac | AudioFileMetadataFormatType.Vorbis);
+		}
+
+		protected override void SaveMetadataFileStart()
+		{
+			SaveVorbisComments();
+		}
+
+		protected override void SaveMetadataFileEnd()
 		{
 		}
 		
@@ -311,7 +340,6 @@ namespace cylerel.Io
 		}
 			
 		protected unsafe AudioFileFlacEncoder *	m_pEncoder;
-		protected unsafe AudioFileFlacDecoder *	m_pDecoder;
 		
 		protected List<float>			m_decodeLeftOver;
 	}

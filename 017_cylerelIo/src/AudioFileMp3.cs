@@ -7,13 +7,11 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Security.Permissions;
 using Microsoft.Win32.SafeHandles;
-using RJCP.MachineCode;
-using RJCP.Extensions;
 using cylerel.Io.Metadata;
 
 namespace cylerel.Io
 {
-    sealed class AudioFileMp3 : AudioFile
+    sealed class AudioFileMp3 : AudioFileLibSndFile
     {
         protected AudioFileMp3()
         {
@@ -230,6 +228,99 @@ namespace cylerel.Io
 
         }
 
+        /// <summary>
+        /// Opens an MP3 stream for decoding, which libsndfile does.
+        /// </summary>
+        public AudioFileMp3(Stream stream, FileAccess fileAccess, MultichannelBehaviour multichannelBehaviour) : base(stream, fileAccess, multichannelBehaviour)
+        {
+        }
+
+        /// <summary>
+        /// Encodes with LAME in blocks; the left and right channels go in separate halves of the
+        /// work buffer (mono passes its one channel twice).
+        /// </summary>
+        public override unsafe uint Write(float[] audio, uint numFrames, Progress progressCallback, out bool wasCancelled)
+        {
+            const uint blockFrames = 4096;
+            wasCancelled = false;
+            m_multichannelAdapter.CanWriteFromBuffer(FileInfo.NumChannels, audio.Length, (int)numFrames);
+            numFrames = m_multichannelAdapter.Adapt(audio, FileInfo.NumChannels, m_numChannelsNative, 0, numFrames);
+            if (m_lameTagPosition < 0)
+                m_lameTagPosition = m_underlyingStream.Position;
+            m_multichannelWorkBuffer = new float[2 * blockFrames];
+            byte[] mp3Buffer = new byte[blockFrames * 5 / 4 + 7200];
+            uint numFramesWritten = 0;
+            fixed (float* left = m_multichannelWorkBuffer)
+            fixed (byte* mp3 = mp3Buffer)
+            {
+                while (numFramesWritten < numFrames)
+                {
+                    uint count = Math.Min(blockFrames, numFrames - numFramesWritten);
+                    for (uint frame = 0; frame < count; frame++)
+                    {
+                        uint sample = (numFramesWritten + frame) * m_numChannelsNative;
+                        left[frame] = audio[sample];
+                        left[blockFrames + frame] = audio[sample + m_numChannelsNative - 1];
+                    }
+                    int encoded = LameMachineCode.lame_encode_buffer_ieee_float((lame_global_struct*)m_lameHandle, left, left + blockFrames, (int)count, mp3, mp3Buffer.Length);
+                    if (encoded < 0)
+                        throw new IOException("AudioFileMp3::Write - LAME failed with " + encoded);
+                    m_underlyingStream.Write(mp3Buffer, 0, encoded);
+                    numFramesWritten += count;
+                    FileInfo.NumFrames += count;
+                    if (progressCallback != null && progressCallback(numFramesWritten * 100 / numFrames, ""))
+                    {
+                        wasCancelled = true;
+                        return 0;
+                    }
+                }
+            }
+            return numFramesWritten;
+        }
+
+        /// <summary>
+        /// Flushes LAME, puts the LAME tag (frame count, gapless data) into the first frame that
+        /// LAME left for it, then appends the ID3v1 tag.
+        /// </summary>
+        public override unsafe void Close()
+        {
+            if (m_lameHandle != IntPtr.Zero)
+            {
+                lame_global_struct* gf = (lame_global_struct*)m_lameHandle;
+                byte[] buffer = new byte[7200];
+                fixed (byte* bytes = buffer)
+                {
+                    int flushed = LameMachineCode.lame_encode_flush(gf, bytes, buffer.Length);
+                    if (flushed > 0)
+                        m_underlyingStream.Write(buffer, 0, flushed);
+                    int tagSize = (int)LameMachineCode.lame_get_lametag_frame(gf, bytes, (ulong)buffer.Length);
+                    if (tagSize > 0 && tagSize <= buffer.Length && m_lameTagPosition >= 0)
+                    {
+                        long end = m_underlyingStream.Position;
+                        m_underlyingStream.Position = m_lameTagPosition;
+                        m_underlyingStream.Write(buffer, 0, tagSize);
+                        m_underlyingStream.Position = end;
+                    }
+                }
+                LameMachineCode.lame_close(gf);
+                m_lameHandle = IntPtr.Zero;
+                SaveMetadataFileEnd();
+            }
+            base.Close();
+        }
+
+        protected override void SaveMetadataFileStart()
+        {
+        }
+
+        protected override void SaveMetadataFileEnd()
+        {
+            AudioFileMetadataFormat id3v1 = FileInfo.Metadata == null ? null : FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Id3v1);
+            if (id3v1 != null && id3v1.Enabled)
+                id3v1.SaveMetadata(m_underlyingStream, FileInfo);
+        }
+
+        private long m_lameTagPosition = -1;
         private IntPtr m_mpg123Handle;
         private IntPtr m_lameHandle;
         private bool m_obtainedHeader;
@@ -399,7 +490,7 @@ namespace cylerel.Io
                     // ID3v1 is fetched here without a ContainsMetadataFormat check, unlike the
                     // branch below.
                     AudioFileMetadataFormat id3v1Format = metadata.GetMetadataFormat(AudioFileMetadataFormatType.Id3v1);
-                    if (id3v1Format.Enabled)
+                    if (id3v1Format != null && id3v1Format.Enabled)
                         ret = id3v1Format.GetAsGenericMetadataFormat();
                     else
                         ret = GenerateDefaultGenericMetadataFormat();
@@ -489,7 +580,7 @@ namespace cylerel.Io
         /// Requires a readable, seekable stream holding MP3 frames. The caller's position is
         /// restored at the end.
         /// </summary>
-        protected void LoadMetadata()
+        protected override void LoadMetadata()
         {
             FileInfo.Metadata.SupportedFormatTypes = AudioFileMetadataFormatType.Id3v1 | AudioFileMetadataFormatType.Id3v2;
 

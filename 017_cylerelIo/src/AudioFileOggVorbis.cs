@@ -5,18 +5,14 @@ using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using cylerel;
 using cylerel.Io.Metadata;
-using cylerel.Io.Metadata.AudioFileMetadataFormatGeneric;
-using libogg;
-using libvorbis;
-using libvorbisenc;
-using libvorbisfile;
+using static cylerel.Io.Metadata.AudioFileMetadataFormatGeneric;
 namespace cylerel.Io
 {
 	/// <summary>
 	/// Ogg Vorbis file type. Seeking and appending are not offered, and metadata is kept only in
 	/// the Vorbis comment form.
 	/// </summary>
-	internal sealed class AudioFileOggVorbis : AudioFile
+	internal sealed class AudioFileOggVorbis : AudioFileLibSndFile
 	{
 		/// <summary>
 		/// Native libogg and libvorbis state starts null, so Dispose always sees a known state. If
@@ -52,7 +48,48 @@ namespace cylerel.Io
 			}
 		}
 		
+		/// <summary>
+		/// Opens for writing. The bit rate sets libsndfile's Vorbis quality (0 to 1) by the
+		/// nominal rates of 44.1 kHz stereo at qualities 0, 0.1 .. 1 (160 kbit/s is 0.5).
+		/// </summary>
+		public AudioFileOggVorbis(Stream stream, FileAccess fileAccess, AudioFileInfo newFileInfo, MultichannelBehaviour multichannelBehaviour)
+			: base(stream, fileAccess, newFileInfo, multichannelBehaviour)
+		{
+			double[] nominalBitRates = { 64000, 80000, 96000, 112000, 128000, 160000, 192000, 224000, 256000, 320000, 500000 };
+			double quality = 1.0;
+			for (int index = 1; index < nominalBitRates.Length; index++)
+			{
+				if (FileInfo.BitRate <= nominalBitRates[index])
+				{
+					quality = (index - 1 + Math.Max(0.0, FileInfo.BitRate - nominalBitRates[index - 1]) / (nominalBitRates[index] - nominalBitRates[index - 1])) / 10.0;
+					break;
+				}
+			}
+			// libsndfile takes a compression level, the inverse of the quality.
+			double compressionLevel = 1.0 - quality;
+			sf_command(m_sndFile, SfcSetCompressionLevel, ref compressionLevel, sizeof(double));
+		}
+
+		public AudioFileOggVorbis(Stream stream, FileAccess fileAccess, MultichannelBehaviour multichannelBehaviour)
+			: base(stream, fileAccess, multichannelBehaviour)
+		{
+		}
+
 		private unsafe void CleanUp()
+		{
+		}
+
+		protected override void LoadMetadata()
+		{
+			LoadVorbisComments(AudioFileMetadataFormatType.Vorbis);
+		}
+
+		protected override void SaveMetadataFileStart()
+		{
+			SaveVorbisComments();
+		}
+
+		protected override void SaveMetadataFileEnd()
 		{
 		}
 

@@ -240,6 +240,7 @@ namespace cylerel.Io.Metadata {
 	/// </summary>
 	public enum SamplerChunkSmpteFormat  : int {
 		NoOffset = 0,
+		NotDefined = NoOffset,
 		FramesPerSecond24 = 24,
 		FramesPerSecond25 = 25,
 		FramesPerSecond30Drop = 29,

@@ -1415,6 +1415,100 @@ namespace cylerel.Io.Metadata
             }
         }
         
+        /// <summary>
+        /// Writes the tag at the stream's position, where an MP3 writer puts it ahead of the audio:
+        /// the text, URL, comment, lyric, picture, object, private, identifier, counter, rating and
+        /// terms-of-use frames, as version 4, or 3 when the tag is older.
+        /// </summary>
+        public override void SaveMetadata(Stream stream, AudioFileInfo fileInfo)
+        {
+            if (stream == null)
+            {
+                throw new ArgumentNullException("AudioFileMetadataFormatId3v2::SaveMetadata - stream is null");
+            }
+            if (!stream.CanWrite)
+            {
+                throw new ArgumentException("AudioFileMetadataFormatId3v2::SaveMetadata - stream must be writable");
+            }
+            int version = Math.Max(m_majorVersion, 3);
+            var frames = new MemoryStream();
+            var writer = new BinaryWriter(frames);
+            Action<int, Action<BinaryWriter>> writeFrame = (id, writeBody) =>
+            {
+                var frameBody = new MemoryStream();
+                writeBody(new BinaryWriter(frameBody));
+                WriteFrame(id, writer, frameBody, version);
+            };
+            foreach (var field in m_TextFields)
+            {
+                int id = IsIdCompatibleWithVersion(field.Key, version) ? field.Key : ConvertTextIdToVersion(field.Key, version);
+                if (id != -1)
+                {
+                    writeFrame(id, w => { WriteByte((byte)field.Value.TextEncoding, w); field.Value.Information.ForEach(text => WriteNullTerminatedString(field.Value.TextEncoding, text, w)); });
+                }
+            }
+            foreach (var field in m_UserTextFields)
+            {
+                writeFrame(TxxxId, w => { WriteByte((byte)field.TextEncoding, w); WriteNullTerminatedString(field.TextEncoding, field.Description, w); WriteString(field.TextEncoding, field.Value, w, 0); });
+            }
+            foreach (var link in m_UrlLinks)
+            {
+                int id = IsIdCompatibleWithVersion(link.Key, version) ? link.Key : ConvertUrlIdToVersion(link.Key, version);
+                if (id != -1)
+                {
+                    writeFrame(id, w => WriteString(TextEncoding.AsciiEncodedString, link.Value, w, 0));
+                }
+            }
+            foreach (var link in m_UserUrlLinks)
+            {
+                writeFrame(WxxxId, w => { WriteByte((byte)link.TextEncoding, w); WriteNullTerminatedString(link.TextEncoding, link.Description, w); WriteString(TextEncoding.AsciiEncodedString, link.Url, w, 0); });
+            }
+            foreach (var comment in m_Comments)
+            {
+                writeFrame(CommId, w => { WriteByte((byte)comment.TextEncoding, w); Write3ByteInteger(comment.Language, w); WriteNullTerminatedString(comment.TextEncoding, comment.Descriptor, w); WriteString(comment.TextEncoding, comment.Text, w, 0); });
+            }
+            foreach (var lyrics in m_UnsynchronizedLyrics)
+            {
+                writeFrame(UsltId, w => { WriteByte((byte)lyrics.TextEncoding, w); Write3ByteInteger(lyrics.Language, w); WriteNullTerminatedString(lyrics.TextEncoding, lyrics.Descriptor, w); WriteString(lyrics.TextEncoding, lyrics.Text, w, 0); });
+            }
+            foreach (var picture in m_Pictures)
+            {
+                writeFrame(ApicId, w => { WriteByte((byte)picture.TextEncoding, w); WriteNullTerminatedString(TextEncoding.AsciiEncodedString, picture.MimeType, w); WriteByte((byte)picture.Type, w); WriteNullTerminatedString(picture.TextEncoding, picture.Description, w); WriteBytes(picture.Data, w); });
+            }
+            foreach (var encapsulatedObject in m_EncapsulatedObjects)
+            {
+                writeFrame(GeobId, w => { WriteByte((byte)encapsulatedObject.TextEncoding, w); WriteNullTerminatedString(TextEncoding.AsciiEncodedString, encapsulatedObject.MimeType, w); WriteNullTerminatedString(encapsulatedObject.TextEncoding, encapsulatedObject.Filename, w); WriteNullTerminatedString(encapsulatedObject.TextEncoding, encapsulatedObject.Description, w); WriteBytes(encapsulatedObject.Data, w); });
+            }
+            foreach (var privateFrame in m_PrivateFrames)
+            {
+                writeFrame(PrivId, w => { WriteNullTerminatedString(TextEncoding.AsciiEncodedString, privateFrame.OwnerIdentifier, w); WriteBytes(privateFrame.PrivateData, w); });
+            }
+            foreach (var identifier in m_UniqueFileIdentifiers)
+            {
+                writeFrame(UfidId, w => { WriteNullTerminatedString(TextEncoding.AsciiEncodedString, identifier.OwnerIdentifier, w); WriteBytes(identifier.Data, w); });
+            }
+            if (m_PlayCounter != null)
+            {
+                writeFrame(PcntId, w => WriteBytes(m_PlayCounter.Count, w));
+            }
+            foreach (var popularimeter in m_Popularimeters)
+            {
+                writeFrame(PopmId, w => { WriteNullTerminatedString(TextEncoding.AsciiEncodedString, popularimeter.EmailToUser, w); WriteByte(popularimeter.Rating, w); WriteBytes(popularimeter.Count, w); });
+            }
+            foreach (var termsOfUse in m_TermsOfUse)
+            {
+                writeFrame(UserId, w => { WriteByte((byte)termsOfUse.TextEncoding, w); Write3ByteInteger(termsOfUse.Language, w); WriteString(termsOfUse.TextEncoding, termsOfUse.Text, w, 0); });
+            }
+            var tagWriter = new BinaryWriter(stream);
+            WriteBytes(Tag, tagWriter);
+            WriteByte((byte)version, tagWriter);
+            WriteByte(0, tagWriter);
+            WriteByte(0, tagWriter);
+            Write4ByteSyncSafeInteger((int)frames.Length, tagWriter);
+            WriteBytes(frames.ToArray(), tagWriter);
+            tagWriter.Flush();
+        }
+
         public override void SetMetadataSimple(string artist, string title, string album, string date, string comment, int rootNote)
         {
             SetTextField(Tpe1Id, artist);
