@@ -253,7 +253,7 @@ namespace jallaTec.Analog1
             m_modalOsc.AuxDampScale = m_patch.ModalDamping;
 
             // An unlisted sample shape leaves the sample oscillator null and its rate at 0, so
-            // Process must only use it when the shape is not NoSample1.
+            // Process must only use it when the shape is not None.
             if (m_patch.Sample1Shape == SampleShape.Punch1)
             {
                 m_sampleOsc = Analog1Patch.punch1Osc.Clone();
@@ -505,6 +505,11 @@ namespace jallaTec.Analog1
             modLFO2OnSample1OscPitch = m_modulationMatrix.ModulationAmount(4, 16);
         }
 
+        // The voice reads the patch values itself on every sample
+        public override void UpdateInternals()
+        {
+        }
+
         public override void Process(UInt32 offset, ref float[] data, int channels)
         {
             // Samples before the start offset belong to earlier audio in this block and are left
@@ -625,9 +630,9 @@ namespace jallaTec.Analog1
 
                     // filter on main osc
                     float oscFilterOut = 0;
-                    // With NoFilters the filter coefficients are not updated at all for this
+                    // With NoFilter the filter coefficients are not updated at all for this
                     // sample, and an unrecognized path leaves the output at 0.
-                    if (m_patch.FilterPath == FilterStructure.NoFilters)
+                    if (m_patch.FilterPath == FilterStructure.NoFilter)
                     {
                         oscFilterOut = inf;
                     }
@@ -691,7 +696,7 @@ namespace jallaTec.Analog1
                     }
 
                     //modal
-                    if (m_patch.Mod1Shape != ModalShape.NoMod)
+                    if (m_patch.Mod1Shape != ModalShape.None)
                     {
                         float modalTuning = m_patch.ModalTuning;
                         modalTuning += env1Mod * modEnv1OnModalTuning;
@@ -746,7 +751,7 @@ namespace jallaTec.Analog1
                         oscFilterOut += modalFilterOut;
                     }
 
-                    if (m_patch.Sample1Shape != SampleShape.NoSample1)
+                    if (m_patch.Sample1Shape != SampleShape.None)
                     {
                         float sampleLevel = m_patch.Sample1Level;
                         sampleLevel += env1Mod * modEnv1OnSample1OscLevel;
@@ -852,7 +857,7 @@ namespace jallaTec.Analog1
                     for (int oscIndex = 0; oscIndex < 4; oscIndex++)
                         if (m_patch.OscShapes[oscIndex] != OscShape.Noise)
                             m_osc[oscIndex].UpdatePhase();
-                    if (m_patch.Sample1Shape != SampleShape.NoSample1)
+                    if (m_patch.Sample1Shape != SampleShape.None)
                         m_sampleOsc.UpdatePhase();
 
                     // The end-of-voice event fires exactly once, on the sample where the index

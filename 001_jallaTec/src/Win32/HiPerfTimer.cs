@@ -1,22 +1,15 @@
-using System.Runtime.InteropServices;
-using System.ComponentModel;
+using System.Diagnostics;
 using System.Threading;
 
 namespace Win32
 {
     /// <summary>
     /// Class to facilitate high precision 
-    /// performance timing using the Win32
-    /// performance counter
+    /// performance timing using the
+    /// Stopwatch's performance counter
     /// </summary>
     internal class HiPerfTimer
     {
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
-
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(out long lpFrequency);
-
         private long startTime, stopTime;
         private long freq;
 
@@ -26,13 +19,8 @@ namespace Win32
             startTime = 0;
             stopTime = 0;
 
-            // The frequency is fixed at boot, so it is read once here. A false return means no
-            // counter, and Win32Exception then takes the last Win32 error.
-            if (QueryPerformanceFrequency(out freq) == false)
-            {
-                // high-performance counter not supported
-                throw new Win32Exception();
-            }
+            // The frequency is fixed at boot, so it is read once here.
+            freq = Stopwatch.Frequency;
         }
 
         // Start the timer
@@ -43,13 +31,13 @@ namespace Win32
             
             // Sleep(0) yields the rest of the time slice just before sampling, which lowers the
             // chance of a context switch inside the measured span.
-            QueryPerformanceCounter(out startTime);
+            startTime = Stopwatch.GetTimestamp();
         }
 
         // Stop the timer
         public void Stop()
         {
-            QueryPerformanceCounter(out stopTime);
+            stopTime = Stopwatch.GetTimestamp();
         }
 
         public double Duration
