@@ -1,4 +1,5 @@
 using System;
+using AudioFileProgress = cylerel.Io.Progress;
 using System.IO;
 
 using cylerel.Io;

@@ -695,7 +695,7 @@ namespace Norvevik
 
                 m_systemMenuManager.IsSelectedSound = true;
 
-                m_animationManager.SetAnimation(m_categoryManager.CurrentSelectSoundName, m_categoryManager.SelectedSoundData.AnimeData);
+                m_animationManager.SetAnimation(m_categoryManager.CurrentSelectSoundName, m_categoryManager.SelectedSoundData.AnimationData);
                 m_patch = m_synthManager.LoadPatch(m_categoryManager.SelectedSoundData.Synth, m_categoryManager.SelectedSoundData.Data);
                 // The old sliders are removed before the new ones are built.
                 this.Controls.Clear();
@@ -1519,7 +1519,7 @@ namespace Norvevik
                                 this.Controls.Add(control);
                             }
                             m_animationManager.Stop();
-                            m_animationManager.SetAnimation(m_categoryManager.CurrentSelectSoundName, m_categoryManager.SelectedSoundData.AnimeData);
+                            m_animationManager.SetAnimation(m_categoryManager.CurrentSelectSoundName, m_categoryManager.SelectedSoundData.AnimationData);
                             m_systemMenuManager.IsLoadedPatch = true;
                         }
                         /// カーソルが重なっていればそのサウンドを選択しているものとして、注記を選択状態の色に変更します
@@ -1737,7 +1737,7 @@ namespace Norvevik
                             {
                                 this.Controls.Add(control);
                             }
-                            m_animationManager.SetAnimation(m_categoryManager.CurrentSelectSoundName, m_categoryManager.SelectedSoundData.AnimeData);
+                            m_animationManager.SetAnimation(m_categoryManager.CurrentSelectSoundName, m_categoryManager.SelectedSoundData.AnimationData);
                             m_systemMenuManager.IsLoadedPatch = true;
                         }
                         DrawForm();

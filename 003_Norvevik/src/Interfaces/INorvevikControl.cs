@@ -1,0 +1,9 @@
+namespace Norvevik.Interfaces
+{
+    /// <summary>
+    /// Norvevikのカスタムコントロールを表します。
+    /// </summary>
+    public interface INorvevikControl
+    {
+    }
+}
