@@ -535,18 +535,17 @@ namespace cylerel
                 }
 
                 // The loop cannot close a quiet run that reaches the end of the signal, so that
-                // run is handled here. The span is counted only up to the second-to-last sample,
-                // while the last sample, which is still 0, is also dropped.
+                // run is handled here, up to and including the last sample.
                 if (rmsValues[signal.Data.Length - 1] == 0)
                 {
-                    if ((uint) (signal.Data.Length - 1 - silenceIndex) < minSamples)
+                    if ((uint) (signal.Data.Length - silenceIndex) < minSamples)
                     {
-                        for (int x = silenceIndex; x < signal.Data.Length - 1; x++)
+                        for (int x = silenceIndex; x < signal.Data.Length; x++)
                             rmsValues[x] = 1;
                     }
                     else
                     {
-                        newSignalLength -= signal.Data.Length - 1 - silenceIndex;
+                        newSignalLength -= signal.Data.Length - silenceIndex;
                     }
                 }
 
@@ -677,17 +676,17 @@ namespace cylerel
                 }
 
                 // A quiet run at the end of the signal is closed here, as in the Signal overload.
-                // Frames are counted up to numFrames - 1.
+                // Frames are counted up to and including the last one.
                 if (rmsValues[numFrames - 1] == 0)
                 {
-                    if ((uint)(numFrames - 1 - silenceIndex) < minFrames)
+                    if ((uint)(numFrames - silenceIndex) < minFrames)
                     {
-                        for (int x = silenceIndex; x < numFrames - 1; x++)
+                        for (int x = silenceIndex; x < numFrames; x++)
                             rmsValues[x] = 1;
                     }
                     else
                     {
-                        newFramesAmount -= (int)(numFrames - 1 - silenceIndex);
+                        newFramesAmount -= (int)(numFrames - silenceIndex);
                     }
                 }
 
@@ -732,8 +731,7 @@ namespace cylerel
                 if (mode == PaddingMode.EnforceMinDuration && minDuration < signalDuration)
                     throw new Exception ("The new duration must be longer than the signal's original duration.");
 
-                // With this check, padRight passes only when it is zero or negative.
-                if (padLeft < 0 || padRight > 0)
+                if (padLeft < 0 || padRight < 0)
                     throw new Exception ("padLeft and padRight must be positive.");
 
                 if (mode == PaddingMode.EnforceMinDuration)
@@ -784,7 +782,7 @@ namespace cylerel
                 if (mode == PaddingMode.EnforceMinDuration && minDuration < signalDuration)
                     throw new Exception("The new duration must be longer than the signal's original duration.");
 
-                if (padLeft < 0 || padRight > 0)
+                if (padLeft < 0 || padRight < 0)
                     throw new Exception("padLeft and padRight must be positive.");
 
                 if (mode == PaddingMode.EnforceMinDuration)

@@ -149,22 +149,13 @@ namespace cylerel.DSP
                     float[] tAnaMagn = new float[MAX_FRAME_LENGTH];
                     for (k = 0; k <= fftFrameSize2; k++)
                     {
-                        // Every magnitude is scaled by 0.6.
-                        tAnaMagn[k] = gAnaMagn[k] * 0.6f;
-
-                        // Only bins below fftFrameSize2/20 keep their frequency: with 2048 that is
-                        // bins 0..50. A frequency of 0 cancels the phase advance exactly, so those
-                        // bins keep a fixed phase.
-                        if (k < fftFrameSize2/20)
+                        // Bin k moves to bin k*pitchShift, its true frequency scaled with it.
+                        index = (long)(k * pitchShift);
+                        if (index <= fftFrameSize2)
                         {
-                            tAnaFreq[k] = gAnaFreq[k];
+                            tAnaMagn[index] += gAnaMagn[k];
+                            tAnaFreq[index] = gAnaFreq[k] * pitchShift;
                         }
-                        else
-                        {
-                            tAnaFreq[k] = 0;
-                        }
-                        
-                        
                     }
 
                     /* ***************** SYNTHESIS ******************* */
