@@ -36,7 +36,8 @@ namespace jallaTec.Ambient
             // gives 1.0.
             m_inc = (float)Math.Pow(2.0f, (float)(pitch / (12.0f * 100.0f)));
             m_amp = amp;
-            m_pan = pan;
+            // The voice draws pan in the patch's -1..1 range; the pan law below takes 0..1.
+            m_pan = (pan + 1.0f) / 2.0f;
             m_sampleIndex = sampleIndex;
             m_size = AmbientPatch.EventsSampleData[m_sampleIndex].Length;
         }

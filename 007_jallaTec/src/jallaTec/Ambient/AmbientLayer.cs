@@ -37,6 +37,10 @@ namespace jallaTec.Ambient
             // Crossfade length in frames. For example, 0.5 s at 44100 Hz gives 22050 frames. Zero
             // switches samples with a hard cut.
             m_crossfadeSize = (uint)(crossfadeDuration * Settings.SampleRate);
+            // A crossfade runs inside one sample and the next continues where it ended, so it
+            // stays shorter than the shortest sample of the layer.
+            foreach (LayerSample sample in m_validSamplesIndices)
+                m_crossfadeSize = Math.Min(m_crossfadeSize, (uint)AmbientPatch.LayersSampleData[(int)sample - 1].Length / 2 - 1);
             m_ampEnv = ampEnv;
 
             // When we start we have a current and a next sample both have to added here because the getNextSample

@@ -34,7 +34,10 @@ namespace jallaTec.Ambient
             // Voice length in samples, truncated; 10 s at 44100 Hz gives 441000.
             m_numSamples = (int)(Settings.SampleRate * m_patch.Duration);
 
-            EnsureMinMax(m_patch.Events1PanMin, m_patch.Events1PanMax);
+            float panMin = m_patch.Events1PanMin, panMax = m_patch.Events1PanMax;
+            EnsureMinMax(ref panMin, ref panMax);
+            m_patch.Events1PanMin = panMin;
+            m_patch.Events1PanMax = panMax;
 
             // The lists are rebuilt on every Init, so slots removed from the patch do not linger
             // from a previous patch.
@@ -45,98 +48,98 @@ namespace jallaTec.Ambient
             m_events2ValidSamples = new List<EventSample>();
             m_events3ValidSamples = new List<EventSample>();
 
-            // Event slots set to InvalidSample are skipped; the group's random pick below draws
+            // Event slots set to None are skipped; the group's random pick below draws
             // only from what is added here.
-            if (m_patch.Events1Sample1 != EventSample.InvalidSample) m_events1ValidSamples.Add(m_patch.Events1Sample1);
-            if (m_patch.Events1Sample2 != EventSample.InvalidSample) m_events1ValidSamples.Add(m_patch.Events1Sample2);
-            if (m_patch.Events1Sample3 != EventSample.InvalidSample) m_events1ValidSamples.Add(m_patch.Events1Sample3);
-            if (m_patch.Events1Sample4 != EventSample.InvalidSample) m_events1ValidSamples.Add(m_patch.Events1Sample4);
-            if (m_patch.Events1Sample5 != EventSample.InvalidSample) m_events1ValidSamples.Add(m_patch.Events1Sample5);
+            if (m_patch.Events1Sample1 != EventSample.None) m_events1ValidSamples.Add(m_patch.Events1Sample1);
+            if (m_patch.Events1Sample2 != EventSample.None) m_events1ValidSamples.Add(m_patch.Events1Sample2);
+            if (m_patch.Events1Sample3 != EventSample.None) m_events1ValidSamples.Add(m_patch.Events1Sample3);
+            if (m_patch.Events1Sample4 != EventSample.None) m_events1ValidSamples.Add(m_patch.Events1Sample4);
+            if (m_patch.Events1Sample5 != EventSample.None) m_events1ValidSamples.Add(m_patch.Events1Sample5);
 
-            if (m_patch.Events2Sample1 != EventSample.InvalidSample) m_events2ValidSamples.Add(m_patch.Events2Sample1);
-            if (m_patch.Events2Sample2 != EventSample.InvalidSample) m_events2ValidSamples.Add(m_patch.Events2Sample2);
-            if (m_patch.Events2Sample3 != EventSample.InvalidSample) m_events2ValidSamples.Add(m_patch.Events2Sample3);
-            if (m_patch.Events2Sample4 != EventSample.InvalidSample) m_events2ValidSamples.Add(m_patch.Events2Sample4);
-            if (m_patch.Events2Sample5 != EventSample.InvalidSample) m_events2ValidSamples.Add(m_patch.Events2Sample5);
+            if (m_patch.Events2Sample1 != EventSample.None) m_events2ValidSamples.Add(m_patch.Events2Sample1);
+            if (m_patch.Events2Sample2 != EventSample.None) m_events2ValidSamples.Add(m_patch.Events2Sample2);
+            if (m_patch.Events2Sample3 != EventSample.None) m_events2ValidSamples.Add(m_patch.Events2Sample3);
+            if (m_patch.Events2Sample4 != EventSample.None) m_events2ValidSamples.Add(m_patch.Events2Sample4);
+            if (m_patch.Events2Sample5 != EventSample.None) m_events2ValidSamples.Add(m_patch.Events2Sample5);
 
-            if (m_patch.Events3Sample1 != EventSample.InvalidSample) m_events3ValidSamples.Add(m_patch.Events3Sample1);
-            if (m_patch.Events3Sample2 != EventSample.InvalidSample) m_events3ValidSamples.Add(m_patch.Events3Sample2);
-            if (m_patch.Events3Sample3 != EventSample.InvalidSample) m_events3ValidSamples.Add(m_patch.Events3Sample3);
-            if (m_patch.Events3Sample4 != EventSample.InvalidSample) m_events3ValidSamples.Add(m_patch.Events3Sample4);
-            if (m_patch.Events3Sample5 != EventSample.InvalidSample) m_events3ValidSamples.Add(m_patch.Events3Sample5);
+            if (m_patch.Events3Sample1 != EventSample.None) m_events3ValidSamples.Add(m_patch.Events3Sample1);
+            if (m_patch.Events3Sample2 != EventSample.None) m_events3ValidSamples.Add(m_patch.Events3Sample2);
+            if (m_patch.Events3Sample3 != EventSample.None) m_events3ValidSamples.Add(m_patch.Events3Sample3);
+            if (m_patch.Events3Sample4 != EventSample.None) m_events3ValidSamples.Add(m_patch.Events3Sample4);
+            if (m_patch.Events3Sample5 != EventSample.None) m_events3ValidSamples.Add(m_patch.Events3Sample5);
 
             // Layer slots follow the same rule and feed the matching AmbientLayer in Start.
-            if (m_patch.Layer1Sample1 != LayerSample.InvalidSample)
+            if (m_patch.Layer1Sample1 != LayerSample.None)
             {
                 m_layer1ValidSamples.Add(m_patch.Layer1Sample1);
             }
 
-            if (m_patch.Layer1Sample2 != LayerSample.InvalidSample)
+            if (m_patch.Layer1Sample2 != LayerSample.None)
             {
                 m_layer1ValidSamples.Add(m_patch.Layer1Sample2);
             }
 
-            if (m_patch.Layer1Sample3 != LayerSample.InvalidSample)
+            if (m_patch.Layer1Sample3 != LayerSample.None)
             {
                 m_layer1ValidSamples.Add(m_patch.Layer1Sample3);
             }
 
-            if (m_patch.Layer1Sample4 != LayerSample.InvalidSample)
+            if (m_patch.Layer1Sample4 != LayerSample.None)
             {
                 m_layer1ValidSamples.Add(m_patch.Layer1Sample4);
             }
 
-            if (m_patch.Layer1Sample5 != LayerSample.InvalidSample)
+            if (m_patch.Layer1Sample5 != LayerSample.None)
             {
                 m_layer1ValidSamples.Add(m_patch.Layer1Sample5);
             }
 
-            if (m_patch.Layer2Sample1 != LayerSample.InvalidSample)
+            if (m_patch.Layer2Sample1 != LayerSample.None)
             {
                 m_layer2ValidSamples.Add(m_patch.Layer2Sample1);
             }
 
-            if (m_patch.Layer2Sample2 != LayerSample.InvalidSample)
+            if (m_patch.Layer2Sample2 != LayerSample.None)
             {
                 m_layer2ValidSamples.Add(m_patch.Layer2Sample2);
             }
 
-            if (m_patch.Layer2Sample3 != LayerSample.InvalidSample)
+            if (m_patch.Layer2Sample3 != LayerSample.None)
             {
                 m_layer2ValidSamples.Add(m_patch.Layer2Sample3);
             }
 
-            if (m_patch.Layer2Sample4 != LayerSample.InvalidSample)
+            if (m_patch.Layer2Sample4 != LayerSample.None)
             {
                 m_layer2ValidSamples.Add(m_patch.Layer2Sample4);
             }
 
-            if (m_patch.Layer2Sample5 != LayerSample.InvalidSample)
+            if (m_patch.Layer2Sample5 != LayerSample.None)
             {
                 m_layer2ValidSamples.Add(m_patch.Layer2Sample5);
             }
 
-            if (m_patch.Layer3Sample1 != LayerSample.InvalidSample)
+            if (m_patch.Layer3Sample1 != LayerSample.None)
             {
                 m_layer3ValidSamples.Add(m_patch.Layer3Sample1);
             }
 
-            if (m_patch.Layer3Sample2 != LayerSample.InvalidSample)
+            if (m_patch.Layer3Sample2 != LayerSample.None)
             {
                 m_layer3ValidSamples.Add(m_patch.Layer3Sample2);
             }
 
-            if (m_patch.Layer3Sample3 != LayerSample.InvalidSample)
+            if (m_patch.Layer3Sample3 != LayerSample.None)
             {
                 m_layer3ValidSamples.Add(m_patch.Layer3Sample3);
             }
 
-            if (m_patch.Layer3Sample4 != LayerSample.InvalidSample)
+            if (m_patch.Layer3Sample4 != LayerSample.None)
             {
                 m_layer3ValidSamples.Add(m_patch.Layer3Sample4);
             }
 
-            if (m_patch.Layer3Sample5 != LayerSample.InvalidSample)
+            if (m_patch.Layer3Sample5 != LayerSample.None)
             {
                 m_layer3ValidSamples.Add(m_patch.Layer3Sample5);
             }
@@ -263,7 +266,7 @@ namespace jallaTec.Ambient
         AmbientLayer m_layer2;
         AmbientLayer m_layer3;
 
-        private void EnsureMinMax(float min, float max)
+        private void EnsureMinMax(ref float min, ref float max)
         {
             if (min > max)
             {

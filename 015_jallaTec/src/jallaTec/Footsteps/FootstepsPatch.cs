@@ -196,7 +196,7 @@ namespace jallaTec.Footsteps
                     data[i * 2] += fsL * amp;
                     data[i * 2 + 1] += fsR * amp;
 
-                    if (m_index == m_numSamples)
+                    if (m_index == m_numSamples - 1)
                     {
                         m_patch.RaiseEvent("patch", "end voice", null);
                     }
@@ -226,7 +226,7 @@ namespace jallaTec.Footsteps
 
         public override bool IsFinished()
         {
-            return false;
+            return m_index >= m_numSamples;
         }
 
         #region Private Attributes

@@ -1,5 +1,4 @@
 using System;
-using cylerelIo.AudioFile;
 
 
 namespace jallaTec.Magic
@@ -39,7 +38,7 @@ namespace jallaTec.Magic
             m_type = type;
             // Any other type leaves m_size at 0, so the first Tick outputs silence and marks the
             // event done.
-            if (m_type == ParticlesType.Fire_Spark)
+            if (m_type == ParticlesType.Fire_Sparks)
                 m_size = MagicPatch.FireSparkData[m_sampleIndex].Length;
             else if (m_type == ParticlesType.Ice_Break)
                 m_size = MagicPatch.IceBreakData[m_sampleIndex].Length;
@@ -59,7 +58,7 @@ namespace jallaTec.Magic
 
                 // Each recording must hold at least two samples, because the interpolation reads
                 // one sample past the integer index.
-                if (m_type == ParticlesType.Fire_Spark)
+                if (m_type == ParticlesType.Fire_Sparks)
                 {
                     sample1 = MagicPatch.FireSparkData[m_sampleIndex][(int)m_index];
                     sample2 = MagicPatch.FireSparkData[m_sampleIndex][(int)m_index + 1];
