@@ -76,5 +76,45 @@ namespace cylerel.Io.Tests
             }
             Assert.True(best < tolerance, format + " differs by " + best);
         }
+
+        [Fact]
+        public void WritesAndReadsBackRaw()
+        {
+            float[] tone = Tone();
+            MemoryStream stream = Write(AudioFormat.Raw, tone);
+            Assert.Equal(Rate * 4, stream.Length);
+            RawFileParameters parameters = (ref uint channels, ref UncompressedBitDepth bitDepth) => { channels = 2; bitDepth = UncompressedBitDepth.Signed16; return true; };
+            float[] audio = Read(stream, out AudioFileInfo info, new ReaderBehaviour(new MultichannelBehaviour(), true, parameters));
+            Assert.Equal(AudioFormat.Raw, info.Format);
+            Assert.Equal((ulong)Rate, info.NumFrames);
+            for (int sample = 0; sample < tone.Length; sample++)
+                Assert.Equal(tone[sample], audio[sample], 1e-4f);
+        }
+
+        [Fact]
+        public unsafe void DecodesFromUnmanagedMemoryAsTheSynthsDo()
+        {
+            byte[] flac = Write(AudioFormat.Flac, Tone(1), 1).ToArray();
+            fixed (byte* bytes = flac)
+            {
+                float[] audio = Read(new UnmanagedMemoryStream(bytes, flac.Length), out AudioFileInfo info);
+                Assert.Equal(1u, info.NumChannels);
+                Assert.Equal((ulong)Rate, info.NumFrames);
+                Assert.Equal(Tone(1)[1000], audio[1000], 1e-4f);
+            }
+        }
+
+        [Fact]
+        public void RefusesBadInput()
+        {
+            byte[] noise = new byte[4096];
+            new Random(1).NextBytes(noise);
+            MemoryStream stream = new MemoryStream(noise);
+            Assert.Equal(AudioFormat.Unknown, AudioFileReader.IdentifyFileFormat(stream, false));
+            Assert.ThrowsAny<Exception>(() => new AudioFileReader(stream));
+            Assert.Throws<AudioFileInvalidFormatException>(() => AudioFileReader.GetAudioFileInfoQuick(stream, false));
+            Assert.False(AudioFileWriter.DoesAudioFormatSupportSampleRate(AudioFormat.Mp3, 22050));
+            Assert.ThrowsAny<Exception>(() => Write(AudioFormat.Mp3, Tone(2, 100), setUp: info => { info.SampleRate = 22050; info.BitRate = 320000; }));
+        }
     }
 }

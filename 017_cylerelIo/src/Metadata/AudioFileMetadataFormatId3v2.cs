@@ -1416,6 +1416,50 @@ namespace cylerel.Io.Metadata
         }
         
         /// <summary>
+        /// Checks the frames against the tag's version: text encodings the version allows, ISO 639
+        /// languages, timestamps for the recording time, and well-formed prices and purchase dates.
+        /// </summary>
+        public override bool Validate()
+        {
+            foreach (var field in m_TextFields)
+            {
+                if (!IsValidTextEncoding(field.Value.TextEncoding, m_majorVersion) || (field.Key == TdrcId && !field.Value.Information.TrueForAll(IsValidTimestamp)))
+                {
+                    return false;
+                }
+            }
+            foreach (var comment in m_Comments)
+            {
+                if (!IsValidTextEncoding(comment.TextEncoding, m_majorVersion) || !IsValidLanguage(comment.Language))
+                {
+                    return false;
+                }
+            }
+            foreach (var lyrics in m_UnsynchronizedLyrics)
+            {
+                if (!IsValidTextEncoding(lyrics.TextEncoding, m_majorVersion) || !IsValidLanguage(lyrics.Language))
+                {
+                    return false;
+                }
+            }
+            foreach (var termsOfUse in m_TermsOfUse)
+            {
+                if (!IsValidLanguage(termsOfUse.Language))
+                {
+                    return false;
+                }
+            }
+            foreach (var commercial in m_Commercials)
+            {
+                if (!IsValidPrice(commercial.Price))
+                {
+                    return false;
+                }
+            }
+            return m_Ownership == null || (IsValidPrice(m_Ownership.PricePaid) && IsValidPuchaseDate(m_Ownership.PurchaseDate));
+        }
+
+        /// <summary>
         /// Writes the tag at the stream's position, where an MP3 writer puts it ahead of the audio:
         /// the text, URL, comment, lyric, picture, object, private, identifier, counter, rating and
         /// terms-of-use frames, as version 4, or 3 when the tag is older.

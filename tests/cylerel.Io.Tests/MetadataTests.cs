@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.IO;
+using cylerel.Io;
+using cylerel.Io.Metadata;
+using Xunit;
+
+namespace cylerel.Io.Tests
+{
+    public class MetadataTests
+    {
+        private static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
+        {
+            { "Title", "Thunder" }, { "Artist", "Norvevik" }, { "Album", "Weather" }, { "Comment", "rolling" }, { "Date", "2024" }, { "Track", "7" }
+        };
+
+        // Sets every field that the format's generic form has, writes a short file and reads it
+        // back through the reader's file info.
+        private static AudioFileInfo WriteWithMetadata(AudioFormat format, AudioFileMetadataFormat extraFormat = null)
+        {
+            MemoryStream stream = FormatTests.Write(format, FormatTests.Tone(2, 4410), setUp: info =>
+            {
+                info.BitRate = 320000;
+                if (extraFormat != null)
+                    info.Metadata.AddMetadataFormat(extraFormat);
+                AudioFileMetadataFormat generic = info.GenerateDefaultGenericMetadataFormat();
+                foreach (KeyValuePair<string, string> field in Fields)
+                    if (generic.PropertyExists(field.Key))
+                        generic.SetPropertyValue(field.Key, field.Value, PropertySetState.IsSet);
+                info.SetMetadataUsingGenericMetadataFormat(generic);
+            });
+            AudioFileReader reader = new AudioFileReader(stream);
+            AudioFileInfo read = reader.FileInfo;
+            reader.Close();
+            return read;
+        }
+
+        [Theory]
+        [InlineData(AudioFormat.Wave, 4)]
+        [InlineData(AudioFormat.Aiff, 2)]
+        [InlineData(AudioFormat.Mp3, 5)]
+        [InlineData(AudioFormat.Flac, 6)]
+        [InlineData(AudioFormat.OggVorbis, 6)]
+        public void GenericMetadataSurvivesWriteAndRead(AudioFormat format, int expectedFields)
+        {
+            AudioFileMetadataFormat generic = WriteWithMetadata(format).GetMetadataAsGenericMetadataFormat();
+            int matched = 0;
+            foreach (KeyValuePair<string, string> field in Fields)
+            {
+                if (!generic.PropertyExists(field.Key))
+                    continue;
+                PropertySetState state = PropertySetState.NotSet;
+                Assert.Equal(field.Value, generic.GetPropertyValue(field.Key, ref state));
+                Assert.Equal(PropertySetState.IsSet, state);
+                matched++;
+            }
+            Assert.Equal(expectedFields, matched);
+        }
+
+        [Fact]
+        public void Mp3KeepsId3v1BesideId3v2()
+        {
+            AudioFileInfo read = WriteWithMetadata(AudioFormat.Mp3, new AudioFileMetadataFormatId3v1());
+            AudioFileMetadataFormatId3v1 id3v1 = (AudioFileMetadataFormatId3v1)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Id3v1);
+            Assert.Equal("Thunder", id3v1.Title);
+            Assert.Equal("Norvevik", id3v1.Artist);
+            Assert.Equal("Weather", id3v1.Album);
+        }
+    }
+}
