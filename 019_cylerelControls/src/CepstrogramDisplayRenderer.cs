@@ -74,6 +74,8 @@ namespace cylerel.Controls
 			float xmultiplier = rc.Width/(float)numWindowUsed;
 			float ymultiplier = rc.Height/(float)numCoeffsUsed;
 			Bitmap bmp = new Bitmap((int)(numWindowUsed*xmultiplier), (int)(numCoeffsUsed*ymultiplier));
+			// The cells go into the returned bitmap, which the control keeps and draws on every paint.
+			Graphics bmpGraphics = Graphics.FromImage(bmp);
 
 			Palette p = new Palette(Palettes.BlackAndWhite);
 			for (int i=0; i<numWindowUsed; i++)
@@ -84,9 +86,10 @@ namespace cylerel.Controls
 					// The coefficient index is flipped so that coefficient 0 sits at the bottom of
 					// the image.
 					float y = (parameters.Cepstrogram.Frames[i].Magnitudes.Length - j - 1)*ymultiplier;
-					gr.FillRectangle(new SolidBrush(palette[(int)(255 * parameters.Cepstrogram.Frames[i].Magnitudes[j])]), x, y, xmultiplier, ymultiplier);
+					bmpGraphics.FillRectangle(new SolidBrush(palette[(int)(255 * parameters.Cepstrogram.Frames[i].Magnitudes[j])]), x, y, xmultiplier, ymultiplier);
 				}
 			}
+			bmpGraphics.Dispose();
 
 			return bmp;
 		}

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using cylerel.Utils;
-
 namespace cylerel.Controls
 {
 	/// <summary>

@@ -326,7 +326,7 @@ namespace cylerel.Controls
                     // Only the first dropped file is loaded. On a failed read the signals shown
                     // are kept.
                     Files.WaveFile wavFile = new cylerel.Files.WaveFile(files[0]);
-                    if (wavFile.ReadAll() != Files.Result.Succeed)
+                    if (wavFile.ReadAll() != Files.Result.Success)
                     {
                         MessageBox.Show("Unable to open the file dropped.", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;

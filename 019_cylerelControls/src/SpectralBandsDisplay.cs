@@ -333,7 +333,7 @@ namespace cylerel.Controls
 					string[] filenames = (string[])e.Data.GetData(DataFormats.FileDrop);
 					Files.WaveFile file = new Files.WaveFile(filenames[0]);
 					// On a read failure the current data and cache are left untouched.
-					if( file.ReadAll() != Files.Result.OK )
+					if( file.ReadAll() != Files.Result.Success )
 						MessageBox.Show("Unable to open the file dropped.","Warning",MessageBoxButtons.OK,MessageBoxIcon.Error);
 					else
 					{

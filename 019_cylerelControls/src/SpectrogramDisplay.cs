@@ -851,7 +851,7 @@ namespace cylerel.Controls
                     // Only the first dropped file is loaded, and any others are ignored.
                     Files.WaveFile wavFile = new cylerel.Files.WaveFile(files[0]);
                     // On failure the current spectrogram is kept.
-                    if (wavFile.ReadAll() != Files.Result.Succeed)
+                    if (wavFile.ReadAll() != Files.Result.Success)
                     {
                         MessageBox.Show("Unable to open the file dropped.", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
