@@ -227,8 +227,8 @@ namespace cylerel.Io
 					// Runs only when at least one of the two forms is enabled.
 					if (flacFormat.Enabled == compatible)
 						genericMetadataFormat =		flacFormat.GetAsGenericMetadataFormat();
-					// When FLAC is disabled but Vorbis is enabled, genericMetadataFormat is still
-					// null here. It is passed as null.
+					else
+						genericMetadataFormat =		GenerateDefaultGenericMetadataFormat();
 					if (vorbisFormat.Enabled == compatible)
 						vorbisFormat.AddToGenericMetadataFormat(genericMetadataFormat);
 				}

@@ -33,6 +33,7 @@ namespace cylerel.Io
             // Only these format codes are accepted. Any other code in the fmt chunk fails the
             // call.
             const ushort formatPcm = 1;
+            const ushort formatIeeeFloat = 3;
             const ushort formatIbmMuLaw = 0x101;
             const ushort formatIbmALaw = 0x102;
             const ushort formatIbmAdpcm = 0x103;
@@ -151,7 +152,7 @@ namespace cylerel.Io
                             FmtChunk chunk = (FmtChunk) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(FmtChunk));
                             handle.Free();
                             ushort format = chunk.format;
-                            if ((format != formatPcm) && (format != formatIbmALaw) && (format != formatIbmMuLaw) && (format != formatIbmAdpcm) && (format != formatExtensible))
+                            if ((format != formatPcm) && (format != formatIeeeFloat) && (format != formatIbmALaw) && (format != formatIbmMuLaw) && (format != formatIbmAdpcm) && (format != formatExtensible))
                             {
                                 throw new Exception("AudioFileWaveQuick::GetAudioFileInfoQuick - an invalid fmt format was encountered");
                             }
@@ -178,7 +179,11 @@ namespace cylerel.Io
                             }
                             else if (bitsPerSample == 0x20)
                             {
-                                fileInfo.BitDepth = UncompressedBitDepth.Signed32;
+                                fileInfo.BitDepth = format == formatIeeeFloat ? UncompressedBitDepth.Float : UncompressedBitDepth.Signed32;
+                            }
+                            else if (bitsPerSample == 0x40 && format == formatIeeeFloat)
+                            {
+                                fileInfo.BitDepth = UncompressedBitDepth.Double;
                             }
                             else
                             {

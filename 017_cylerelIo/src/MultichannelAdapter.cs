@@ -98,6 +98,10 @@ namespace cylerel.Io {
 								case 6:
 								case 5:
 								case 4:
+									for (uint channel = 0; channel < targetNumChannels; channel++)
+									{
+										buffer[(uint) i * targetNumChannels + channel + offsetInSamples] = f;
+									}
 									break;
 
 								default:
@@ -139,14 +143,14 @@ namespace cylerel.Io {
 							}
 						} else if (sourceNumChannels == 4)
 						{			
-							f002 = buffer[i];
-							f001 = f002;
-							f = f002;
 							if (targetNumChannels == 2)
 							{
-								f002 = (float) (f * 0.25 + f001 * 0.75);
-								buffer[i002] = f002;
-								buffer[i002 + 1] = f002;
+								// Each side takes three quarters of its front channel and one
+								// quarter of its rear channel (quad order: FL, FR, RL, RR).
+								f = buffer[i + 2];
+								f001 = buffer[i + 3];
+								buffer[i002] = (float) (f * 0.25 + buffer[i] * 0.75);
+								buffer[i002 + 1] = (float) (f001 * 0.25 + buffer[i + 1] * 0.75);
 							}
 						}
 						

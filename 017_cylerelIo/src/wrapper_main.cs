@@ -423,9 +423,13 @@ namespace cylerel.Io
 
 		}
 		
+		/// <summary>
+		/// Moves the stream by whole frames of the native channel count; returns the new frame.
+		/// </summary>
 		public sealed override long Seek(long offset, System.IO.SeekOrigin origin)
 		{
-            return 0;
+            long frameSize = m_numChannelsNative * FileInfo.BitDepthAsUInt / 8;
+            return m_underlyingStream.Seek(offset * frameSize, origin) / frameSize;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]

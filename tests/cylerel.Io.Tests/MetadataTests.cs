@@ -65,5 +65,21 @@ namespace cylerel.Io.Tests
             Assert.Equal("Norvevik", id3v1.Artist);
             Assert.Equal("Weather", id3v1.Album);
         }
+
+        [Theory]
+        [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
+        [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]
+        [InlineData(AudioFormat.OggVorbis, AudioFormat.Wave)]
+        [InlineData(AudioFormat.Wave, AudioFormat.Aiff)]
+        [InlineData(AudioFormat.Aiff, AudioFormat.Flac)]
+        public void ConvertingToAnotherFormatKeepsTheCommonFields(AudioFormat source, AudioFormat target)
+        {
+            AudioFileInfo converted = new AudioFileInfo(WriteWithMetadata(source), target);
+            Assert.Equal(target, converted.Format);
+            AudioFileMetadataFormat generic = converted.GetMetadataAsGenericMetadataFormat();
+            PropertySetState state = PropertySetState.NotSet;
+            Assert.Equal("Thunder", generic.GetPropertyValue("Title", ref state));
+            Assert.Equal("Norvevik", generic.GetPropertyValue("Artist", ref state));
+        }
     }
 }
