@@ -487,8 +487,7 @@ namespace cylerel.Io
                     ret = id3v2Format.GetAsGenericMetadataFormat();
                 else
                 {
-                    // ID3v1 is fetched here without a ContainsMetadataFormat check, unlike the
-                    // branch below.
+                    // ID3v1 may be absent here, which gives the default format.
                     AudioFileMetadataFormat id3v1Format = metadata.GetMetadataFormat(AudioFileMetadataFormatType.Id3v1);
                     if (id3v1Format != null && id3v1Format.Enabled)
                         ret = id3v1Format.GetAsGenericMetadataFormat();
