@@ -14,12 +14,9 @@ namespace Norvevik
 	{
 		class InternetCS
 		{
-			[DllImport("wininet.dll")]
-			private extern static bool InternetGetConnectedState(out int Description, int ReservedValue);
 			public static bool IsConnectedToInternet()
 			{
-				int Desc;
-				return InternetGetConnectedState(out Desc, 0);
+				return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
 			}
 		}
 
@@ -38,8 +35,8 @@ namespace Norvevik
 			m_defaultBannerResource = defaultBannerResource;
 			m_defaultBannerLink = defaultBannerLink;
 
-			var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Cylerel";
-			var cylerelPath = appDataPath + "\\DSP Anime";
+			var appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Cylerel");
+			var cylerelPath = Path.Combine(appDataPath, "DSP Anime");
 			if (!Directory.Exists(appDataPath))
 			{
 				Directory.CreateDirectory(appDataPath);

@@ -198,7 +198,7 @@ namespace Norvevik
 		{
 			// Loads the DLL from the executable's own folder and compares its whole public key
 			// token as lowercase hex. LoadFrom throws if the file is absent.
-			string publicKeyToken = GetAssemblyPublicKeyToken(Assembly.LoadFrom(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\cylerelLicensing.dll"));
+			string publicKeyToken = GetAssemblyPublicKeyToken(Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "cylerelLicensing.dll")));
 			return "ac6b32dedf84d540".Equals(publicKeyToken);
 		}
 
@@ -228,15 +228,11 @@ namespace Norvevik
 		static private Dictionary<string, string> m_blackList = new Dictionary<string, string>();
         private const string URL_LICENSE_TEXT = "http://www.kumo-studio.example/Licenses/DSPAnime1.3.txt";
         private const string URL_BLACKLIST_TEXT = "http://www.kumo-studio.example/Licenses/DSPAnimeBL.txt";
-        [System.Runtime.InteropServices.DllImport("wininet.dll")]
-        extern private static bool InternetGetConnectedState(out int description, int reservedValue);
-
         /// <summary>
-        /// Reports whether wininet sees any connection, not whether the server can be reached.
+        /// Reports whether any network connection is up, not whether the server can be reached.
         /// </summary>
         static private bool IsConnectedToInternet() {
-			int Desc;
-			return InternetGetConnectedState(out Desc, 0);
+			return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
 		}
 
         static private HttpWebRequest GetHttpWebRequest(string url) {

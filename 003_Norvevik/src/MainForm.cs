@@ -76,9 +76,9 @@ namespace Norvevik
         public MainForm(string[] commandoLineArg)
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            // The folder is the path up to the last backslash, so "C:\Tools\DspAnime\Norvevik.exe"
-            // gives "C:\Tools\DspAnime".
-            m_folder = executingAssembly.Location.Substring(0, executingAssembly.Location.LastIndexOf("\\"));
+            // The folder of the executable, so "C:\Tools\DspAnime\Norvevik.exe" gives
+            // "C:\Tools\DspAnime" (and a Linux path its folder too).
+            m_folder = Path.GetDirectoryName(executingAssembly.Location);
 
             SetStyle(ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
             InitializeComponent();
@@ -175,7 +175,7 @@ namespace Norvevik
                 // Every file in AddOns is loaded as an assembly, whatever its extension. An
                 // exception from any file ends the whole scan, so none of the categories collected
                 // so far are added and PostAllCategoryLoaded is skipped.
-                string addonDirectory = Application.StartupPath + "\\AddOns";
+                string addonDirectory = Path.Combine(Application.StartupPath, "AddOns");
                 if (Directory.Exists(addonDirectory))
                 {
                     List<NorvevikCategory> categories = new List<NorvevikCategory>();

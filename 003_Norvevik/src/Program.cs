@@ -19,23 +19,24 @@ namespace Norvevik
 		public static string ApplicationName = "DSP Anime";
 		public static int ApplicationId = 8214583;
 
-		static Mutex _m;
+		static FileStream _m;
 		/// <summary>
-		/// The mutex is kept in a static field so its handle stays open, and the name stays
-		/// claimed, for the life of the process.
+		/// A lock on the file "DSPAnime.lock" in the temporary folder (a named mutex is not shared
+		/// between processes under Mono; a file lock is). The file is kept open in a static field,
+		/// so the lock stays claimed for the life of the process.
 		/// </summary>
 		private static bool IsSingleInstance()
 		{
 			try
 			{
-				Mutex.OpenExisting("DSPAnime");
+				_m = new FileStream(Path.Combine(Path.GetTempPath(), "DSPAnime.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+				_m.Lock(0, 1);
 			}
-			catch
+			catch (IOException)
 			{
-				_m = new Mutex(true, "DSPAnime");
-				return true;
+				return false;
 			}
-			return false;
+			return true;
 		}
 		/// <summary>
 		/// Version parts are cast to byte, so values above 255 wrap, e.g. build 300 becomes 44. An

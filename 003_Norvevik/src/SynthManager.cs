@@ -14,7 +14,7 @@ namespace Norvevik
         {
 			Assembly currentAssembly = Assembly.GetExecutingAssembly();
 			// Plugins live in a Synths folder beside this assembly and are searched recursively.
-			String oscFolder = currentAssembly.Location.Substring(0, currentAssembly.Location.LastIndexOf(Path.DirectorySeparatorChar)) + "\\Synths";
+			String oscFolder = Path.Combine(Path.GetDirectoryName(currentAssembly.Location), "Synths");
 
 			if (Directory.Exists(oscFolder))
 			{
