@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using cylerel;
 using cylerel.Controls;
 using cylerel.DSP;
+using cylerel.Files;
 using Xunit;
 
 namespace cylerel.Controls.Tests
@@ -93,6 +95,25 @@ namespace cylerel.Controls.Tests
 			Assert.True(display.MaxFrame - display.MinFrame < frames);
 			Assert.True(display.MinFreq > 0 && display.MaxFreq < SampleRate / 2);
 			Assert.InRange(display.MinFrame + (display.MaxFrame - display.MinFrame) / 2, frames / 2 - 2, frames / 2 + 2);
+		}
+
+		[Fact]
+		public void Displays_LoadAWaveFileDroppedOnThem()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "cylerel.Controls.Tests.dropped.wav");
+			Assert.Equal(Result.Success, new WaveFile(new Signal(Tone(4000, 0, 500), SampleRate)).Write(path, 16));
+			DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+
+			SignalDisplay signal = new SignalDisplay { AcceptDroppedFiles = true };
+			SpectrogramDisplay spectrogram = new SpectrogramDisplay { AcceptDroppedFiles = true };
+			SpectralBandsDisplay bands = new SpectralBandsDisplay { AcceptDroppedFiles = true };
+			foreach (Control control in new Control[] { signal, spectrogram, bands })
+				Raise(control, "OnDragDrop", drop);
+			File.Delete(path);
+
+			Assert.Equal(4000u, signal.Signals[0].Length);
+			Assert.Equal(SampleRate, spectrogram.Spectrogram.SampleRate);
+			Assert.Equal(4000u, bands.Signal.Length);
 		}
 
 		[Fact]
