@@ -175,7 +175,7 @@ namespace Norvevik
                 // Every file in AddOns is loaded as an assembly, whatever its extension. An
                 // exception from any file ends the whole scan, so none of the categories collected
                 // so far are added and PostAllCategoryLoaded is skipped.
-                string addonDirectory = Path.Combine(Application.StartupPath, "AddOns");
+                string addonDirectory = Path.Combine(m_folder, "AddOns");
                 if (Directory.Exists(addonDirectory))
                 {
                     List<NorvevikCategory> categories = new List<NorvevikCategory>();

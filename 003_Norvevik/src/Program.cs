@@ -43,10 +43,10 @@ namespace Norvevik
 		/// undefined revision (-1) becomes 255.
 		/// </summary>
 		public static Licensing Licensing = new Licensing(ApplicationId,
-			((byte)Assembly.GetEntryAssembly().GetName().Version.Major),
-			((byte)Assembly.GetEntryAssembly().GetName().Version.Minor),
-			((byte)Assembly.GetEntryAssembly().GetName().Version.Build),
-			((byte)Assembly.GetEntryAssembly().GetName().Version.Revision));
+			((byte)Assembly.GetExecutingAssembly().GetName().Version.Major),
+			((byte)Assembly.GetExecutingAssembly().GetName().Version.Minor),
+			((byte)Assembly.GetExecutingAssembly().GetName().Version.Build),
+			((byte)Assembly.GetExecutingAssembly().GetName().Version.Revision));
 		[STAThread]
 		static void Main()
 		{
