@@ -1,6 +1,8 @@
 using Norvevik.Data;
 using System.Drawing;
 
+[module: NorvevikDll("DLC_Magicalpowers")]
+
 namespace DLC_Magicalpowers {
 	/// <summary>
 	/// This is the base category class for the "Magicalpowers" DLC.

@@ -3,6 +3,8 @@ using System.Drawing;
 using Norvevik.Data;
 using Norvevik.Data.AnimationParameters;
 
+[module: NorvevikDll("DLC_Fight")]
+
 namespace DLC_Fight
 {
 	[NorvevikCategory("Fight", 2)]

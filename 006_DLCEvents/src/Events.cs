@@ -3,6 +3,8 @@ using System.Drawing;
 using Norvevik.Data;
 using Norvevik.Data.AnimationParameters;
 
+[module: NorvevikDll("DLC_Events")]
+
 namespace DLC_Events {
     [NorvevikCategory("Events", 3, 1, 0)]
     public class Events : NorvevikCategory {

@@ -6,6 +6,8 @@ using Norvevik;
 using Norvevik.Data;
 using Norvevik.Data.AnimationParameters;
 
+[module: NorvevikDll("DLC_Facialexpression")]
+
 namespace DLC_Facialexpression
 {
     [NorvevikCategory("Facialexpression", 4)]

@@ -3,6 +3,8 @@ using System.Drawing;
 using Norvevik.Data;
 using Norvevik.Data.AnimationParameters;
 
+[module: NorvevikDll("DLC_Pets")]
+
 namespace DLC_Pets
 {
     //===============================

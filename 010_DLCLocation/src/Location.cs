@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using Norvevik.Data;
+using AnimationParameters = Norvevik.Data.AnimationParameters;
+
+[module: NorvevikDll("DLC_Location")]
 
 namespace DLC_Location
 {
@@ -27,7 +30,7 @@ namespace DLC_Location
         #region NorvevikSound
 
         // 教室
-        [NorvevikSound("Location", "ClassRoom", 0)]
+        [NorvevikSound("Location", "ClassRoom", 1)]
         public NorvevikSound ClassRoom
         {
             get { return m_classRoom; }
@@ -47,7 +50,7 @@ namespace DLC_Location
         }
         
         // オフィス
-        [NorvevikSound("Location", "Office", 1)]
+        [NorvevikSound("Location", "Office", 2)]
         public NorvevikSound Office
         {
             get { return m_office; }
@@ -63,7 +66,7 @@ namespace DLC_Location
         }
 
         // 公園
-        [NorvevikSound("Location", "Park", 2)]
+        [NorvevikSound("Location", "Park", 3)]
         public NorvevikSound Park
         {
             get { return m_park; }
@@ -78,7 +81,7 @@ namespace DLC_Location
         }
 
         // レストラン
-        [NorvevikSound("Location", "Restaurant", 3)]
+        [NorvevikSound("Location", "Restaurant", 4)]
         public NorvevikSound Restaurant
         {
             get { return m_restaurant; }
@@ -93,7 +96,7 @@ namespace DLC_Location
         }
         
         // 駅
-        [NorvevikSound("Location", "Station", 4)]
+        [NorvevikSound("Location", "Station", 5)]
         public NorvevikSound Station
         {
             get { return m_station; }

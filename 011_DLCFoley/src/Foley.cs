@@ -1,8 +1,9 @@
 using System;
 using System.Drawing;
 using Norvevik.Data;
-using Norvevik.Resource;
-using Norvevik.Asp;
+using AnimationParameters = Norvevik.Data.AnimationParameters;
+
+[module: NorvevikDll("DLC_Foley")]
 
 namespace DLC_Foley
 {

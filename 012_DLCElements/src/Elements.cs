@@ -4,6 +4,8 @@ using MAP = Norvevik.Data.AnimationParameters;
 using System.Drawing;
 using Norvevik.Data;
 
+[module: NorvevikDll("DLC_Elements")]
+
 namespace DLC_Elements
 {
     [NorvevikCategory("Elements", 8, 1, 1)]

@@ -3,6 +3,8 @@ using System.Drawing;
 using Norvevik.Data;
 using AnimationParameters = Norvevik.Data.AnimationParameters;
 
+[module: NorvevikDll("DLC_Moves")]
+
 namespace DLC_Moves
 {
     [NorvevikCategoryAttribute("Moves", 5)]

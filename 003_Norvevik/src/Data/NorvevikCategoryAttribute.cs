@@ -1,4 +1,5 @@
 using System;
+using Norvevik.Helper;
 
 namespace Norvevik.Data
 {
@@ -44,6 +45,14 @@ namespace Norvevik.Data
             m_name = name;
             m_order = order;
             m_version = new Version(majorNum, minorNum);
+        }
+
+        /// <summary>
+        /// A category that gives no version is taken to be made for this version of the program.
+        /// </summary>
+        public NorvevikCategoryAttribute(string name, int order)
+            : this(name, order, StaticHelpers.CurrentMajorNumber, StaticHelpers.CurrentMinorNumber)
+        {
         }
     }
 }

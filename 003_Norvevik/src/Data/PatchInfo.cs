@@ -48,7 +48,7 @@ namespace Norvevik.Data
             m_soundsEN.Add(new List<string> { "Tart", "Chocolat", "Gouda", "Rillette", "Droid" });
             m_soundsEN.Add(new List<string> { "Classroom", "Office", "Park", "Ramen", "Station" });
             m_soundsEN.Add(new List<string> { "Electricity", "Fire", "Rock", "Water", "Wind" });
-            m_soundsEN.Add(new List<string> { "Impact", "Contact", "Footsteps", "Closing" });
+            m_soundsEN.Add(new List<string> { "Impact", "Contact", "Footsteps", "Clothing" });
         }
 
         public static string GetDefaultNameFileName()
