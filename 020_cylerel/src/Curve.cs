@@ -268,7 +268,7 @@ namespace cylerel
 
                 /// <summary>
                 /// Reads the coefficients (attributes P0, P1, ...) that WriteXml writes, into a
-                /// model of the same kind, and moves past the element.
+                /// model of the same kind and size, and moves past the element.
                 /// </summary>
                 public void ReadXml(System.Xml.XmlReader reader)
                 {

@@ -22,8 +22,8 @@ namespace cylerel.Modelling.Curve_Fitting
         }
 
         /// <summary>
-        /// One step: the damping grows until a step lowers chi-square (at most ten tries; the
-        /// parameters stay put when none does). Returns the chi-square reached.
+        /// One step: the damping grows until a step lowers chi-square (the parameters stay put
+        /// when none does by the time the damping passes 1e10). Returns the chi-square reached.
         /// </summary>
         public virtual double Iterate()
         {
@@ -36,7 +36,7 @@ namespace cylerel.Modelling.Curve_Fitting
             double[] start = new double[p.Length];
             for (int i = 0; i < p.Length; i++) start[i] = p[i].Value;
 
-            for (int tries = 0; tries < 10; tries++)
+            do
             {
                 double[,] a = (double[,])alpha.Clone();
                 for (int i = 0; i < p.Length; i++) a[i, i] *= 1 + m_lambda;
@@ -52,6 +52,7 @@ namespace cylerel.Modelling.Curve_Fitting
                 }
                 m_lambda *= 10;
             }
+            while (m_lambda < 1e10);
 
             for (int i = 0; i < p.Length; i++) p[i].Value = start[i];
             return chiSquare;
@@ -127,7 +128,9 @@ namespace cylerel.Modelling.Curve_Fitting
         /// <summary>
         /// Solves a x = b. The LU solve throws SingularException on a singular a; the SVD solve
         /// (a is symmetric and positive semi-definite here, so its eigen decomposition by Jacobi
-        /// rotations is its SVD) drops the directions whose singular value is negligible.
+        /// rotations is its SVD) works on a scaled to a unit diagonal, so parameters of very
+        /// different size count alike, and drops the directions whose singular value is
+        /// negligible.
         /// </summary>
         protected static double[] Solve(double[,] a, double[] b, Decomposition decomposition)
         {
@@ -140,9 +143,15 @@ namespace cylerel.Modelling.Curve_Fitting
                 return x;
             }
 
-            double[,] s = (double[,])a.Clone();
+            double[] scale = new double[n];
+            for (int i = 0; i < n; i++) scale[i] = a[i, i] > 0 ? 1 / Math.Sqrt(a[i, i]) : 1;
+            double[,] s = new double[n, n];
             double[,] v = new double[n, n];
-            for (int i = 0; i < n; i++) v[i, i] = 1;
+            for (int i = 0; i < n; i++)
+            {
+                v[i, i] = 1;
+                for (int j = 0; j < n; j++) s[i, j] = a[i, j] * scale[i] * scale[j];
+            }
 
             for (int sweep = 0; sweep < 50; sweep++)
             {
@@ -156,8 +165,7 @@ namespace cylerel.Modelling.Curve_Fitting
                     {
                         if (s[p, q] == 0) continue;
                         double theta = (s[q, q] - s[p, p]) / (2 * s[p, q]);
-                        double t = Math.Sign(theta) / (Math.Abs(theta) + Math.Sqrt(theta * theta + 1));
-                        if (theta == 0) t = 1;
+                        double t = (theta >= 0 ? 1 : -1) / (Math.Abs(theta) + Math.Sqrt(theta * theta + 1));
                         double c = 1 / Math.Sqrt(t * t + 1), sn = t * c;
                         for (int r = 0; r < n; r++)
                         {
@@ -181,11 +189,11 @@ namespace cylerel.Modelling.Curve_Fitting
             for (int i = 0; i < n; i++) max = Math.Max(max, Math.Abs(s[i, i]));
             for (int j = 0; j < n; j++)
             {
-                if (Math.Abs(s[j, j]) <= 1e-12 * max) continue;
+                if (Math.Abs(s[j, j]) <= 1e-15 * max) continue;
                 double coef = 0;
-                for (int i = 0; i < n; i++) coef += v[i, j] * b[i];
+                for (int i = 0; i < n; i++) coef += v[i, j] * b[i] * scale[i];
                 coef /= s[j, j];
-                for (int i = 0; i < n; i++) x[i] += coef * v[i, j];
+                for (int i = 0; i < n; i++) x[i] += coef * v[i, j] * scale[i];
             }
             return x;
         }
