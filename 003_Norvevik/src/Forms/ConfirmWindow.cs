@@ -15,6 +15,8 @@ namespace Norvevik.Forms
             YesNo
         }
 
+        private Label m_lblMessage;
+
         public ConfirmWindow(string message, ConfirmWindowButtons buttons)
         {
             BackColor = Color.White;
@@ -32,13 +34,30 @@ namespace Norvevik.Forms
                 buttonPanel.Controls.Add(NewButton("OK", DialogResult.OK));
             }
 
-            Label messageLabel = new Label();
-            messageLabel.Dock = DockStyle.Fill;
-            messageLabel.Padding = new Padding(4);
-            messageLabel.Text = message;
+            m_lblMessage = new Label();
+            m_lblMessage.Dock = DockStyle.Fill;
+            m_lblMessage.Padding = new Padding(4);
+            m_lblMessage.Text = message;
 
-            Controls.Add(messageLabel);
+            Controls.Add(m_lblMessage);
             Controls.Add(buttonPanel);
+        }
+
+        /// <summary>
+        /// The height the caller sets grows, when needed, until the whole message fits.
+        /// </summary>
+        protected override void OnSizeChanged(System.EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (m_lblMessage == null)
+            {
+                return;
+            }
+            int needed = TextRenderer.MeasureText(m_lblMessage.Text, m_lblMessage.Font, new Size(Width - 8, int.MaxValue), TextFormatFlags.WordBreak).Height + 8 + 30;
+            if (Height < needed)
+            {
+                Height = needed;
+            }
         }
 
         private static Button NewButton(string text, DialogResult result)
