@@ -28,7 +28,7 @@ namespace Norvevik.Forms
         {
             Settings settings = Program.Settings;
             BackColor = Color.White;
-            Size = new Size(480, 330);
+            Size = new Size(480, 345);
 
             m_table = new TableLayoutPanel();
             m_table.Dock = DockStyle.Fill;
