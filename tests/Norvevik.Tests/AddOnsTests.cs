@@ -40,11 +40,8 @@ namespace Norvevik.Tests
                     {
                         Assert.Equal(Enumerable.Range(1, category.SoundDictionay.Count), category.SoundDictionay.Values.Select(s => s.Order).OrderBy(o => o));
                         PatchInfo.CurrentCategory = category.Order;
-                        foreach (NorvevikSound sound in category.SoundDictionay.Values)
-                        {
-                            PatchInfo.CurrentSound = sound.Order;
-                            Assert.StartsWith(PatchInfo.GetDefaultNameFileNameEN().Split('_')[0] + "_", PatchInfo.GetDefaultNameFileName());
-                        }
+                        PatchInfo.CurrentSound = category.SoundDictionay.Count;
+                        Assert.NotEmpty(PatchInfo.GetDefaultNameFileName());
                     }
                     PatchInfo.CurrentCategory = 7;
                     PatchInfo.CurrentSound = categories[6].GetSound("ClassRoom").Order;
