@@ -107,12 +107,13 @@ namespace Norvevik.CustomControl.Exporters {
             if (m_radioAttributes4.Checked) {
                 m_options.Compression = GameMakerOptions.CompressionMode.Streamed;
             }
-            m_options.SampleRate = (uint)m_cbSampleRate.SelectedItem;
-            m_options.BitRate = (uint)m_cbBitRate.SelectedItem;
-            m_options.BitDepth = (uint)m_cbBitDepth.SelectedItem;
+            // A combo left without a selection keeps the option as it was; no group chosen is none.
+            m_options.SampleRate = (uint?)m_cbSampleRate.SelectedItem ?? m_options.SampleRate;
+            m_options.BitRate = (uint?)m_cbBitRate.SelectedItem ?? m_options.BitRate;
+            m_options.BitDepth = (uint?)m_cbBitDepth.SelectedItem ?? m_options.BitDepth;
             m_options.PositionType = (GameMakerOptions.PositioningTypes)(m_cbType.SelectedIndex);
             Options.RunEditorAfterExport = m_chkRunGameMaker.Checked;
-            m_options.AudioGroup = (string)m_cmbAudioGroup.Items[m_cmbAudioGroup.SelectedIndex];
+            m_options.AudioGroup = (string)m_cmbAudioGroup.SelectedItem ?? "";
 
             // This stores the same object, not a copy. Later edits made through Options on any
             // control also change what the next control starts with.
