@@ -33,6 +33,7 @@ namespace Norvevik.Tests
         {
             Program.Engine.Stop();
             m_form.Dispose();
+            Program.Settings = new Settings();
             Directory.Delete(m_folder, true);
         }
 
@@ -53,6 +54,20 @@ namespace Norvevik.Tests
                 Assert.Equal(frames, info.NumFrames);
                 // Normalised: the peak is 1, within what the 16-bit and the lossy encodings keep.
                 Assert.Equal(1f, audio.Max(s => Math.Abs(s)), ext == ".mp3" || ext == ".ogg" ? 1 : 3);
+                byte[] bytes = File.ReadAllBytes(file);
+                if (ext == ".mp3")
+                {
+                    // Joint stereo at a constant 320 kbit/s: the frame header's bit-rate index 14 and
+                    // mode 1, and the size of that rate.
+                    Assert.Equal(new byte[] { 0xFF, 0xFB, 14, 1 }, new[] { bytes[0], bytes[1], (byte)(bytes[2] >> 4), (byte)(bytes[3] >> 6) });
+                    Assert.InRange(bytes.Length, frames / 44100.0 * 40000, frames / 44100.0 * 40000 + 4000);
+                }
+                if (ext == ".ogg")
+                {
+                    // The nominal bit rate in the Vorbis identification header.
+                    int header = System.Text.Encoding.ASCII.GetString(bytes).IndexOf("\u0001vorbis");
+                    Assert.Equal(160000, BitConverter.ToInt32(bytes, header + 20));
+                }
             }
         }
 

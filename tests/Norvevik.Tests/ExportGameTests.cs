@@ -31,6 +31,7 @@ namespace Norvevik.Tests
         {
             Program.Engine.Stop();
             m_form.Dispose();
+            Program.Settings = new Settings();
             Directory.Delete(m_folder, true);
         }
 
