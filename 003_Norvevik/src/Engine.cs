@@ -66,9 +66,14 @@ namespace Norvevik
 					callbackBuffer = new float[frameCount * 2];
 
 				// While rendering, or with no patch, the buffer is sent out without processing.
-				if((m_patch != null) && (!m_bRendering))
+				// The program's thread starts, stops and swaps voices under the same lock
+				// (MainForm StartPatch, StopPreviousPatch, KeyOn, KeyOff).
+				lock (this)
 				{
-					m_patch.Process(ref callbackBuffer, 2);
+					if((m_patch != null) && (!m_bRendering))
+					{
+						m_patch.Process(ref callbackBuffer, 2);
+					}
 				}
 				System.Runtime.InteropServices.Marshal.Copy(callbackBuffer, 0, output, (int)frameCount * 2);
 			}

@@ -125,9 +125,13 @@ namespace Norvevik
             // switches. When the argument is m_patch itself, it is closed and initialized again.
             StopPreviousPatch();
 
-            m_patch = patch;
-            Program.Engine.Patch = m_patch;
-            m_patch.Init();
+            // The engine's audio thread processes the patch under the same lock.
+            lock (Program.Engine)
+            {
+                m_patch = patch;
+                Program.Engine.Patch = m_patch;
+                m_patch.Init();
+            }
         }
 
         /// <summary>
@@ -135,10 +139,13 @@ namespace Norvevik
         /// </summary>
         private void StopPreviousPatch()
         {
-            if (m_patch != null)
+            lock (Program.Engine)
             {
-                m_patch.KillAllVoices();
-                m_patch.Close();
+                if (m_patch != null)
+                {
+                    m_patch.KillAllVoices();
+                    m_patch.Close();
+                }
             }
         }
 
@@ -151,8 +158,11 @@ namespace Norvevik
             // outright, so nothing keeps sounding.
             StopVoiceParams stopStruct = new StopVoiceParams();
             stopStruct.StopParameters.Add("Velocity", 1.0f);
-            m_patch.StopAllVoices(0, stopStruct);
-            m_patch.KillAllVoices();
+            lock (Program.Engine)
+            {
+                m_patch.StopAllVoices(0, stopStruct);
+                m_patch.KillAllVoices();
+            }
         }
 
         /// <summary>
@@ -165,7 +175,10 @@ namespace Norvevik
             StartVoiceParams startStruct = new StartVoiceParams();
             startStruct.StartParameters.Add("Velocity", 1.0f);
             startStruct.StartParameters.Add("Pitch", 0.0f);
-            m_patch.StartVoice(0, startStruct);
+            lock (Program.Engine)
+            {
+                m_patch.StartVoice(0, startStruct);
+            }
         }
 
         private void GetCategoriesFromAddOns()
@@ -1684,6 +1697,7 @@ namespace Norvevik
                         if (!e.Control)
                         {
                             m_categoryManager.KeyboardSelectingCategory(e.KeyCode);
+                            PatchInfo.CurrentCategory = m_categoryManager.CategoryOrder;
                             m_categoryImageManager.CurrentSelectName = m_categoryManager.CurrentSelectCategoryName;
                             while (!m_categoryImageManager.CheckHasCurrentSelectImages())
                             {
@@ -1713,6 +1727,7 @@ namespace Norvevik
                         else
                         {
                             m_categoryManager.KeyboardSelectingSound(e.KeyCode);
+                            PatchInfo.CurrentSound = m_categoryManager.SelectedSoundData.Order;
                             m_soundImageManager.CurrentSelectName = m_categoryManager.CurrentSelectSoundName;
                             while (!m_soundImageManager.CheckHasCurrentSelectImages())
                             {
