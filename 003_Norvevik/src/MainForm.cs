@@ -1346,6 +1346,8 @@ namespace Norvevik
                             // size in SetWindowBackground below.
                             this.Width = Program.Settings.LastPosition.Width;
                             this.Height = Program.Settings.LastPosition.Height;
+                            // Mono centers a CenterScreen form after Load; Manual keeps this place.
+                            this.StartPosition = FormStartPosition.Manual;
                             placeInOnScreen = true;
                             break;
                         }
@@ -1399,7 +1401,7 @@ namespace Norvevik
                 // loading fails, the XML error is shown and the workspace stays empty.
                 if (this.m_startUpPathOfDPSSOUND != null)
                 {
-                    LoadPatch(this.m_startUpPathOfDPSSOUND);
+                    m_systemMenuManager.IsLoadedPatch = LoadPatch(this.m_startUpPathOfDPSSOUND);
                     DrawForm();
                 }
 
