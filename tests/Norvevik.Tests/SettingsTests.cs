@@ -148,6 +148,10 @@ namespace Norvevik.Tests
                 Assert.True(restarted.HasLastPosition);
                 Assert.Equal(new Rectangle(start.X + 30, start.Y + 20, 1024, 640), restarted.LastPosition);
                 Assert.False(restarted.WasMinimized);
+                using (MainForm next = TestSupport.LoadedMainForm())
+                {
+                    Assert.Equal(new Point(start.X + 30, start.Y + 20), next.Location);
+                }
             }
             finally
             {
