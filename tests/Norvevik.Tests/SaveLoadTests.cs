@@ -63,7 +63,7 @@ namespace Norvevik.Tests
             }
             finally
             {
-                form.Close();
+                SliderTests.Close(form);
             }
 
             // A fresh form started with each file: its category and sound are chosen and shown in
@@ -83,8 +83,19 @@ namespace Norvevik.Tests
                 }
                 finally
                 {
-                    form.Close();
+                    SliderTests.Close(form);
                 }
+            }
+            // The sound counts as loaded: ResetParameter (dark until a sound is loaded) works.
+            form = SliderTests.ShownMainForm(shown, location);
+            try
+            {
+                SliderTests.Menu(form, "ResetParameter");
+                Assert.Equal(new[] { "Length 5 0 0", "Chatter 5 0 0", "Lockers 5 0 0" }, Sliders(form));
+            }
+            finally
+            {
+                SliderTests.Close(form);
             }
             Assert.Empty(shown);
         }
@@ -108,7 +119,7 @@ namespace Norvevik.Tests
                 }
                 finally
                 {
-                    form.Close();
+                    SliderTests.Close(form);
                 }
             }
         }

@@ -52,7 +52,7 @@ namespace Norvevik.Tests
                 }
                 finally
                 {
-                    form.Close();
+                    Close(form);
                 }
             }
         }
@@ -97,7 +97,7 @@ namespace Norvevik.Tests
                 }
                 finally
                 {
-                    form.Close();
+                    Close(form);
                 }
             }
         }
@@ -179,6 +179,19 @@ namespace Norvevik.Tests
             form.Shown -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, "MainForm_Shown");
             TestSupport.Answering(() => { form.Show(); return form; }, shown);
             return form;
+        }
+
+        /// <summary>
+        /// Closes the form as the program does, with the sliders of every sound it showed: those of
+        /// sounds shown before stay alive out of the form, drawn with the form's font, which its
+        /// closing disposes.
+        /// </summary>
+        internal static void Close(MainForm form)
+        {
+            var sliders = TestSupport.Field<Dictionary<string, NorvevikRandomRangeSlider>>(TestSupport.Field<ControlManager>(form, "m_controlManger"), "m_trrsDictionay");
+            foreach (NorvevikRandomRangeSlider slider in sliders.Values)
+                slider.Dispose();
+            form.Close();
         }
 
         /// <summary>
