@@ -175,7 +175,7 @@ namespace Norvevik.Tests
         internal static MainForm ShownMainForm(List<string> shown, params string[] args)
         {
             PatchInfo.Initialize();
-            var form = new MainForm(args);
+            var form = TestSupport.Tracked(new MainForm(args));
             form.Shown -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, "MainForm_Shown");
             TestSupport.Answering(() => { form.Show(); return form; }, shown);
             return form;

@@ -60,10 +60,29 @@ namespace Norvevik.Tests
         public static MainForm LoadedMainForm()
         {
             PatchInfo.Initialize();
-            var form = new MainForm(new string[0]);
+            var form = Tracked(new MainForm(new string[0]));
             var shown = new List<string>();
             Answering(() => typeof(MainForm).GetMethod("MainForm_Load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty }), shown);
             Assert.Empty(shown);
+            return form;
+        }
+
+        /// <summary>
+        /// A form disposed by a test leaves nothing running behind it: its animation timer stops and
+        /// the sliders of every sound it showed (kept out of the form) go with it.
+        /// </summary>
+        public static MainForm Tracked(MainForm form)
+        {
+            form.Disposed += (s, e) =>
+            {
+                var animation = Field<Norvevik.Managing.AnimationManager>(form, "m_animationManager");
+                if (animation != null)
+                    Field<Timer>(animation, "m_animationTimer").Stop();
+                var controls = Field<Norvevik.Managing.ControlManager>(form, "m_controlManger");
+                if (controls != null)
+                    foreach (Control slider in Field<System.Collections.IDictionary>(controls, "m_trrsDictionay").Values)
+                        slider.Dispose();
+            };
             return form;
         }
 

@@ -38,6 +38,7 @@ namespace zenroVik.Modules
         public void Mute() {
             for(int i=0; i<bufsize; i++) 
                 buffer[i] = 0;
+            filterstore = 0;
         }
 
         public float Tick(float input) {
