@@ -141,7 +141,7 @@ namespace Norvevik
                 {
 					// Wave files go through WaveFile, so fileInfo only selects the path here;
 					// BitDepth is applied only on the other path.
-					Norvevik.WaveFile waveFile = new Norvevik.WaveFile(audioFile.Data, (uint)audioFile.SampleRate, (ushort)audioFile.Channels, 0);
+					zenroVik.WaveFile waveFile = new zenroVik.WaveFile(audioFile.Data, (uint)audioFile.SampleRate, (ushort)audioFile.Channels, 0);
 					waveFile.Write(fileName, 16);
 				}
 				else // not wave - use cylerelIo

@@ -60,6 +60,17 @@ namespace zenroVik
 			m_bHeaderRead = false;
         }
 
+        // A file to write from interleaved samples; offset is the first frame of data to write.
+        public WaveFile(float[] data, uint sampleRate, ushort channels, int offset)
+        {
+            m_data = new float[data.Length - offset * channels];
+            Array.Copy(data, offset * channels, m_data, 0, m_data.Length);
+            m_sampleRate = sampleRate;
+            m_channels = channels;
+            m_numSamples = (uint)m_data.Length;
+            m_numFrames = m_numSamples / channels;
+        }
+
         // destructor
         ~WaveFile()
         {
