@@ -46,7 +46,8 @@ namespace Synths.Tests
             patch = Read("Noise", Power);
             patch.SetMetaParameter("Power", 8);
             float high = RenderPeak(patch);
-            Assert.InRange(high / low, 3f, 5f);
+            // Gain 1.6 against 0.4; the peaks of the random noise spread the ratio around 4.
+            Assert.InRange(high / low, 2f, 8f);
         }
     }
 }

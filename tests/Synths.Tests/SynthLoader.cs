@@ -3,6 +3,10 @@ using System.IO;
 using System.Reflection;
 using zenroVik;
 
+// The program renders one sound at a time; tests started at once on several threads have
+// crashed the test host under Mono.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Synths.Tests
 {
     /// <summary>

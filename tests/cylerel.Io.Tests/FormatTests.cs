@@ -3,6 +3,10 @@ using System.IO;
 using cylerel.Io;
 using Xunit;
 
+// The program calls the library from one thread; native codecs opened at once on several
+// threads have crashed the test host under Mono.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace cylerel.Io.Tests
 {
     public class FormatTests

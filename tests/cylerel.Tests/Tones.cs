@@ -1,6 +1,9 @@
 using System;
 using cylerel;
 
+// Tests started at once on several threads have crashed the test host under Mono.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace cylerel.Tests
 {
     /// <summary>
