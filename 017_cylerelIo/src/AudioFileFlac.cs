@@ -63,15 +63,20 @@ namespace cylerel.Io
 		protected override void LoadMetadata()
 		{
 			LoadVorbisComments(AudioFileMetadataFormatType.Flac | AudioFileMetadataFormatType.Vorbis);
+			AudioFileMetadataFormatFlac flac = new AudioFileMetadataFormatFlac();
+			flac.LoadMetadata(m_underlyingStream);
+			FileInfo.Metadata.AddMetadataFormat(flac);
 		}
 
 		protected override void SaveMetadataFileStart()
 		{
-			SaveVorbisComments();
 		}
 
 		protected override void SaveMetadataFileEnd()
 		{
+			if (FileInfo.Metadata != null && FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac))
+				FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac).SaveMetadata(m_underlyingStream, FileInfo);
+			SaveVorbisComments();
 		}
 		
 		/// <summary>

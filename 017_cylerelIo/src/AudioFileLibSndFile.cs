@@ -16,8 +16,6 @@ namespace cylerel.Io
         protected const int SfFormatWav = 0x010000, SfFormatAiff = 0x020000, SfFormatFlac = 0x170000, SfFormatOgg = 0x200000, SfFormatMpeg = 0x230000;
         private const int SfFormatVorbis = 0x0060, SfFormatTypeMask = 0x0FFF0000, SfFormatSubMask = 0xFFFF;
         protected const int SfcSetCompressionLevel = 0x1301;
-        // The Vorbis comment keys of libsndfile's string ids 1 (SF_STR_TITLE) to 10 (SF_STR_GENRE).
-        private static readonly string[] StringKeys = { AudioFileMetadataFormatVorbis.TitleId, AudioFileMetadataFormatVorbis.CopyrightId, AudioFileMetadataFormatVorbis.EncodedUsingId, AudioFileMetadataFormatVorbis.ArtistId, AudioFileMetadataFormatVorbis.CommentId, AudioFileMetadataFormatVorbis.DateId, AudioFileMetadataFormatVorbis.AlbumId, AudioFileMetadataFormatVorbis.LicenseId, AudioFileMetadataFormatVorbis.TrackNumberId, AudioFileMetadataFormatVorbis.GenreId };
         private const uint BlockFrames = 4096;
 
         [StructLayout(LayoutKind.Sequential)]
@@ -60,10 +58,6 @@ namespace cylerel.Io
         protected static extern int sf_command(IntPtr sndFile, int command, ref double data, int dataSize);
         [DllImport(SndFile, CallingConvention = CallingConvention.Cdecl)]
         private static extern IntPtr sf_strerror(IntPtr sndFile);
-        [DllImport(SndFile, CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr sf_get_string(IntPtr sndFile, int stringType);
-        [DllImport(SndFile, CallingConvention = CallingConvention.Cdecl)]
-        private static extern int sf_set_string(IntPtr sndFile, int stringType, string text);
 
         protected IntPtr m_sndFile;
 
@@ -217,38 +211,25 @@ namespace cylerel.Io
         }
 
         /// <summary>
-        /// Loads the text fields that libsndfile reads from a FLAC or Ogg file as Vorbis comments.
+        /// Loads the Vorbis comments of a FLAC or Ogg file.
         /// </summary>
         protected void LoadVorbisComments(AudioFileMetadataFormatType supportedFormatTypes)
         {
             FileInfo.Metadata.SupportedFormatTypes = supportedFormatTypes;
             AudioFileMetadataFormatVorbis vorbis = new AudioFileMetadataFormatVorbis();
-            for (int index = 0; index < StringKeys.Length; index++)
-            {
-                IntPtr text = sf_get_string(m_sndFile, index + 1);
-                if (text != IntPtr.Zero)
-                    vorbis.SetComment(StringKeys[index], Marshal.PtrToStringAnsi(text));
-            }
+            vorbis.LoadMetadata(m_underlyingStream);
             if (vorbis.Comments.Count > 0)
                 FileInfo.Metadata.AddMetadataFormat(vorbis);
             FileInfo.Metadata.IsLoaded = true;
         }
 
         /// <summary>
-        /// Hands the enabled Vorbis comments that libsndfile can write to the file; it writes them
-        /// with the headers, so this comes before the first Write.
+        /// Puts the Vorbis comments into the finished file, once libsndfile has closed it.
         /// </summary>
         protected void SaveVorbisComments()
         {
-            if (FileInfo.Metadata == null || !FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
-                return;
-            AudioFileMetadataFormatVorbis vorbis = (AudioFileMetadataFormatVorbis)FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
-            for (int index = 0; vorbis.Enabled && index < StringKeys.Length; index++)
-            {
-                string text = vorbis.GetComment(StringKeys[index]);
-                if (text != "")
-                    sf_set_string(m_sndFile, index + 1, text);
-            }
+            if (FileInfo.Metadata != null && FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
+                FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis).SaveMetadata(m_underlyingStream, FileInfo);
         }
 
         private void Open(int mode, ref SF_INFO info)

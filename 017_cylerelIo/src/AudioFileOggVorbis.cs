@@ -86,11 +86,11 @@ namespace cylerel.Io
 
 		protected override void SaveMetadataFileStart()
 		{
-			SaveVorbisComments();
 		}
 
 		protected override void SaveMetadataFileEnd()
 		{
+			SaveVorbisComments();
 		}
 
 		/// <summary>

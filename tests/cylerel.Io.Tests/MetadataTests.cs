@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using cylerel.Io;
@@ -64,6 +66,45 @@ namespace cylerel.Io.Tests
             Assert.Equal("Thunder", id3v1.Title);
             Assert.Equal("Norvevik", id3v1.Artist);
             Assert.Equal("Weather", id3v1.Album);
+        }
+
+        [Theory]
+        [InlineData(AudioFormat.Flac)]
+        [InlineData(AudioFormat.OggVorbis)]
+        public void VorbisCommentsKeepEveryKey(AudioFormat format)
+        {
+            // A comment longer than one Ogg page holds (255 x 255 bytes) spreads the header over pages.
+            AudioFileMetadataFormatVorbis vorbis = new AudioFileMetadataFormatVorbis();
+            vorbis.SetComment(AudioFileMetadataFormatVorbis.ComposerId, "Grieg");
+            vorbis.SetComment(AudioFileMetadataFormatVorbis.CylerelUserDataDesc, new string('x', 70000));
+            MemoryStream stream = FormatTests.Write(format, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(vorbis));
+            FormatTests.Read(stream, out AudioFileInfo read);
+            AudioFileMetadataFormatVorbis loaded = (AudioFileMetadataFormatVorbis)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
+            Assert.Equal("Grieg", loaded.GetComment(AudioFileMetadataFormatVorbis.ComposerId));
+            Assert.Equal(70000, loaded.GetComment(AudioFileMetadataFormatVorbis.CylerelUserDataDesc).Length);
+        }
+
+        [Fact]
+        public void FlacKeepsItsMarkersAndPicture()
+        {
+            MemoryStream stream = FormatTests.Write(AudioFormat.Flac, FormatTests.Tone(2, 4410), setUp: info =>
+            {
+                AudioFileMetadataFormat generic = info.GenerateDefaultGenericMetadataFormat();
+                PropertySetState set = PropertySetState.NotSet;
+                IList markers = (IList)generic.GetPropertyValue("Markers", ref set);
+                object marker = Activator.CreateInstance(markers.GetType().GetGenericArguments()[0]);
+                marker.GetType().GetProperty("Offset").SetValue(marker, 1234u, null);
+                markers.Add(marker);
+                info.SetMetadataUsingGenericMetadataFormat(generic);
+                ((AudioFileMetadataFormatFlac)info.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac)).Picture = new Picture { Type = 3, MimeType = "image/png", Data = new byte[] { 1, 2, 3 } };
+            });
+            FormatTests.Read(stream, out AudioFileInfo read);
+            PropertySetState state = PropertySetState.NotSet;
+            IList loaded = (IList)read.GetMetadataAsGenericMetadataFormat().GetPropertyValue("Markers", ref state);
+            Assert.Equal(1234u, loaded[0].GetType().GetProperty("Offset").GetValue(loaded[0], null));
+            Picture picture = ((AudioFileMetadataFormatFlac)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac)).Picture;
+            Assert.Equal("image/png", picture.MimeType);
+            Assert.Equal(new byte[] { 1, 2, 3 }, picture.Data);
         }
 
         [Theory]

@@ -345,13 +345,223 @@ namespace cylerel.Io.Metadata
 	}
 
 
+	/// <summary>
+	/// Reads the vendor and the comments from the VORBIS_COMMENT block of a FLAC stream, or from
+	/// the comment header (the second packet) of an Ogg Vorbis stream. The stream position is kept.
+	/// </summary>
 	public override void LoadMetadata(System.IO.Stream stream)
 	{
+		long position = stream.Position;
+		this.Reset();
+		System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> blocks = AudioFileMetadataFormatFlac.ReadBlocks(stream, out long audioStart);
+		foreach (System.Collections.Generic.KeyValuePair<int, byte[]> block in blocks)
+			if (block.Key == 4)
+				this.ReadComments(block.Value, 0);
+		if (blocks.Count == 0)
+		{
+			byte[] file = ReadAll(stream);
+			System.Collections.Generic.List<byte[]> packets = OggPackets(file, OggPages(file), 2, out int numPages);
+			if (packets.Count == 2 && packets[1].Length > 7 && packets[1][0] == 3)
+				this.ReadComments(packets[1], 7);
+		}
+		stream.Position = position;
 	}
 
 
+	/// <summary>
+	/// Puts the comments into a finished FLAC or Ogg Vorbis stream in place of the ones it holds.
+	/// FLAC gets one VORBIS_COMMENT block after STREAMINFO; Ogg gets a new comment header, and the
+	/// pages after it are renumbered.
+	/// </summary>
 	public override void SaveMetadata(System.IO.Stream stream, AudioFileInfo fileInfo)
 	{
+		byte[] comments = this.WriteComments();
+		if (AudioFileMetadataFormatFlac.ReadBlocks(stream, out long audioStart).Count > 0)
+		{
+			AudioFileMetadataFormatFlac.WriteBlocks(stream, type => type == 4, new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> { new System.Collections.Generic.KeyValuePair<int, byte[]>(4, comments) });
+			return;
+		}
+		byte[] file = ReadAll(stream);
+		System.Collections.Generic.List<int[]> pages = OggPages(file);
+		System.Collections.Generic.List<byte[]> packets = OggPackets(file, pages, 3, out int numPages);
+		if (packets.Count < 3)
+			return;
+		byte[] header = new byte[comments.Length + 8];
+		header[0] = 3;
+		System.Text.Encoding.ASCII.GetBytes("vorbis", 0, 6, header, 1);
+		comments.CopyTo(header, 7);
+		header[header.Length - 1] = 1;
+		System.IO.MemoryStream output = new System.IO.MemoryStream();
+		output.Write(file, 0, pages[0][1]);
+		int sequence = 1;
+		WriteOggPages(output, file, new[] { header, packets[2] }, ref sequence);
+		for (int index = numPages; index < pages.Count; index++)
+		{
+			byte[] page = new byte[pages[index][1]];
+			System.Array.Copy(file, pages[index][0], page, 0, page.Length);
+			System.BitConverter.GetBytes(sequence++).CopyTo(page, 18);
+			SetOggChecksum(page);
+			output.Write(page, 0, page.Length);
+		}
+		stream.Position = 0;
+		stream.Write(output.GetBuffer(), 0, (int)output.Length);
+		stream.SetLength(output.Length);
+	}
+
+
+	private static byte[] ReadAll(System.IO.Stream stream)
+	{
+		byte[] file = new byte[stream.Length];
+		stream.Position = 0;
+		stream.Read(file, 0, file.Length);
+		return file;
+	}
+
+
+	/// <summary>
+	/// The Vorbis comment layout, shared by FLAC and Ogg: vendor, count, then KEY=value entries,
+	/// each UTF-8 with a little-endian 32-bit length.
+	/// </summary>
+	private void ReadComments(byte[] data, int offset)
+	{
+		int length = System.BitConverter.ToInt32(data, offset);
+		this._mVendor = System.Text.Encoding.UTF8.GetString(data, offset + 4, length);
+		offset += 4 + length;
+		int count = System.BitConverter.ToInt32(data, offset);
+		offset += 4;
+		for (int index = 0; index < count; index++)
+		{
+			length = System.BitConverter.ToInt32(data, offset);
+			string entry = System.Text.Encoding.UTF8.GetString(data, offset + 4, length);
+			offset += 4 + length;
+			int split = entry.IndexOf('=');
+			if (split > 0)
+				this._mComments.Add(new AudioFileMetadataFormatVorbisComment(entry.Substring(0, split), entry.Substring(split + 1)));
+		}
+	}
+
+
+	private byte[] WriteComments()
+	{
+		System.IO.MemoryStream output = new System.IO.MemoryStream();
+		System.Collections.Generic.List<string> entries = new System.Collections.Generic.List<string> { this._mVendor };
+		if (this.Enabled)
+			foreach (AudioFileMetadataFormatVorbisComment entry in this._mComments)
+				entries.Add(entry.Key + "=" + entry.Value);
+		for (int index = 0; index < entries.Count; index++)
+		{
+			byte[] text = System.Text.Encoding.UTF8.GetBytes(entries[index]);
+			output.Write(System.BitConverter.GetBytes(text.Length), 0, 4);
+			output.Write(text, 0, text.Length);
+			if (index == 0)
+				output.Write(System.BitConverter.GetBytes(entries.Count - 1), 0, 4);
+		}
+		return output.ToArray();
+	}
+
+
+	/// <summary>
+	/// The start and length of each page of an Ogg stream.
+	/// </summary>
+	private static System.Collections.Generic.List<int[]> OggPages(byte[] file)
+	{
+		System.Collections.Generic.List<int[]> pages = new System.Collections.Generic.List<int[]>();
+		for (int page = 0; page + 27 <= file.Length && file[page] == 'O' && file[page + 1] == 'g' && file[page + 2] == 'g' && file[page + 3] == 'S'; page += pages[pages.Count - 1][1])
+		{
+			int length = 27 + file[page + 26];
+			for (int segment = 0; segment < file[page + 26]; segment++)
+				length += file[page + 27 + segment];
+			pages.Add(new[] { page, length });
+		}
+		return pages;
+	}
+
+
+	/// <summary>
+	/// The first count packets of an Ogg stream, and the number of pages that end with them.
+	/// </summary>
+	private static System.Collections.Generic.List<byte[]> OggPackets(byte[] file, System.Collections.Generic.List<int[]> pages, int count, out int numPages)
+	{
+		System.Collections.Generic.List<byte[]> packets = new System.Collections.Generic.List<byte[]>();
+		System.IO.MemoryStream packet = new System.IO.MemoryStream();
+		numPages = 0;
+		foreach (int[] page in pages)
+		{
+			numPages++;
+			int data = page[0] + 27 + file[page[0] + 26];
+			for (int segment = 0; segment < file[page[0] + 26]; segment++)
+			{
+				int lacing = file[page[0] + 27 + segment];
+				packet.Write(file, data, lacing);
+				data += lacing;
+				if (lacing < 255)
+				{
+					packets.Add(packet.ToArray());
+					packet.SetLength(0);
+					if (packets.Count == count)
+						return packets;
+				}
+			}
+		}
+		return packets;
+	}
+
+
+	/// <summary>
+	/// Lays the header packets out in pages of at most 255 segments, with the first page's
+	/// stream serial, granule position 0 and the next sequence numbers.
+	/// </summary>
+	private static void WriteOggPages(System.IO.MemoryStream output, byte[] file, byte[][] packets, ref int sequence)
+	{
+		System.Collections.Generic.List<byte> lacing = new System.Collections.Generic.List<byte>();
+		System.IO.MemoryStream data = new System.IO.MemoryStream();
+		foreach (byte[] packet in packets)
+		{
+			for (int left = packet.Length; ; left -= 255)
+			{
+				lacing.Add((byte)System.Math.Min(left, 255));
+				if (left < 255)
+					break;
+			}
+			data.Write(packet, 0, packet.Length);
+		}
+		bool continued = false;
+		for (int segment = 0, offset = 0; segment < lacing.Count; )
+		{
+			int count = System.Math.Min(255, lacing.Count - segment), size = 0;
+			for (int index = 0; index < count; index++)
+				size += lacing[segment + index];
+			byte[] page = new byte[27 + count + size];
+			System.Array.Copy(file, page, 18);
+			page[5] = (byte)(continued ? 1 : 0);
+			System.Array.Clear(page, 6, 8);
+			System.BitConverter.GetBytes(sequence++).CopyTo(page, 18);
+			page[26] = (byte)count;
+			lacing.CopyTo(segment, page, 27, count);
+			System.Array.Copy(data.GetBuffer(), offset, page, 27 + count, size);
+			continued = lacing[segment + count - 1] == 255;
+			segment += count;
+			offset += size;
+			SetOggChecksum(page);
+			output.Write(page, 0, page.Length);
+		}
+	}
+
+
+	/// <summary>
+	/// Ogg's CRC-32 (polynomial 0x04C11DB7, no reflection) over the page with its own field zeroed.
+	/// </summary>
+	private static void SetOggChecksum(byte[] page)
+	{
+		System.Array.Clear(page, 22, 4);
+		uint crc = 0;
+		foreach (byte value in page)
+		{
+			crc ^= (uint)value << 24;
+			for (int bit = 0; bit < 8; bit++)
+				crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
+		}
+		System.BitConverter.GetBytes(crc).CopyTo(page, 22);
 	}
 
 
