@@ -216,7 +216,7 @@ namespace Norvevik.Tests
                 timer.Start();
                 action();
             }
-            Assert.Equal(steps.Length, next);
+            Assert.True(steps.Length == next, next + " windows: " + string.Join(" | ", shown));
             return shown;
         }
 
