@@ -13,7 +13,8 @@ using Xunit;
 namespace Norvevik.Tests
 {
     /// <summary>
-    /// A sound saved to a .dspSound file and loaded back, from the menu and from the command line.
+    /// A sound saved to a .dspSound file through the menu's save dialog and loaded back, from the
+    /// menu's open dialog and from the command line.
     /// </summary>
     public class SaveLoadTests : IDisposable
     {
@@ -30,7 +31,7 @@ namespace Norvevik.Tests
         }
 
         [Fact]
-        public void SavedSoundsLoadBackOnAFreshFormFromTheCommandLine()
+        public void SavedSoundsLoadBackOnAFreshFormFromTheMenuAndTheCommandLine()
         {
             string location = Path.Combine(m_folder, "location.dspSound");
             string foley = Path.Combine(m_folder, "foley.dspSound");
@@ -66,13 +67,17 @@ namespace Norvevik.Tests
                 SliderTests.Close(form);
             }
 
-            // A fresh form started with each file: its category and sound are chosen and shown in
-            // their rows, its sliders stand where they were saved and PatchInfo names the sound.
+            // A fresh form started with the first file, and one that loads the second through the
+            // menu's open dialog: the category and sound are chosen and shown in their rows, the
+            // sliders stand where they were saved and PatchInfo names the sound.
             foreach (var file in new[] { Tuple.Create(location, "Location", "ClassRoom", locationSliders, "Locations_Classroom"), Tuple.Create(foley, "Foley", "Contact", foleySliders, "Foley_Contact") })
             {
-                form = SliderTests.ShownMainForm(shown, file.Item1);
+                bool fromMenu = file.Item1 == foley;
+                form = fromMenu ? SliderTests.ShownMainForm(shown) : SliderTests.ShownMainForm(shown, file.Item1);
                 try
                 {
+                    if (fromMenu)
+                        ExportAudioTests.Modal(() => SliderTests.Menu(form, "LoadPatch"), f => ExportAudioTests.Type(TestSupport.Field<FileDialog>(form, "m_openFileDialog"), file.Item1));
                     var categories = TestSupport.Field<CategoryManager>(form, "m_categoryManager");
                     Assert.Equal(file.Item2, categories.CurrentSelectCategoryName);
                     Assert.Equal(file.Item3, categories.CurrentSelectSoundName);
@@ -133,11 +138,11 @@ namespace Norvevik.Tests
         }
 
         /// <summary>
-        /// What Save does once its dialog gives the file name.
+        /// Saves through the menu's Save and its save dialog.
         /// </summary>
         private static void Save(MainForm form, string file)
         {
-            typeof(MainForm).GetMethod("SavePatch", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { file });
+            ExportAudioTests.Saving(form, file, () => SliderTests.Menu(form, "SavePatch"));
         }
     }
 }

@@ -16,6 +16,13 @@ namespace Norvevik.Tests
 {
     public static class TestSupport
     {
+        // The program's own handler of exceptions on the UI thread, as its Main installs it (under
+        // Mono, libgdiplus fails to paint some transparent controls while a dialog disables the form).
+        static TestSupport()
+        {
+            Application.ThreadException += (System.Threading.ThreadExceptionEventHandler)Delegate.CreateDelegate(typeof(System.Threading.ThreadExceptionEventHandler), typeof(Program).GetMethod("ProcessThrException", BindingFlags.Static | BindingFlags.NonPublic));
+        }
+
         /// <summary>
         /// Runs an action that may show modal dialogs: each dialog's texts are recorded in shown,
         /// the program's dialogs are answered with answer, any other window is closed.
