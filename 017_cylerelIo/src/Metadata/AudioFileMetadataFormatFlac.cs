@@ -305,13 +305,14 @@ namespace cylerel.Io.Metadata
 
 	/// <summary>
 	/// Rewrites a FLAC stream: the blocks of the replaced types give way to newBlocks, which follow
-	/// STREAMINFO; the audio frames follow unchanged.
+	/// STREAMINFO; the audio frames follow unchanged. Answers false, writing nothing, for a stream
+	/// that is not FLAC.
 	/// </summary>
-	internal static void WriteBlocks(System.IO.Stream stream, System.Predicate<int> replaced, System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> newBlocks)
+	internal static bool WriteBlocks(System.IO.Stream stream, System.Predicate<int> replaced, System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> newBlocks)
 	{
 		System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> blocks = ReadBlocks(stream, out long audioStart);
 		if (blocks.Count == 0)
-			return;
+			return false;
 		byte[] audio = new byte[stream.Length - audioStart];
 		stream.Read(audio, 0, audio.Length);
 		blocks.RemoveAll(block => replaced(block.Key));
@@ -328,6 +329,7 @@ namespace cylerel.Io.Metadata
 		stream.Position = 0;
 		stream.Write(output.GetBuffer(), 0, (int)output.Length);
 		stream.SetLength(output.Length);
+		return true;
 	}
 
 

@@ -376,11 +376,8 @@ namespace cylerel.Io.Metadata
 	public override void SaveMetadata(System.IO.Stream stream, AudioFileInfo fileInfo)
 	{
 		byte[] comments = this.WriteComments();
-		if (AudioFileMetadataFormatFlac.ReadBlocks(stream, out long audioStart).Count > 0)
-		{
-			AudioFileMetadataFormatFlac.WriteBlocks(stream, type => type == 4, new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> { new System.Collections.Generic.KeyValuePair<int, byte[]>(4, comments) });
+		if (AudioFileMetadataFormatFlac.WriteBlocks(stream, type => type == 4, new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, byte[]>> { new System.Collections.Generic.KeyValuePair<int, byte[]>(4, comments) }))
 			return;
-		}
 		byte[] file = ReadAll(stream);
 		System.Collections.Generic.List<int[]> pages = OggPages(file);
 		System.Collections.Generic.List<byte[]> packets = OggPackets(file, pages, 3, out int numPages);
