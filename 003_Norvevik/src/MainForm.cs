@@ -419,7 +419,9 @@ namespace Norvevik
                 // Sliders stack down from (615, 160), 55 pixels apart, so the third parameter (i =
                 // 2) sits at y = 270.
                 visualParameter.SetLocation(new Point(615, 160 + 55 * i));
-                visualParameter.SetSize(new Size(200, 20), m_privateFontCollection.Families.First(), 11, 11);
+                // Under Mono, libgdiplus measures and draws a private collection's font wrongly (heights
+                // in the thousands, boxes for letters): there the installed family of the same name is used.
+                visualParameter.SetSize(new Size(200, 20), Type.GetType("Mono.Runtime") != null ? new FontFamily(m_privateFontCollection.Families.First().Name) : m_privateFontCollection.Families.First(), 11, 11);
                 visualParameter.SetBaseLineStyle(Color.Black, 1, LineCap.Round);
                 visualParameter.SetSlidLineStyle(solidLineColor, 7);
                 visualParameter.SetRandomRangeLineStyle(randomRangeLineColor, 7);

@@ -26,7 +26,11 @@ namespace Norvevik.Tests
             {
                 try
                 {
+                    // The sliders of sounds of two categories lie apart, each one row high.
+                    ChooseSound(form, "Moves", "Run");
+                    AssertSlidersApart(form);
                     ChooseSound(form, "Foley", "Impacts");
+                    AssertSlidersApart(form);
                     Menu(form, "Play");
                     float[] atDefaults = Render(form);
 
@@ -114,6 +118,17 @@ namespace Norvevik.Tests
                 steps.Add(slider.ValueParameter.CurrentStep);
             }
             return steps;
+        }
+
+        /// <summary>
+        /// No slider of the shown sound covers another, so the mouse reaches each one.
+        /// </summary>
+        private static void AssertSlidersApart(MainForm form)
+        {
+            List<Rectangle> bounds = form.Controls.OfType<NorvevikRandomRangeSlider>().Select(s => s.Bounds).ToList();
+            Assert.Equal(3, bounds.Count);
+            Assert.All(bounds, b => Assert.InRange(b.Height, 1, 99));
+            Assert.All(bounds, b => Assert.Single(bounds, other => other.IntersectsWith(b)));
         }
 
         private static float[] Render(MainForm form)
