@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using cylerel.Io;
 using cylerel.Io.Metadata;
 using Xunit;
@@ -105,6 +106,40 @@ namespace cylerel.Io.Tests
             Picture picture = ((AudioFileMetadataFormatFlac)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac)).Picture;
             Assert.Equal("image/png", picture.MimeType);
             Assert.Equal(new byte[] { 1, 2, 3 }, picture.Data);
+        }
+
+        // The chunk ids of a RIFF or IFF file, stepped over by their sizes and the pad byte after
+        // odd-sized data, as a reader that does not know the chunks does; the walk ends at the end.
+        private static string ChunkIds(MemoryStream stream, bool bigEndian)
+        {
+            byte[] file = stream.ToArray();
+            string ids = "";
+            long at = 12;
+            while (at + 8 <= file.Length)
+            {
+                ids += Encoding.ASCII.GetString(file, (int)at, 4) + ",";
+                if (bigEndian)
+                    Array.Reverse(file, (int)at + 4, 4);
+                uint size = BitConverter.ToUInt32(file, (int)at + 4);
+                at += 8 + size + (size & 1);
+            }
+            Assert.Equal(file.Length, at);
+            return ids;
+        }
+
+        [Fact]
+        public void WavePlaylistLeavesTheLaterChunksInReach()
+        {
+            AudioFileMetadataFormatWave wave = new AudioFileMetadataFormatWave();
+            wave.CuePoints.Add(new AudioFileMetadataFormatWave.CuePoint { Id = 1, Length = 100, NumRepeats = 3 });
+            wave.SetListInfoValue(AudioFileMetadataFormatWave.InamId, "Thunder");
+            MemoryStream stream = FormatTests.Write(AudioFormat.Wave, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(wave));
+            Assert.Contains("plst,LIST,", ChunkIds(stream, false));
+            FormatTests.Read(stream, out AudioFileInfo read);
+            AudioFileMetadataFormatWave loaded = (AudioFileMetadataFormatWave)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave);
+            Assert.Equal(100u, loaded.CuePoints[0].Length);
+            Assert.Equal(3u, loaded.CuePoints[0].NumRepeats);
+            Assert.Equal("Thunder", loaded.GetListInfoValue(AudioFileMetadataFormatWave.InamId));
         }
 
         [Theory]

@@ -1453,7 +1453,7 @@ namespace cylerel.Io.Metadata
 			if (numPlistRows > 0)
 			{
 				binWriter.Write(AudioFileMetadataFormatWave.PlstId);
-				binWriter.Write(numPlistRows * 12);
+				binWriter.Write(numPlistRows * 12 + 4);
 				binWriter.Write(numPlistRows);
 				endPos = 12;
 
