@@ -142,6 +142,24 @@ namespace cylerel.Io.Tests
             Assert.Equal("Thunder", loaded.GetListInfoValue(AudioFileMetadataFormatWave.InamId));
         }
 
+        [Fact]
+        public void AiffOddSizedChunksArePadded()
+        {
+            AudioFileMetadataFormatAiff aiff = new AudioFileMetadataFormatAiff();
+            aiff.Midi = new Midi { Data = new byte[] { 0x90, 60, 100 } };
+            aiff.ApplicationSpecificChunks = new List<ApplicationSpecificChunk> { new ApplicationSpecificChunk { Signature = 0x74657374, Data = new byte[] { 1, 2, 3 } } };
+            aiff.SetTextChunk(AudioFileMetadataFormatAiff.NameId, "Thunder");
+            aiff.UserDataChunks = new List<UserDataChunk> { new UserDataChunk { Id = 0x55534552, Data = new byte[] { 4, 5, 6 } } };
+            MemoryStream stream = FormatTests.Write(AudioFormat.Aiff, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(aiff));
+            Assert.EndsWith("MIDI,APPL,NAME,USER,", ChunkIds(stream, true));
+            FormatTests.Read(stream, out AudioFileInfo read);
+            AudioFileMetadataFormatAiff loaded = (AudioFileMetadataFormatAiff)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff);
+            Assert.Equal(new byte[] { 0x90, 60, 100 }, loaded.Midi.Data);
+            Assert.Equal(new byte[] { 1, 2, 3 }, loaded.ApplicationSpecificChunks[0].Data);
+            Assert.Equal("Thunder", loaded.GetTextChunk(AudioFileMetadataFormatAiff.NameId));
+            Assert.Equal(new byte[] { 4, 5, 6 }, loaded.UserDataChunks[0].Data);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

@@ -602,11 +602,11 @@ namespace cylerel.Io.Metadata
                     userDataChunks.Add(userDataChunk);
                 }
 
-                // Moves forward to the declared end of the chunk whenever a branch consumed less
-                // than chunkSize, so the next header is read from the right place. It only moves
-                // forward, never back. Example: a chunk whose body starts at 200 with size 30,
-                // where parsing stopped at 226, makes the next read start at 230.
-                long chunkEnd = chunkSize + chunkStart;
+                // Moves forward to the declared end of the chunk, past the pad byte after odd-sized
+                // data, whenever a branch consumed less, so the next header is read from the right
+                // place. It only moves forward, never back. Example: a chunk whose body starts at
+                // 200 with size 31, where parsing stopped at 226, makes the next read start at 232.
+                long chunkEnd = chunkSize + (chunkSize & 1) + chunkStart;
                 if (stream.Position < chunkEnd)
                 {
                     stream.Position = chunkEnd;
@@ -1197,7 +1197,7 @@ namespace cylerel.Io.Metadata
         }
 
         /// <summary>
-        /// Returns the data length plus 8.
+        /// Returns the data length plus 8, plus the pad byte after odd-sized data.
         /// </summary>
         private int WriteMidi(Stream stream)
         {
@@ -1208,7 +1208,7 @@ namespace cylerel.Io.Metadata
             EndianWriter writer = new EndianWriter(stream, false);
             int written = writer.WriteInt32(MidiId);
             written = written + writer.WriteInt32(midi.Data.Length);
-            return writer.WriteBytes(midi.Data) + written;
+            return writer.WriteBytes(midi.Data) + writer.WriteBytes(new byte[midi.Data.Length & 1]) + written;
         }
 
         private int WriteAudioRecording(Stream stream)
@@ -1220,7 +1220,7 @@ namespace cylerel.Io.Metadata
             EndianWriter writer = new EndianWriter(stream, false);
             int written = writer.WriteInt32(AesdId);
             written = written + writer.WriteInt32(audioRecordingChunk.Data.Length);
-            return writer.WriteBytes(audioRecordingChunk.Data) + written;
+            return writer.WriteBytes(audioRecordingChunk.Data) + writer.WriteBytes(new byte[audioRecordingChunk.Data.Length & 1]) + written;
         }
 
         /// <summary>
@@ -1240,7 +1240,7 @@ namespace cylerel.Io.Metadata
                 written = written + writer.WriteInt32(ApplId);
                 written = written + writer.WriteInt32(applicationSpecificChunks[index].Data.Length + 4);
                 written = written + writer.WriteInt32(applicationSpecificChunks[index].Signature);
-                written = written + writer.WriteBytes(applicationSpecificChunks[index].Data);
+                written = written + writer.WriteBytes(applicationSpecificChunks[index].Data) + writer.WriteBytes(new byte[applicationSpecificChunks[index].Data.Length & 1]);
             }
             return written;
         }
@@ -1310,7 +1310,7 @@ namespace cylerel.Io.Metadata
             {
                 written = written + writer.WriteInt32(userDataChunks[index].Id);
                 written = written + writer.WriteInt32(userDataChunks[index].Data.Length);
-                written = written + writer.WriteBytes(userDataChunks[index].Data);
+                written = written + writer.WriteBytes(userDataChunks[index].Data) + writer.WriteBytes(new byte[userDataChunks[index].Data.Length & 1]);
             }
             return written;
         }
