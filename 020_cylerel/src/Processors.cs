@@ -445,7 +445,7 @@ namespace cylerel
                 int halfWindowSamples = analysisWindowSamples / 2;
 
                 float[] rmsValues = new float[signal.Data.Length];
-                float currSumOfSquares = 0;
+                double currSumOfSquares = 0;
                 uint meanedSamples = 0;
                 float sample = 0;
                 uint minSamples = (uint) (minDuration * signal.SampleRate);
@@ -457,7 +457,7 @@ namespace cylerel
                     // Calculate the RMS
                     int fromIndex = i - halfWindowSamples;
                     int toIndex = i + halfWindowSamples;
-                    float currentRmsSum = 0;
+                    double currentRmsSum = 0;
 
                     // The first window is summed in full. Every later window is updated by one
                     // sample leaving on the left and one entering on the right, which keeps the
@@ -496,7 +496,7 @@ namespace cylerel
 
                     // Dividing by meanedSamples rather than by the nominal window width keeps the
                     // edge windows a true mean of the samples they actually cover.
-                    rmsValues[i] = (float)Math.Sqrt(currentRmsSum / meanedSamples);
+                    rmsValues[i] = (float)Math.Sqrt(Math.Max(currentRmsSum, 0) / meanedSamples);
                     currSumOfSquares = currentRmsSum;
 
                     // Check for quite regions
@@ -592,7 +592,7 @@ namespace cylerel
                 uint numFrames = (uint) (data.Length / channels);
                 float[] rmsValues = new float[numFrames];
 
-                float currSumOfSquares = 0;
+                double currSumOfSquares = 0;
                 uint meanedSamples = 0;
                 float sample = 0;
                 uint minFrames = (uint)(minDuration * sampleRate);
@@ -604,7 +604,7 @@ namespace cylerel
                     // Calculate the RMS
                     int fromIndex = i - halfWindowFrames;
                     int toIndex = i + halfWindowFrames;
-                    float currentRmsSum = 0;
+                    double currentRmsSum = 0;
 
                     if (i == 0)
                     {
@@ -647,7 +647,7 @@ namespace cylerel
 
                     // meanedSamples counts individual samples across all channels, so this is the
                     // RMS over every channel inside the window.
-                    rmsValues[i] = (float)Math.Sqrt(currentRmsSum / meanedSamples);
+                    rmsValues[i] = (float)Math.Sqrt(Math.Max(currentRmsSum, 0) / meanedSamples);
                     currSumOfSquares = currentRmsSum;
 
                     if (Converter.LinearToDB(rmsValues[i]) < threshold)

@@ -59,6 +59,11 @@ namespace cylerel.Tests
             Signal trailing = P.RemoveQuietParts(new Signal(gap.Take(700).ToArray(), 1000), -60, 0.1f, 0.01f);
             Assert.Equal(305u, trailing.Length);
             Assert.Equal(305, P.RemoveQuietParts(gap.Take(700).ToArray(), 1, 1000, -60, 0.1f, 0.01f).Length);
+            // After a tone the running sum of squares must come back to silence, not drift below it.
+            float[] tone = Tones.Sine(50, 1000, 1000, 0.5f);
+            float[] toneGap = tone.Concat(new float[1000]).Concat(tone).ToArray();
+            Assert.Equal(2009u, P.RemoveQuietParts(new Signal(toneGap, 1000), -60, 0.1f, 0.01f).Length);
+            Assert.Equal(2009, P.RemoveQuietParts(toneGap, 1, 1000, -60, 0.1f, 0.01f).Length);
 
             Signal padded = P.PadWithSilence(s, P.PaddingMode.AddFixedSilence, 0, 0.1f, 0.2f);
             Assert.Equal(1300u, padded.Length);
