@@ -125,8 +125,10 @@ namespace cylerel.Controls
             set 
             { 
                 m_params.Signals = value; 
-                // Setting new signals also drops any peaks held in the parameters.
+                // Setting new signals also drops any peaks held in the parameters, and the range
+                // (0..0 is the whole signal), so that a new signal is shown whole.
                 m_params.Peaks = null;
+                m_params.DisplayStartOffset = m_params.DisplayEndOffset = 0;
                 m_bitmap = null; 
             }
         }
@@ -158,8 +160,8 @@ namespace cylerel.Controls
         public SignalDisplayParameters.FillingMode FillingMode
         {
             get { return m_params.SignalFillingMode; }
-            // This setter, like the colour, gradient, feature, region parameter, marker parameter
-            // and offset setters below, keeps the cached image. Call ForceRedraw and repaint for
+            // This setter, like the colour, gradient, feature, region parameter and marker
+            // parameter setters below, keeps the cached image. Call ForceRedraw and repaint for
             // the change to show.
             set { m_params.SignalFillingMode = value; }
         }
@@ -302,7 +304,7 @@ namespace cylerel.Controls
         public uint DisplayStartOffset
         {
             get { return m_params.DisplayStartOffset; }
-            set { m_params.DisplayStartOffset = value; }
+            set { m_params.DisplayStartOffset = value; m_params.Peaks = null; m_bitmap = null; }
         }
 
         /// <summary>
@@ -312,7 +314,7 @@ namespace cylerel.Controls
         public uint DisplayEndOffset
         {
             get { return m_params.DisplayEndOffset; }
-            set { m_params.DisplayEndOffset = value; }
+            set { m_params.DisplayEndOffset = value; m_params.Peaks = null; m_bitmap = null; }
         }
 
         private void SignalDisplay_DragDrop(object sender, DragEventArgs e)

@@ -75,6 +75,30 @@ namespace cylerel.Controls.Tests
 			Assert.Contains(new[] { 99, 100 }, x => b.GetPixel(x, 20).R - b.GetPixel(x, 20).G > 100);	// the marker line at sample 1000
 		}
 
+		/// <summary>Columns where the wave (blue) reaches row 20 of 100, above 0.6.</summary>
+		static int WaveColumns(Bitmap b)
+		{
+			return Enumerable.Range(0, b.Width).Count(x => Near(b.GetPixel(x, 20), Color.Blue, 90));
+		}
+
+		[Fact]
+		public void SignalDisplay_ShowsTheRangeSetAndANewSignalWhole()
+		{
+			SignalDisplay display = new SignalDisplay();
+			display.FillingMode = SignalDisplayParameters.FillingMode.Solid;
+			display.SignalColor1 = display.EdgeColor = Color.Blue;
+			display.BackgroundColor1 = display.BackgroundColor2 = Color.White;
+			display.Signals = new[] { new Signal(Tone(8000, 4000, 500), SampleRate) };
+			Assert.InRange(WaveColumns(Draw(display, 400, 100)), 195, 205);
+
+			display.DisplayStartOffset = 0;
+			display.DisplayEndOffset = 3000;	// silence only
+			Assert.Equal(0, WaveColumns(Draw(display, 400, 100)));
+
+			display.Signals = new[] { new Signal(Tone(4000, 2000, 500), SampleRate) };
+			Assert.InRange(WaveColumns(Draw(display, 400, 100)), 195, 205);	// whole: the tone is its second half
+		}
+
 		[Fact]
 		public void SpectrogramDisplay_ShowsTheToneRowAndZoomsOnTheMouseWheel()
 		{
