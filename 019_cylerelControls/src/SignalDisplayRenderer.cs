@@ -575,6 +575,14 @@ namespace cylerel.Controls
                 font.Dispose();
             }
 
+            // Draw the playhead, a vertical line at its offset, when it lies within [start, end).
+            PlayheadDisplayParameters playhead = parameters.PlayheadDisplayParameters;
+            if (playhead != null && playhead.PlayheadOffset >= start && playhead.PlayheadOffset < end)
+            {
+                int pixel = (int)(((float)playhead.PlayheadOffset - start) * rcClient.Width / ((float)end - start));
+                gBitmap.DrawLine(new Pen(playhead.PlayheadColor, playhead.PlayheadWeight), pixel, 0, pixel, rcClient.Height);
+            }
+
             // Vertical zoom applies only when the level range differs from the full -1..1.
             if (parameters.DisplayMaxLevel != 1 || parameters.DisplayMinLevel != -1)
             {

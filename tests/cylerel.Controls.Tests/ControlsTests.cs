@@ -100,6 +100,18 @@ namespace cylerel.Controls.Tests
 		}
 
 		[Fact]
+		public void SignalDisplayRenderer_DrawsThePlayheadAtItsOffset()
+		{
+			SignalDisplayParameters parameters = new SignalDisplayParameters();
+			parameters.Signals = new[] { new Signal(Tone(8000, 0, 500), SampleRate) };
+			parameters.BackColor1 = parameters.BackColor2 = Color.White;
+			parameters.PlayheadDisplayParameters = new PlayheadDisplayParameters { PlayheadOffset = 4000 };
+			Rectangle rc = new Rectangle(0, 0, 400, 100);
+			Bitmap b = SignalDisplayRenderer.Render(Graphics.FromImage(new Bitmap(400, 100)), ref rc, ref parameters);
+			Assert.Contains(new[] { 199, 200 }, x => b.GetPixel(x, 2).R - b.GetPixel(x, 2).G > 100);
+		}
+
+		[Fact]
 		public void SpectrogramDisplay_ShowsTheToneRowAndZoomsOnTheMouseWheel()
 		{
 			SpectrogramDisplay display = new SpectrogramDisplay();
