@@ -78,17 +78,18 @@ namespace cylerel.Controls
 				}
 
 				bands = new float[numbands];
+				bool peak = parameters.AnalysisSettings.BandCalculationMode == SpectralBandsDisplayParameters.SpectralBandsAnalysisSettings.BandCalculation.Peak;
 				for(int i=0; i<spectrum.Size; i++)
 				{
-					bands[indexes[i]] += spectrum.Magnitudes[i];
+					bands[indexes[i]] = peak ? Math.Max(bands[indexes[i]], spectrum.Magnitudes[i]) : bands[indexes[i]] + spectrum.Magnitudes[i];
 				}
 
-				// Each band is averaged over its bin count, then everything is scaled so the
-				// largest band is 1.
+				// Each band takes its largest bin in Peak mode, or is averaged over its bin count,
+				// then everything is scaled so the largest band is 1.
 				float maxband = 0;
 				for(uint i=0; i<numbands; i++)
 				{
-					bands[i] /= sizes[i];
+					if(!peak) bands[i] /= sizes[i];
 					if(bands[i] > maxband) maxband = bands[i];
 				}
 

@@ -10,6 +10,7 @@ using cylerel.Controls;
 using cylerel.DSP;
 using cylerel.Files;
 using Xunit;
+using BandCalculation = cylerel.Controls.SpectralBandsDisplayParameters.SpectralBandsAnalysisSettings.BandCalculation;
 
 namespace cylerel.Controls.Tests
 {
@@ -170,6 +171,28 @@ namespace cylerel.Controls.Tests
 			int x0 = 8 + (int)((band + 0.5f) * 383 / 8), x7 = 8 + (int)((band == 7 ? 0.5f : 7.5f) * 383 / 8);
 			Assert.True(Near(b.GetPixel(x0, 5), Color.Blue));
 			Assert.True(Near(b.GetPixel(x7, 5), Color.White));
+		}
+
+		[Fact]
+		public void SpectralBandsDisplay_PeakModeTakesTheLargestBinOfEachBand()
+		{
+			// Two bands of 250 Hz bins split near 754 Hz: bins 0-3 and 4-16, with one bin of 1 in each.
+			Spectrum spectrum = new Spectrum(16) { SampleRate = SampleRate };
+			spectrum.Magnitudes[1] = spectrum.Magnitudes[8] = 1;
+			foreach (var mode in new[] { BandCalculation.Peak, BandCalculation.Average })
+			{
+				SpectralBandsDisplay display = new SpectralBandsDisplay();
+				display.BandFillingMode = SpectralBandsDisplayParameters.FillingMode.Solid;
+				display.BandColor = Color.Blue;
+				display.BackgroundColor1 = display.BackgroundColor2 = Color.White;
+				display.AnalysisSettings.NumBands = 2;
+				display.AnalysisSettings.BandCalculationMode = mode;
+				display.Spectrum = spectrum;
+
+				Bitmap b = Draw(display, 400, 100);
+				Assert.True(Near(b.GetPixel(100, 5), Color.Blue));	// the narrow band is full in both modes
+				Assert.Equal(mode == BandCalculation.Peak, Near(b.GetPixel(300, 5), Color.Blue));
+			}
 		}
 
 		[Fact]
