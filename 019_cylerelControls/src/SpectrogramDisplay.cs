@@ -828,15 +828,16 @@ namespace cylerel.Controls
             {
                 // Zoom 1 in Sonogram mode means the full frame and frequency range.
                 m_zoomLevel = 1;
+            }
 
-                // Spectrogram may be set to null, in which case the ranges are left as they were.
-                if (m_params.Spectrogram != null)
-                {
-                    m_params.MinFrame = 0;
-                    m_params.MaxFrame = m_params.Spectrogram.Frames.Length;
-                    m_params.MinFreq = 0.0F;
-                    m_params.MaxFreq = m_params.Spectrogram.SampleRate / 2.0F;
-                }
+            // The full ranges are set in both modes (the mouse-over readout uses them in both).
+            // Spectrogram may be set to null, in which case the ranges are left as they were.
+            if (m_params.Spectrogram != null)
+            {
+                m_params.MinFrame = 0;
+                m_params.MaxFrame = m_params.Spectrogram.Frames.Length;
+                m_params.MinFreq = 0.0F;
+                m_params.MaxFreq = m_params.Spectrogram.SampleRate / 2.0F;
             }
         }
 

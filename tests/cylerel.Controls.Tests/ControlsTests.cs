@@ -135,6 +135,19 @@ namespace cylerel.Controls.Tests
 		}
 
 		[Fact]
+		public void SpectrogramDisplay_InWaterfallModeTakesAMouseMove()
+		{
+			SpectrogramDisplay display = new SpectrogramDisplay();
+			display.Mode = SpectrogramDisplayParameters.Mode.Waterfall;
+			display.Spectrogram = new Spectrogram(Tone(16384, 0, 2000), 256, 128, Window.WindowType.Hanning, SampleRate);
+			Draw(display, 200, 100);
+			// The control reads the pointer itself; near the top it reads the highest bins.
+			Cursor.Position = display.PointToScreen(new Point(100, 10));
+			Assert.Equal(new Point(100, 10), display.PointToClient(Cursor.Position));
+			Raise(display, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 10, 0));
+		}
+
+		[Fact]
 		public void Displays_LoadAWaveFileDroppedOnThem()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "cylerel.Controls.Tests.dropped.wav");
