@@ -10,6 +10,7 @@ using cylerel.Controls;
 using cylerel.DSP;
 using cylerel.Files;
 using Xunit;
+using BandCalculation = cylerel.Controls.SpectralBandsDisplayParameters.SpectralBandsAnalysisSettings.BandCalculation;
 
 namespace cylerel.Controls.Tests
 {
@@ -75,6 +76,42 @@ namespace cylerel.Controls.Tests
 			Assert.Contains(new[] { 99, 100 }, x => b.GetPixel(x, 20).R - b.GetPixel(x, 20).G > 100);	// the marker line at sample 1000
 		}
 
+		/// <summary>Columns where the wave (blue) reaches row 20 of 100, above 0.6.</summary>
+		static int WaveColumns(Bitmap b)
+		{
+			return Enumerable.Range(0, b.Width).Count(x => Near(b.GetPixel(x, 20), Color.Blue, 90));
+		}
+
+		[Fact]
+		public void SignalDisplay_ShowsTheRangeSetAndANewSignalWhole()
+		{
+			SignalDisplay display = new SignalDisplay();
+			display.FillingMode = SignalDisplayParameters.FillingMode.Solid;
+			display.SignalColor1 = display.EdgeColor = Color.Blue;
+			display.BackgroundColor1 = display.BackgroundColor2 = Color.White;
+			display.Signals = new[] { new Signal(Tone(8000, 4000, 500), SampleRate) };
+			Assert.InRange(WaveColumns(Draw(display, 400, 100)), 195, 205);
+
+			display.DisplayStartOffset = 0;
+			display.DisplayEndOffset = 3000;	// silence only
+			Assert.Equal(0, WaveColumns(Draw(display, 400, 100)));
+
+			display.Signals = new[] { new Signal(Tone(4000, 2000, 500), SampleRate) };
+			Assert.InRange(WaveColumns(Draw(display, 400, 100)), 195, 205);	// whole: the tone is its second half
+		}
+
+		[Fact]
+		public void SignalDisplayRenderer_DrawsThePlayheadAtItsOffset()
+		{
+			SignalDisplayParameters parameters = new SignalDisplayParameters();
+			parameters.Signals = new[] { new Signal(Tone(8000, 0, 500), SampleRate) };
+			parameters.BackColor1 = parameters.BackColor2 = Color.White;
+			parameters.PlayheadDisplayParameters = new PlayheadDisplayParameters { PlayheadOffset = 4000 };
+			Rectangle rc = new Rectangle(0, 0, 400, 100);
+			Bitmap b = SignalDisplayRenderer.Render(Graphics.FromImage(new Bitmap(400, 100)), ref rc, ref parameters);
+			Assert.Contains(new[] { 199, 200 }, x => b.GetPixel(x, 2).R - b.GetPixel(x, 2).G > 100);
+		}
+
 		[Fact]
 		public void SpectrogramDisplay_ShowsTheToneRowAndZoomsOnTheMouseWheel()
 		{
@@ -95,6 +132,19 @@ namespace cylerel.Controls.Tests
 			Assert.True(display.MaxFrame - display.MinFrame < frames);
 			Assert.True(display.MinFreq > 0 && display.MaxFreq < SampleRate / 2);
 			Assert.InRange(display.MinFrame + (display.MaxFrame - display.MinFrame) / 2, frames / 2 - 2, frames / 2 + 2);
+		}
+
+		[Fact]
+		public void SpectrogramDisplay_InWaterfallModeTakesAMouseMove()
+		{
+			SpectrogramDisplay display = new SpectrogramDisplay();
+			display.Mode = SpectrogramDisplayParameters.Mode.Waterfall;
+			display.Spectrogram = new Spectrogram(Tone(16384, 0, 2000), 256, 128, Window.WindowType.Hanning, SampleRate);
+			Draw(display, 200, 100);
+			// The control reads the pointer itself; near the top it reads the highest bins.
+			Cursor.Position = display.PointToScreen(new Point(100, 10));
+			Assert.Equal(new Point(100, 10), display.PointToClient(Cursor.Position));
+			Raise(display, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 10, 0));
 		}
 
 		[Fact]
@@ -134,6 +184,28 @@ namespace cylerel.Controls.Tests
 			int x0 = 8 + (int)((band + 0.5f) * 383 / 8), x7 = 8 + (int)((band == 7 ? 0.5f : 7.5f) * 383 / 8);
 			Assert.True(Near(b.GetPixel(x0, 5), Color.Blue));
 			Assert.True(Near(b.GetPixel(x7, 5), Color.White));
+		}
+
+		[Fact]
+		public void SpectralBandsDisplay_PeakModeTakesTheLargestBinOfEachBand()
+		{
+			// Two bands of 250 Hz bins split near 754 Hz: bins 0-3 and 4-16, with one bin of 1 in each.
+			Spectrum spectrum = new Spectrum(16) { SampleRate = SampleRate };
+			spectrum.Magnitudes[1] = spectrum.Magnitudes[8] = 1;
+			foreach (var mode in new[] { BandCalculation.Peak, BandCalculation.Average })
+			{
+				SpectralBandsDisplay display = new SpectralBandsDisplay();
+				display.BandFillingMode = SpectralBandsDisplayParameters.FillingMode.Solid;
+				display.BandColor = Color.Blue;
+				display.BackgroundColor1 = display.BackgroundColor2 = Color.White;
+				display.AnalysisSettings.NumBands = 2;
+				display.AnalysisSettings.BandCalculationMode = mode;
+				display.Spectrum = spectrum;
+
+				Bitmap b = Draw(display, 400, 100);
+				Assert.True(Near(b.GetPixel(100, 5), Color.Blue));	// the narrow band is full in both modes
+				Assert.Equal(mode == BandCalculation.Peak, Near(b.GetPixel(300, 5), Color.Blue));
+			}
 		}
 
 		[Fact]
