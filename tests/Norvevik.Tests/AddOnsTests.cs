@@ -121,6 +121,37 @@ namespace Norvevik.Tests
         }
 
         [Fact]
+        public void TheEndsOfVanishRoughnessAndOfContactAndClothingPitchRenderApart()
+        {
+            using (MainForm form = TestSupport.LoadedMainForm())
+            {
+                try
+                {
+                    List<NorvevikCategory> categories = TestSupport.Field<List<NorvevikCategory>>(TestSupport.Field<CategoryManager>(form, "m_categoryManager"), "m_categories");
+                    foreach (string[] slider in new[] { new[] { "Moves", "Vanish", "Roughness" }, new[] { "Foley", "Contact", "Pitch" }, new[] { "Foley", "Clothing", "Pitch" } })
+                    {
+                        NorvevikSound sound = categories.Single(c => c.Name == slider[0]).GetSound(slider[1]);
+                        Patch patch = TestSupport.Field<SynthManager>(form, "m_synthManager").LoadPatch(sound.Synth, sound.Data);
+                        typeof(MainForm).GetField("m_patch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, patch);
+                        // High-frequency energy of the render (scaled to a peak of 1) at the slider's first and last step: that of its second difference.
+                        double[] energy = new[] { 0, (int)patch.MetaParameters.Single(m => m.Name == slider[2]).Steps }.Select(step =>
+                        {
+                            patch.SetMetaParameter(slider[2], step);
+                            float[] data = ((AudioFile)typeof(MainForm).GetMethod("Render", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null)).Data;
+                            return Enumerable.Range(4, data.Length - 4).Sum(i => Math.Pow(data[i] - 2 * data[i - 2] + data[i - 4], 2));
+                        }).ToArray();
+                        // The contact noise is random: two renders at one step differ up to about fourfold.
+                        Assert.True(energy.Max() >= 8 * energy.Min(), string.Join(" ", slider) + ": " + string.Join(" / ", energy));
+                    }
+                }
+                finally
+                {
+                    Program.Engine.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void AnAddOnWithoutTheModuleMarkerIsIgnoredAndANewerOneRefusedWithItsMessage()
         {
             string folder = Path.Combine(Path.GetTempPath(), "norvevik-addons-" + Guid.NewGuid().ToString("N"));
