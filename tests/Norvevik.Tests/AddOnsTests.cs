@@ -137,7 +137,7 @@ namespace Norvevik.Tests
                         double[] energy = new[] { 0, (int)patch.MetaParameters.Single(m => m.Name == slider[2]).Steps }.Select(step =>
                         {
                             patch.SetMetaParameter(slider[2], step);
-                            float[] data = ((AudioFile)typeof(MainForm).GetMethod("Render", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null)).Data;
+                            float[] data = SliderTests.Render(form);
                             return Enumerable.Range(4, data.Length - 4).Sum(i => Math.Pow(data[i] - 2 * data[i - 2] + data[i - 4], 2));
                         }).ToArray();
                         // The contact noise is random: two renders at one step differ up to about fourfold.

@@ -131,7 +131,7 @@ namespace Norvevik.Tests
             Assert.All(bounds, b => Assert.Single(bounds, other => other.IntersectsWith(b)));
         }
 
-        private static float[] Render(MainForm form)
+        internal static float[] Render(MainForm form)
         {
             return ((AudioFile)typeof(MainForm).GetMethod("Render", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null)).Data;
         }
