@@ -2,6 +2,9 @@
 // SelectObject, UpdateLayeredWindow ...), which do not exist under Mono. Device contexts are plain
 // handles that remember the bitmap selected into them; UpdateLayeredWindow presents that bitmap as
 // the window's picture (its BackgroundImage), so the window shows each frame the program draws.
+// A layered window updated that way shows the frame alone, not its child windows; under Mono the
+// window's labels would still paint over the frame, so UpdateLayeredWindow hides them (they keep
+// their text, font and place, which the program reads to draw them into the frame).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -106,6 +109,16 @@ public static class Win32API
 		Image old = window.BackgroundImage;
 		window.BackgroundImage = frame;
 		if (old != null) old.Dispose();
+		HideLabels(window);
 		return true;
+	}
+
+	private static void HideLabels(Control parent)
+	{
+		foreach (Control child in parent.Controls)
+		{
+			if (child is Label) child.Visible = false;
+			else HideLabels(child);
+		}
 	}
 }
