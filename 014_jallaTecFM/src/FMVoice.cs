@@ -37,11 +37,10 @@ namespace jallaTec.FM
         float m_feedback;
 
         /// <summary>
-        /// This is static, so every FMVoice shares one patch and its envelopes. Init on any
-        /// instance replaces the patch for all of them, and every voice that ticks the envelopes
-        /// advances the same envelope state.
+        /// The patch from this voice's Init. Voices of the same patch share its envelopes, so
+        /// every voice that ticks them advances the same envelope state.
         /// </summary>
-        static FMPatch m_patch = null;
+        FMPatch m_patch = null;
 
         /// <summary>
         /// Pan-law level in dB at the centre position, read once when m_panScale is initialised.

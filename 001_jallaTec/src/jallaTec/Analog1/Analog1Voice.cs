@@ -10,7 +10,7 @@ namespace jallaTec.Analog1
         #region State parameters
 
         #region Patch
-        static Analog1Patch m_patch = null;
+        private Analog1Patch m_patch = null;
         #endregion
 
         #region General
@@ -149,8 +149,8 @@ namespace jallaTec.Analog1
             t.Start();
             Console.WriteLine("Init voice start");
 
-            // The patch is kept in a static field, so all voices of this class share the most
-            // recently initialized patch.
+            // The patch is kept per voice, so each voice plays with the patch it was initialized
+            // with.
             m_patch = (Analog1Patch)patch;
 
             // m_numSamples bounds how long any note can play at all; m_numVoiceSamples is the time

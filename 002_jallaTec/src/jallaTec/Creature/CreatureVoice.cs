@@ -12,8 +12,8 @@ namespace jallaTec.Creature
     /// </summary>
     public class CreatureVoice : Voice
     {
-        ///A obj common to all voices that inherits from this voice
-        private static CreaturePatch m_patch = null;
+        ///The patch passed to this voice's Init
+        private CreaturePatch m_patch = null;
 
         //Sound sources
         private WaveTableOsc m_osc1 = new WaveTableOsc();
@@ -55,8 +55,8 @@ namespace jallaTec.Creature
 
         public override void Init(Patch patch)
         {
-            // The patch field is static, so the last Init call replaces the patch for every
-            // CreatureVoice instance, and all voices share and tick the same envelope objects.
+            // The patch field is per voice, but all voices of one patch share and tick the same
+            // envelope objects.
             m_patch = (CreaturePatch)patch;
 
             //duration in samples of the sound that will be played: the envelopes end after

@@ -241,9 +241,9 @@ namespace jallaTec.Footsteps
         uint m_nextFootstepTicks = 0;
 
         /// <summary>
-        /// m_patch is static, so every voice reads the patch most recently passed to Init.
+        /// m_patch is the patch passed to this voice's Init.
         /// </summary>
-        private static FootstepsPatch m_patch = null;
+        private FootstepsPatch m_patch = null;
         private static float PAN_LAW_ATTENUATION = -3; 
         private static float m_panScale =
                 2f - 4f * (float)Math.Pow(10, PAN_LAW_ATTENUATION / 20d);

@@ -24,9 +24,9 @@ namespace jallaTec.Impacts
         float m_startPitch;
 
         /// <summary>
-        /// Static, so every voice reads the patch most recently passed to Init.
+        /// The patch passed to this voice's Init.
         /// </summary>
-        static ImpactsPatch m_patch = null;
+        ImpactsPatch m_patch = null;
 
         /// <summary>
         /// Fade length is 0.3 s in samples, e.g. 13230 at 44100 Hz.
