@@ -99,7 +99,7 @@ namespace Norvevik
 					fileInfo.SampleRate = audioFile.SampleRate;
 					fileInfo.NumChannels = audioFile.Channels;
 				}
-				else if(ext == ".aif")
+				else if((ext == ".aif")||(ext == ".aiff"))
 				{
 					fileInfo = new AudioFileInfo(AudioFormat.Aiff);
 					fileInfo.SampleRate = audioFile.SampleRate;
