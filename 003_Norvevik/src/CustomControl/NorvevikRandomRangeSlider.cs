@@ -427,13 +427,13 @@ namespace Norvevik.CustomControl
         /// <param name="rightPos"> ランダムレンジ右端の位置割合 </param>
         private void ResetRandomRangeLine(float leftPos, float rightPos)
         {
-                // Here the left line runs from the thumb to its left end and the right line from
-                // its right end to the thumb. Ends are scaled by SliderWidth, so this needs
+                // Here the left line runs from its left end to the thumb and the right line from
+                // the thumb to its right end. Ends are scaled by SliderWidth, so this needs
                 // m_visualParameter.
-                m_randomRangeLeft.SetStartX = m_thumbPoint.X;
-                m_randomRangeLeft.SetEndX = (int)(m_visualParameter.SliderWidth * leftPos + m_baseLine.Start.X);
-                m_randomRangeRight.SetStartX = (int)(m_visualParameter.SliderWidth * rightPos + m_baseLine.Start.X);
-                m_randomRangeRight.SetEndX = m_thumbPoint.X;
+                m_randomRangeLeft.SetStartX = (int)(m_visualParameter.SliderWidth * leftPos + m_baseLine.Start.X);
+                m_randomRangeLeft.SetEndX = m_thumbPoint.X;
+                m_randomRangeRight.SetStartX = m_thumbPoint.X;
+                m_randomRangeRight.SetEndX = (int)(m_visualParameter.SliderWidth * rightPos + m_baseLine.Start.X);
                 if (!m_valueParameter.IsStep)
                 {
                     // Pixel position recomputed from the stored value. It can differ from the
@@ -447,11 +447,11 @@ namespace Norvevik.CustomControl
                         // rounded positions.
                         if (m_valueParameter.CurrentRandomRangeLeftIndex == 0 && m_valueParameter.CurrentRandomRangeRightIndex == 0)
                         {
-                            m_randomRangeLeft.SetEndX = m_thumbPoint.X;
+                            m_randomRangeLeft.SetStartX = m_thumbPoint.X;
                         }
                         if (m_valueParameter.CurrentRandomRangeRightIndex == 0 && m_valueParameter.CurrentRandomRangeLeftIndex == 0)
                         {
-                            m_randomRangeRight.SetStartX = m_thumbPoint.X;
+                            m_randomRangeRight.SetEndX = m_thumbPoint.X;
                         }
                     }
                 }
@@ -793,6 +793,7 @@ namespace Norvevik.CustomControl
             e.Graphics.DrawLine(m_baseLinePen, m_baseLine.Start, m_baseLine.End);
             e.Graphics.DrawLine(m_slideLinePen, m_thumbLine.Start, m_thumbLine.End);
             e.Graphics.DrawLine(m_randomRangePen, m_randomRangeLeft.Start, m_randomRangeLeft.End);
+            e.Graphics.DrawLine(m_randomRangePen, m_randomRangeRight.Start, m_randomRangeRight.End);
             if (m_thumbImage != null)
             {
                 e.Graphics.DrawImage(m_thumbImage, m_thumbPoint.X - m_thumbImage.Width / 2, m_thumbPoint.Y, m_thumbImage.Width, m_thumbImage.Height);
