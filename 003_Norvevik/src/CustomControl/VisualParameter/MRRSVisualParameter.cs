@@ -396,11 +396,12 @@ namespace Norvevik.CustomControl.VisualParameter
         }
 
         /// <summary>
-        /// Only the image is stored. IsUseBaseLine is not changed by this call.
+        /// Stores the image and sets IsUseBaseLine from the given flag.
         /// </summary>
         public void SetSliderBackgroundImage(Image image, bool isUseBaseLine)
         {
             m_sliderBackground = image;
+            m_bUseBaseLine = isUseBaseLine;
         }
 
         /// <summary>
