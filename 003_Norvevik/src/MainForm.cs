@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Norvevik.Managing;
 using Norvevik.Managing.CategoryManagementHelper;
@@ -39,6 +40,7 @@ namespace Norvevik
         private SoundImageMangaer m_soundImageManager;
         private SystemMenuManager m_systemMenuManager;
         private PrivateFontCollection m_privateFontCollection;
+        private IntPtr m_fontMemory = IntPtr.Zero;
         private string m_lastOpenSoundFolder = "";
         private string m_lastSavedSoundFolder = "";
         private string m_lastSavedAudioFolder = "";
@@ -495,10 +497,9 @@ namespace Norvevik
             fontStream.Dispose();
             unsafe
             {
-                fixed (byte* pFontData = fontData)
-                {
-                    m_privateFontCollection.AddMemoryFont((System.IntPtr)pFontData, fontData.Length);
-                }
+                m_fontMemory = Marshal.AllocCoTaskMem(fontData.Length);
+                Marshal.Copy(fontData, 0, m_fontMemory, fontData.Length);
+                m_privateFontCollection.AddMemoryFont(m_fontMemory, fontData.Length);
             }
         }
 
@@ -607,10 +608,10 @@ namespace Norvevik
         /// <returns></returns>
         private bool CheckingVersion(Version dlcVersion, string categoryName)
         {
-            // Major and minor are compared independently, and build and revision are ignored. An
+            // Minor is compared only when the majors are equal, and build and revision are ignored. An
             // application at 1.3 accepts 1.2 and 1.3.5, and rejects 1.4 and 2.0.
             if (Program.Version.Major < dlcVersion.Major ||
-                Program.Version.Minor < dlcVersion.Minor)
+                (Program.Version.Major == dlcVersion.Major && Program.Version.Minor < dlcVersion.Minor))
             {
                 string message = ("DLC_" + categoryName + ".dllは、このアプリケーションのバージョンでは使えません。");
                 message += "\nこれを使うには、アプリケーションを新しいバージョンに更新してください。";
@@ -828,6 +829,10 @@ namespace Norvevik
         [NorvevikSystemEvent("ExportAudio")]
         private void SystemExportAudio()
         {
+            if (m_patch == null)
+            {
+                return;
+            }
             StopPreviousPatch();
             KeyOff();
             m_animationManager.Stop();
@@ -942,6 +947,10 @@ namespace Norvevik
         [NorvevikSystemEvent("ExportGame")]
         private void SystemExportGame()
         {
+            if (m_patch == null)
+            {
+                return;
+            }
             StopPreviousPatch();
             KeyOff();
             m_animationManager.Stop();
@@ -1058,6 +1067,10 @@ namespace Norvevik
         [NorvevikSystemEvent("ExportSoft")]
         private void SystemExportSoft()
         {
+            if (m_patch == null)
+            {
+                return;
+            }
             StopPreviousPatch();
             KeyOff();
             m_animationManager.Stop();
@@ -1470,6 +1483,8 @@ namespace Norvevik
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             m_privateFontCollection.Dispose();
+            Marshal.FreeCoTaskMem(m_fontMemory);
+            m_fontMemory = IntPtr.Zero;
             m_animationManager.SafeClosing();
 
             // audio end
