@@ -273,9 +273,10 @@ namespace Norvevik.Managing
         {
             m_animationTimer.Stop();
             Reset();
-            // Clears the list Reset has just assigned, which is the shared initial chain, so a
-            // later Restart runs no effects.
+            // Clears the current chain and the saved initial chain, so a later Restart runs no
+            // effects.
             if (m_animationChain != null) m_animationChain.Clear();
+            if (m_initAnimationChain != null) m_initAnimationChain.Clear();
             m_drawformEvent();
         }
 
@@ -286,7 +287,7 @@ namespace Norvevik.Managing
         {
             m_animationTimer.Stop();
             Reset();
-            m_bIsDrawAnimationImage = true;
+            m_bIsDrawAnimationImage = m_animationImage != null;
             m_animationTimer.Start();
         }
 
@@ -336,7 +337,7 @@ namespace Norvevik.Managing
 
         /// <summary>
         /// Puts back the original image and location and the saved chain. The saved list is
-        /// assigned, not copied, so effect state changed during a run stays for later runs.
+        /// copied, so effect state changed during a run does not stay for later runs.
         /// </summary>
         private void Reset()
         {
@@ -344,7 +345,9 @@ namespace Norvevik.Managing
             m_bIsDrawAnimationImage = false;
             m_animationImage = m_originAnimationImage;
             m_currentDrawLocation = m_initialDrawLocation;
-            m_animationChain = m_initAnimationChain;
+            m_animationChain = m_initAnimationChain == null
+                ? null
+                : m_initAnimationChain.Select(i => new AnimationChainItem(i)).ToList();
         }
         #endregion
 
@@ -518,7 +521,7 @@ namespace Norvevik.Managing
                 else if (!m_bIsDrawAnimationImage && m_blinkingFrameCount >= m_blinkingNumberOfHideFrames)
                 {
                     m_blinkingFrameCount = 0;
-                    m_bIsDrawAnimationImage = true;
+                    m_bIsDrawAnimationImage = m_animationImage != null;
                     m_blinkingBlinkingCount++;
                     // The check is for equality, so with 0 blinks the count never matches and
                     // blinking goes on until the end frame.
@@ -554,7 +557,8 @@ namespace Norvevik.Managing
             private void Fading()
             {
                 m_fadingCurrentAlpha += m_fadingAlphaIncrement;
-                // Makes a new bitmap every frame. The image it replaces is not disposed here.
+                if (m_animationImage == null) return;
+                // Makes a new bitmap every frame and disposes the faded image it replaces.
                 Image fadingImage = new Bitmap(m_animationImage.Width, m_animationImage.Height);
                 Graphics fadingGraphics = Graphics.FromImage(fadingImage);
                 ColorMatrix fadingMatrix = new ColorMatrix();
@@ -573,6 +577,8 @@ namespace Norvevik.Managing
                     fadingImage.Width, fadingImage.Height, GraphicsUnit.Pixel, fadingAttributes);
 
                 fadingGraphics.Dispose();
+                fadingAttributes.Dispose();
+                if (m_animationImage != m_originAnimationImage) m_animationImage.Dispose();
                 m_animationImage = fadingImage;
             }
 
