@@ -242,7 +242,7 @@ namespace Norvevik
                 RegistryKey pathsRegistryKey = settingsRegistryKey.OpenSubKey("Paths");
                 if (pathsRegistryKey != null)
                 {
-                    m_defaultExporter = (Exporter)Enum.Parse(typeof(Exporter), (string)pathsRegistryKey.GetValue("DefaultExporter", m_defaultExporter));
+                    m_defaultExporter = (Exporter)Enum.Parse(typeof(Exporter), (string)pathsRegistryKey.GetValue("DefaultExporter", m_defaultExporter.ToString()));
                     m_defaultAudioFilesFolder = (string)pathsRegistryKey.GetValue("DefaultAudioFilesFolder", m_defaultAudioFilesFolder);
                     m_defaultSoundFolder = (string)pathsRegistryKey.GetValue("DefaultSoundFolder", m_defaultSoundFolder);
                     m_WwiseExecutable = (string)pathsRegistryKey.GetValue("WwiseExecutable", m_WwiseExecutable);
