@@ -21,8 +21,8 @@ namespace jallaTec.Ambient
     public class AmbientPatch : Patch
     {
         /// <summary>
-        /// These two lists are static, so every AmbientPatch instance shares them. Each constructor
-        /// call runs BuildResources, which appends 33 buffers to LayersSampleData and 27 to
+        /// These two lists are static, so every AmbientPatch instance shares them. A constructor
+        /// call that finds them empty runs BuildResources, which appends 33 buffers to LayersSampleData and 27 to
         /// EventsSampleData. A buffer's position in a list is set only by the order of the calls in
         /// BuildResources.
         /// </summary>
@@ -767,12 +767,13 @@ namespace jallaTec.Ambient
 
         /// <summary>
         /// InitEvents is empty, so construction cost is all in BuildResources. That means decoding
-        /// every embedded recording, per instance.
+        /// every embedded recording, once, while the shared lists are still empty.
         /// </summary>
         public AmbientPatch()
         {
             InitEvents();
-            BuildResources();
+            if (LayersSampleData.Count == 0 && EventsSampleData.Count == 0)
+                BuildResources();
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace jallaTec.Magic
         // Loaded samples
         public static List<float[]> FireSparkData = new List<float[]>();
         /// <summary>
-        /// These sample lists are static, so all patch instances share them, and every constructed
-        /// patch appends its loaded buffers to them.
+        /// These sample lists are static, so all patch instances share them, and a constructed
+        /// patch that finds them empty appends its loaded buffers to them.
         /// </summary>
         public static List<float[]> IceBreakData = new List<float[]>();
         public static List<float[]> RockDropData = new List<float[]>();
@@ -551,9 +551,9 @@ namespace jallaTec.Magic
             // Events are set up before the samples load; the sample loading can throw, which
             // aborts construction.
             InitEvents();
-            // Loading all 128 samples happens on every construction, and each one appends to the
-            // shared static lists.
-            BuildResources();
+            // All 128 samples are loaded once, while the shared static lists are still empty.
+            if (FireSparkData.Count == 0 && IceBreakData.Count == 0 && RockDropData.Count == 0 && RockSlideData.Count == 0)
+                BuildResources();
         }
 
         #endregion
