@@ -18,7 +18,7 @@ namespace jallaTec.Ambient
 
         }
 
-        static AmbientPatch m_patch;
+        AmbientPatch m_patch;
         Random m_random = new Random();
 
         #region Overridden Inherited Methods
@@ -334,13 +334,19 @@ namespace jallaTec.Ambient
             float newRate3 = rate3 * rate3;
             newRate3 *= newRate3;
 
-            // Only group 1 is tested because Start sets all three counters to -1 together.
+            // Each group is tested on its own, so one group reaching -1 does not reschedule the others.
             if (m_nextEvents1Ticks == -1)
             {
                 // The interval is scaled by the sample rate into a sample countdown; 0.25 at 44100
                 // Hz is 11025 samples.
                 m_nextEvents1Ticks = (int)(m_eventsTrigger1.NextInterval(newRate1) * Settings.SampleRate);
+            }
+            if (m_nextEvents2Ticks == -1)
+            {
                 m_nextEvents2Ticks = (int)(m_eventsTrigger2.NextInterval(newRate2) * Settings.SampleRate);
+            }
+            if (m_nextEvents3Ticks == -1)
+            {
                 m_nextEvents3Ticks = (int)(m_eventsTrigger3.NextInterval(newRate3) * Settings.SampleRate);
             }
 
@@ -367,7 +373,7 @@ namespace jallaTec.Ambient
 
                 }
                 // A zero interval would be decremented to -1 and trip the unscheduled check above,
-                // rescheduling all three groups; forcing 1 fires on the next sample instead.
+                // rescheduling the group; forcing 1 fires on the next sample instead.
                 if (m_nextEvents1Ticks == 0) m_nextEvents1Ticks = 1;
             }
 
