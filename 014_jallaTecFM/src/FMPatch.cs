@@ -582,8 +582,7 @@ namespace jallaTec.FM
             m_events.Add("patch - start voice", false);
 
             // Binds only the envelope objects present at construction time. Replacing an envelope
-            // through its property setter, or through Randomize, leaves the new object without
-            // this handler.
+            // through its property setter leaves the new object without this handler.
             m_osc1AmpEnvelope.SetEventHandler("osc1 amp env", EventHandler);
             m_osc1ModIndexEnvelope.SetEventHandler("osc1 index env", EventHandler);
             m_osc1FreqEnvelope.SetEventHandler("osc1 freq env", EventHandler);
@@ -703,9 +702,11 @@ namespace jallaTec.FM
                         #endregion
 
                         // A fresh envelope replaces the old one, which had its event handler
-                        // attached in InitEvents. This call does not attach a handler to the new
-                        // object.
-                        this[index] = new MultiSegmentEnvelope(minNumOfSegments, maxNumOfSegments);
+                        // attached in InitEvents. The new object gets the same handler; its prefix
+                        // is the lower-cased display name, matching the prefixes in InitEvents.
+                        MultiSegmentEnvelope envelope = new MultiSegmentEnvelope(minNumOfSegments, maxNumOfSegments);
+                        envelope.SetEventHandler(param.m_name.ToLowerInvariant(), EventHandler);
+                        this[index] = envelope;
                     }
                 }
                 // Must stay outside the name check, or every parameter after the first skipped one

@@ -1167,7 +1167,10 @@ namespace jallaTec.Creature
 				        {
 				         	maxPointCount = 3;
 				    	}
-				    	this[index] = new MultiSegmentEnvelope(minPointCount, maxPointCount);
+				    	// The new envelope takes over the old one's event name and handler.
+				    	MultiSegmentEnvelope envelope = new MultiSegmentEnvelope(minPointCount, maxPointCount);
+				    	envelope.SetEventHandler(((MultiSegmentEnvelope)this[index]).Name, new Patch.PatchEventHandler(EventHandler));
+				    	this[index] = envelope;
 				    }
 				}
 	            
