@@ -240,7 +240,7 @@ namespace jallaTec.FM
                             ret = amp1 * modIndex1 * (float)Math.Sin(finalFreq1 * pi + amp2 * modIndex2 * (float)Math.Sin(finalFreq2 * pi)) + amp3 * modIndex3 * (float)Math.Sin(finalFreq3 * pi + amp4 * modIndex4 * (float)Math.Sin(finalFreq4 * pi + amp5 * modIndex5 * (float)Math.Sin(finalFreq5 * pi + m_feedback)));
                             break;
                         case 2:
-                            m_feedback = (float)(amp2 * modIndex6 * Math.Sin(finalFreq2 * pi + feedback * m_feedback));
+                            m_feedback = (float)(amp2 * modIndex2 * Math.Sin(finalFreq2 * pi + feedback * m_feedback));
                             ret = amp1 * modIndex1 * (float)Math.Sin(finalFreq1 * pi + m_feedback) + amp3 * modIndex3 * (float)Math.Sin(finalFreq3 * pi + amp4 * modIndex4 * (float)Math.Sin(finalFreq4 * pi + amp5 * modIndex5 * (float)Math.Sin(finalFreq5 * pi + amp6 * modIndex6 * (float)Math.Sin(finalFreq6 * pi))));
                             break;
                         case 3:
