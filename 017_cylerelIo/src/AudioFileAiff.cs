@@ -155,7 +155,7 @@ namespace cylerel.Io
             audioMetadataFormatMakerPropertiesAiff.Add(new CustomMetadataTypeBuilder.PropertySpecifier("Name", new AudioFileMetadataStringAttribute("Name", stringDefault, StringEncoding.Ascii, stringDefault, stringDefault), typeof(String)));
             // MARKER OFFSET
             // MetadataUInt32 'Offset'
-            audioMetadataFormatMakerPropertiesAiff.Add(new CustomMetadataTypeBuilder.PropertySpecifier("Offset", new AudioFileMetadataUInt32Attribute("Offset", 0, 0, 0), typeof(UInt32)));
+            audioMetadataFormatMakerPropertiesAiff.Add(new CustomMetadataTypeBuilder.PropertySpecifier("Offset", new AudioFileMetadataUInt32Attribute("Offset", 0, 0, UInt32.MaxValue), typeof(UInt32)));
 
             // MARKER
             //

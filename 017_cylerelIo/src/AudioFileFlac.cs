@@ -151,7 +151,7 @@ namespace cylerel.Io
 			// First the marker
 			List<CustomMetadataTypeBuilder.PropertySpecifier> markerProperties =	new List<CustomMetadataTypeBuilder.PropertySpecifier>();
 			markerProperties.Add(	new CustomMetadataTypeBuilder.PropertySpecifier(	"Offset",
-									new AudioFileMetadataUInt32Attribute("Offset", 0x0, 0, 0),
+									new AudioFileMetadataUInt32Attribute("Offset", 0x0, 0, UInt32.MaxValue),
 									typeof(UInt32)));
 			// The null base type passed here differs from the AudioFileMetadataFormat base used
 			// for the outer type.
