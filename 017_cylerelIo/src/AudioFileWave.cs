@@ -109,9 +109,8 @@ namespace cylerel.Io {
 
             propertySpecifiersMarker.Add(new CustomMetadataTypeBuilder.PropertySpecifier("Name", new AudioFileMetadataStringAttribute("Name", markerName, StringEncoding.Ascii, markerName, markerName), typeof(string)));
 
-            // Unlike region and loop offsets, a marker offset has an upper bound of 0 as built
-            // here.
-            propertySpecifiersMarker.Add(new CustomMetadataTypeBuilder.PropertySpecifier("Offset", new AudioFileMetadataUInt32Attribute("Offset", 0u, 0u, 0u), typeof(uint)));
+            // Like region and loop offsets, a marker offset spans the full unsigned 32-bit range.
+            propertySpecifiersMarker.Add(new CustomMetadataTypeBuilder.PropertySpecifier("Offset", new AudioFileMetadataUInt32Attribute("Offset", 0u, 0u, uint.MaxValue), typeof(uint)));
 
             marker = CustomMetadataTypeBuilder.Create("AudioFileMarkerWav", null, "Audio File Marker", propertySpecifiersMarker);
 
