@@ -117,7 +117,9 @@ namespace cylerel.Io
                                 throw new Exception("AudioFileWaveQuick::GetAudioFileInfoQuick - Failed to read WAVE tag");
                             }
                             remaining -= 4L;
-                            if ((header.riffChunkLen & 1) != 0)
+                            // An odd RIFF length over an odd byte count means the last chunk lacks
+                            // its pad byte, so that byte is counted as if it were there.
+                            if (((header.riffChunkLen & 1) != 0) && ((remaining & 1L) != 0))
                             {
                                 remaining += 1L;
                             }
@@ -143,11 +145,6 @@ namespace cylerel.Io
                                 throw new Exception("AudioFileWaveQuick::GetAudioFileInfoQuick - Failed to read fmt header");
                             }
                             remaining -= fmtChunkSize;
-                            if ((header.riffChunkLen & 1) != 0)
-                            {
-                                buffer = reader.ReadBytes(1);
-                                remaining -= 1L;
-                            }
                             handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
                             FmtChunk chunk = (FmtChunk) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(FmtChunk));
                             handle.Free();
