@@ -325,7 +325,7 @@ namespace cylerel.Io.Metadata
 				else if(i == stringArray.Length - 1) {
 					Maximum = DiscreetValues[i];
 				}
-				if(i == defaultValue) {
+				if(intArray[i] == defaultValue) {
 					Default = DiscreetValues[i];
 				}
 			}
@@ -685,10 +685,7 @@ namespace cylerel.Io.Metadata
 			// The property's type needs a public parameterless constructor. The instance is filled
 			// in before it is assigned, so the owner never holds a half-initialised object.
 			object classInstance = propertyInfo.PropertyType.GetConstructor(Type.EmptyTypes).Invoke(new object[]{});
-			PropertyInfo[] propertyInfoArray = classInstance.GetType().GetProperties();
-			for(int i = 0; i < propertyInfoArray.Length; i++) {
-				SetToDefault(classInstance, propertyInfoArray[i]);
-			}
+			SetObjectToDefault(classInstance);
 			propertyInfo.SetValue(value, classInstance, null);
 		}
 
