@@ -363,7 +363,8 @@ public class AudioFileMetadataFormatId3v1 : AudioFileMetadataFormat, System.IDis
 			"Gangsta",
 			"Top 40",
 			"Christian Rap",
-			"Pop/FunkJungle",
+			"Pop/Funk",
+			"Jungle",
 			"Native American",
 			"Cabaret",
 			"New Wave",
@@ -413,8 +414,10 @@ public class AudioFileMetadataFormatId3v1 : AudioFileMetadataFormat, System.IDis
 			"Satire",
 			"Slow Jam",
 			"Club",
-			"TangoSamba",
-			"FolkloreBallad",
+			"Tango",
+			"Samba",
+			"Folklore",
+			"Ballad",
 			"Power Ballad",
 			"Rhythmic Soul",
 			"Freestyle",
@@ -531,7 +534,7 @@ public class AudioFileMetadataFormatId3v1 : AudioFileMetadataFormat, System.IDis
 
 		if ( 0 < uint32 ) {
 			do {
-				if ( counter < @string.Length ) {
+				if ( counter < bytesFromString.Length ) {
 					bytes[ counter ] = bytesFromString[ counter ];
 				}
 				else {
