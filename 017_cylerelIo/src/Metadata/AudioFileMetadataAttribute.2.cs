@@ -53,8 +53,14 @@ namespace cylerel.Io.Metadata
 
 		public override object[] GetConstructorParameters() {
 
-			// Only the default and the range are returned, which matches the three-argument range
-			// constructor.
+			// The parameters match the constructor that ran: the value list for discrete, the
+			// step for quantized, otherwise the default and the range.
+			if(Data.RangeStyle == RangeStyle.Discreet) {
+				return new object[] { Name, Data.Default, Data.DiscreetValues };
+			}
+			if(Data.RangeStyle == RangeStyle.Quantized) {
+				return new object[] { Name, Data.Default, Data.Minimum, Data.Maximum, Data.QuantizeStep };
+			}
 			return new object[] {
 				Name,
 				Data.Default,
@@ -120,8 +126,14 @@ namespace cylerel.Io.Metadata
 
 		public override object[] GetConstructorParameters() {
 
-			// Only the default and the range are returned, which matches the three-argument range
-			// constructor.
+			// The parameters match the constructor that ran: the value list for discrete, the
+			// step for quantized, otherwise the default and the range.
+			if(Data.RangeStyle == RangeStyle.Discreet) {
+				return new object[] { Name, Data.Default, Data.DiscreetValues };
+			}
+			if(Data.RangeStyle == RangeStyle.Quantized) {
+				return new object[] { Name, Data.Default, Data.Minimum, Data.Maximum, Data.QuantizeStep };
+			}
 			return new object[] {
 				Name,
 				Data.Default,

@@ -32,11 +32,15 @@ namespace cylerel.Io.Metadata
         }
 
         /// <summary>
-        /// Returns only name, default, minimum and maximum, matching the continuous constructor; a
-        /// step or value list is not included.
+        /// Returns the parameters matching the constructor that ran: the value list for discrete,
+        /// the step for quantized, otherwise name, default, minimum and maximum.
         /// </summary>
         public override object[] GetConstructorParameters()
         {
+            if (this.Data.RangeStyle == RangeStyle.Discreet)
+                return new object[3] { this.Name, this.Data.Default, this.Data.DiscreetValues };
+            if (this.Data.RangeStyle == RangeStyle.Quantized)
+                return new object[5] { this.Name, this.Data.Default, this.Data.Minimum, this.Data.Maximum, this.Data.QuantizeStep };
             return new object[4] {  this.Name, 
                                                    this.Data.Default, 
                                                    this.Data.Minimum, 
