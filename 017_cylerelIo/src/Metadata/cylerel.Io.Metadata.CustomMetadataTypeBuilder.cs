@@ -279,7 +279,7 @@ namespace cylerel.Io.Metadata
       // if it's set to true, create a getter that returns FieldType m_Field;
       if (addGet == true)
       {
-        MethodBuilder mbGet = tb.DefineMethod("get_value", getAttributes, type, Type.EmptyTypes);
+        MethodBuilder mbGet = tb.DefineMethod("get_" + name, getAttributes, type, Type.EmptyTypes);
         EmitGetter(mbGet, fb);
         pb.SetGetMethod(mbGet);
 
@@ -297,7 +297,7 @@ namespace cylerel.Io.Metadata
       {
         Type[] args = new Type[1];
         args[0] = type;
-        MethodBuilder mbSet = tb.DefineMethod("set_value", setAttributes, null, args);
+        MethodBuilder mbSet = tb.DefineMethod("set_" + name, setAttributes, null, args);
 
         EmitSetter(mbSet, fb);
         pb.SetSetMethod(mbSet);
