@@ -231,6 +231,7 @@ namespace cylerel.Io
                             {
                                 tempData = SampleConverter.ToFloatFromByte(byteData, 0);
                             }
+                            else bytesRead = 0;
                             break;
                         case UncompressedBitDepth.Signed16:
                             bytesRead = m_underlyingStream.Read(byteData, 0, 2);
@@ -238,6 +239,7 @@ namespace cylerel.Io
                             {
                                 tempData = SampleConverter.ToFloatFromInt16(byteData, 0);
                             }
+                            else bytesRead = 0;
                             break;
                         case UncompressedBitDepth.Signed24:
                             bytesRead = m_underlyingStream.Read(byteData, 0, 3);
@@ -245,6 +247,7 @@ namespace cylerel.Io
                             {
                                 tempData = SampleConverter.ToFloatFromInt24(byteData, 0);
                             }
+                            else bytesRead = 0;
                             break;
                         case UncompressedBitDepth.Signed32:
                             bytesRead = m_underlyingStream.Read(byteData, 0, 4);
@@ -252,6 +255,7 @@ namespace cylerel.Io
                             {
                                 tempData = SampleConverter.ToFloatFromInt32(byteData, 0);
                             }
+                            else bytesRead = 0;
                             break;
                         case UncompressedBitDepth.Float:
                             bytesRead = m_underlyingStream.Read(byteData, 0, 4);
@@ -259,6 +263,7 @@ namespace cylerel.Io
                             {
                                 tempData = SampleConverter.ToFloatFromFloat(byteData, 0);
                             }
+                            else bytesRead = 0;
                             break;
                         case UncompressedBitDepth.Double:
                             bytesRead = m_underlyingStream.Read(byteData, 0, 8);
@@ -266,6 +271,7 @@ namespace cylerel.Io
                             {
                                 tempData = SampleConverter.ToFloatFromDouble(byteData, 0);
                             }
+                            else bytesRead = 0;
                             break;
                         default:
                             bytesRead = 0;
