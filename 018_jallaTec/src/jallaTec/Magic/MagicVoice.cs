@@ -24,10 +24,10 @@ namespace jallaTec.Magic {
 
 	public class MagicVoice : Voice {
 		/// <summary>
-		/// Static, so every MagicVoice shares the patch from the most recent Init. Start and Stop
-		/// also write KeyOn and Duration on these shared envelopes.
+		/// The patch from this voice's Init. Start and Stop also write KeyOn and Duration on its
+		/// envelopes.
 		/// </summary>
-		private static MagicPatch m_patch = null;
+		private MagicPatch m_patch = null;
 
 		private List<Bubble> m_bubbles = new List<Bubble>();
 		private float[] m_radius = new float[50];
