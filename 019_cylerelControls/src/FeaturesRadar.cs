@@ -7,8 +7,8 @@ using System.Windows.Forms;
 namespace cylerel.Controls
 {
 	/// <summary>
-	/// Radar chart rendered once into a cached bitmap that every paint reuses until the size or the
-	/// feature data changes.
+	/// Radar chart rendered once into a cached bitmap that every paint reuses until the size, the
+	/// feature data or a designer property changes.
 	/// </summary>
 	public class FeaturesRadar : UserControl
 	{
@@ -145,6 +145,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.BackColor1 = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -160,6 +162,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.BackColor2 = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -175,6 +179,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.FillColor = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -190,6 +196,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.AxisColor = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -205,6 +213,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.CircleColor = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -220,6 +230,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.DotColor = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -235,6 +247,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.LineColor = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -250,6 +264,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.TextColor = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -265,6 +281,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.FillTransparency = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -281,6 +299,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.DisplayNames = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -296,6 +316,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.DisplayDots = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 
@@ -311,6 +333,8 @@ namespace cylerel.Controls
 			set
 			{
 				m_params.DisplayCircles = value;
+				m_bitmap = null;
+				Invalidate();
 			}
 		}
 		#endregion
