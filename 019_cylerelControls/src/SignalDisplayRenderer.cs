@@ -336,7 +336,7 @@ namespace cylerel.Controls
                     bool bRegion = false;
                     {
                         // Translate pixel to sample
-                        uint sample = (uint)((pixel * (end - (long)start)) / pixels) + start;
+                        uint sample = (uint)((pixel * (end - (long)start)) / ppLower.Length) + start;
 
                         // Region?
                         if (parameters.Regions != null)
@@ -429,9 +429,9 @@ namespace cylerel.Controls
                             else
                             {
                                 Debug.Assert(parameters.IsFeatureDataValid(parameters.FeatureData));
-                                // x still uses the pixel width, while pixel here indexes the peak
+                                // x uses the peak count, since pixel here indexes the peak
                                 // arrays.
-                                float x = pixel / (float)(pixels - 1);
+                                float x = pixel / (float)(ppLower.Length - 1);
                                 int index = 0;
                                 while (index < parameters.FeatureData.Count - 1 && parameters.FeatureData[index].X <= x) index++;
                                 time = parameters.FeatureData[index - 1].Y + (parameters.FeatureData[index].Y - parameters.FeatureData[index - 1].Y) * (x - parameters.FeatureData[index - 1].X) / (parameters.FeatureData[index].X - parameters.FeatureData[index - 1].X);
@@ -596,6 +596,7 @@ namespace cylerel.Controls
                 Bitmap cropped = bitmap.Clone(rect, bitmap.PixelFormat);
                 gBitmap.DrawImage(cropped, 
                     new Point[3]{new Point(0,0), new Point(bitmap.Width, 0),new Point(0, bitmap.Height)});
+                cropped.Dispose();
             }
 
 
