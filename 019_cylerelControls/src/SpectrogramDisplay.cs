@@ -408,6 +408,12 @@ namespace cylerel.Controls
         /// </summary>
         private void SpectrogramDisplay_MouseWheel(object sender, MouseEventArgs e)
         {
+            // Sonogram zooming reads the spectrogram and the last rendered image. There is no
+            // image before a spectrogram is set, and a setter may have discarded it since the last
+            // paint.
+            if (m_params.DisplayMode == SpectrogramDisplayParameters.Mode.Sonogram && m_bitmap == null)
+                return;
+
             // Integer division. A 120 notch with 3 scroll lines gives 120*3/360 = 1 step. With 1
             // scroll line a single notch gives 0 and the zoom does not change.
             m_zoomLevel += (e.Delta * SystemInformation.MouseWheelScrollLines / 360);
@@ -607,6 +613,9 @@ namespace cylerel.Controls
             {
                 if (System.Windows.Forms.Cursor.Current == Cursors.Hand)
                 {
+                    if (m_bitmap == null)
+                        return;
+
                     // The anchor already includes the offset at press time, so the pan continues
                     // from where it was. Dragging left increases the offset.
                     m_offsetX = m_anchorX - e.X;
@@ -770,7 +779,7 @@ namespace cylerel.Controls
             {
                 // KeyData includes modifiers, so Left and Up match only with no modifier held.
                 // Right and Down use KeyCode and also match with Shift, Ctrl or Alt.
-                if (e.KeyData == Keys.Left)
+                if (e.KeyData == Keys.Left && m_bitmap != null)
                 {
                     m_offsetX += 20;
                     // Assumes a rendered bitmap exists.
@@ -786,7 +795,7 @@ namespace cylerel.Controls
                         m_offsetX = 0;
                     this.Refresh();
                 }
-                if (e.KeyData == Keys.Up)
+                if (e.KeyData == Keys.Up && m_bitmap != null)
                 {
                     m_offsetY += 20;
                     if (m_offsetY > m_bitmap.Height - this.Height)
