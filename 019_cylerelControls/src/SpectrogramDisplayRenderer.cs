@@ -63,7 +63,7 @@ namespace cylerel.Controls
 						// up to, but not including, MaxFrame. Several columns can repeat a frame,
 						// or frames can be skipped.
 						int frame = parameters.MinFrame + (int) (x * availableFrames / rc.Width );
-						int bin = lowBin + (int) (y * yFreqStep);
+						int bin = Math.Min(lowBin + (int) (y * yFreqStep), availableBins - 1);
 
 						// apply the magnitude gain and clamp to the displayable range
 						float value = (float) (parameters.Spectrogram.Frames[frame].Magnitudes[bin] * 255.0f * parameters.Scalar);
