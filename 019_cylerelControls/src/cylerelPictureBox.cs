@@ -85,7 +85,7 @@ namespace cylerel.Controls
         {
             if (_image == null)
             {
-                AutoScrollMargin = Size;
+                AutoScrollMinSize = Size.Empty;
             }
             else
             {
@@ -121,7 +121,7 @@ namespace cylerel.Controls
 
         #region MOUSE EVENTS
         /// <summary>
-        /// OnPaint clears the background itself, and only when there is no usable image.
+        /// OnPaint clears the background itself.
         /// </summary>
         protected override void OnPaintBackground(PaintEventArgs pevent)
         {
@@ -133,6 +133,7 @@ namespace cylerel.Controls
         {
             m_bDragging = true;
             m_startDragPoint = e.Location;
+            base.OnMouseDown(e);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -142,11 +143,13 @@ namespace cylerel.Controls
                 Point point = new Point(e.X - m_startDragPoint.X, e.Y - m_startDragPoint.Y);
                 Debug.WriteLine(point.ToString());
             }
+            base.OnMouseMove(e);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             m_bDragging = false;
+            base.OnMouseUp(e);
         }
         #endregion
 
@@ -168,6 +171,8 @@ namespace cylerel.Controls
                 return;
             }
             
+            base.OnPaintBackground(e);
+
             Matrix m = new Matrix(_zoom, 0, 0, _zoom, 0, 0);
             // Translate prepends, so the offset is applied in image units before scaling.
             // AutoScrollPosition is negative, so a scroll of -200 at zoom 2 becomes -100 image
