@@ -168,12 +168,14 @@ namespace cylerel
                 }
             }
 
+            // If every magnitude is equal, as for quiet frames whose coefficients are all 0, there
+            // is no range to scale and the magnitudes are left as they are.
+            if (maxValue == minValue) return;
+
             foreach (Cepstrum frame in m_frames)
             {
                 for (int i = 0; i < frame.Magnitudes.Length; ++i)
                 {
-                    // If every magnitude is equal, maxValue - minValue is zero and the division
-                    // gives NaN.
                     frame.Magnitudes[i] = (frame.Magnitudes[i] - minValue) / (maxValue - minValue);
                 }
             }

@@ -106,9 +106,11 @@ namespace cylerel
                 if (m_magnitudes[i] > maxValue) maxValue = m_magnitudes[i];
             }
 
+            // A zero or negative maximum cannot be scaled to 1 without infinities, NaN or flipped signs.
+            if (maxValue <= 0.0f) return;
+
             for (int i = 0; i < m_magnitudes.Length; ++i)
             {
-                // A zero maximum gives infinities or NaN. A negative maximum flips the signs.
                 m_magnitudes[i] /= maxValue;
             }
         }
