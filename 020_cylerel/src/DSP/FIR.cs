@@ -376,11 +376,11 @@ namespace cylerel.DSP
 				{
 					if (Math.Abs(E[found[count - 1]]) < Math.Abs(E[found[0]]))
 					{
-						remove = found[count - 1];
+						remove = count - 1;
 					}
 					else
 					{
-						remove = found[0];
+						remove = 0;
 					}
 				}
 				for (int k = remove; k < count; k++)
