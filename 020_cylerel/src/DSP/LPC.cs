@@ -139,7 +139,7 @@ namespace cylerel.DSP
 			}
 			// A lag whose normalised correlation is under 0.4 of the energy, or that lies beyond a
 			// quarter of the frame, is reported as 0, meaning unvoiced.
-			if (lag >= length || y[lag] / y[0] < 0.4)
+			if (lag >= length || y[0] == 0f || y[lag] / y[0] < 0.4)
 			{
 				lag = 0;
 			}
@@ -437,7 +437,7 @@ namespace cylerel.DSP
 				Complex root = new Complex(0f, 0f);
 				root = LPC.Laguerre(LPC.ad, i, root, eps, 0);
 				// Near-zero imaginary parts are forced to 0 so real roots come out exactly real.
-				if (Math.Abs(root.Im) <= Math.Pow(2.0 * (double)eps, (double)(2f * Math.Abs(root.Re))))
+				if (Math.Abs(root.Im) <= 2.0 * (double)eps * (double)Math.Abs(root.Re))
 				{
 					root.Im = 0f;
 				}
