@@ -218,10 +218,10 @@ namespace cylerel.DSP
         {
             float[] window = new float[length];
 
-            // Integer centre: for even lengths the peak falls on the left of the two middle
-            // samples, so the window is slightly asymmetric. Length 1 or 2 makes center 0 and
+            // Fractional centre: for even lengths the peak lies between the two middle
+            // samples, so the window is symmetric. Length 1 makes center 0 and
             // divides by zero.
-            uint center = (length - 1) / 2;
+            float center = (length - 1) / 2.0f;
             for (uint i = 0; i < length; i++)
             {
                 // n runs from -1 at index 0 to +1 at 2*center. Alpha scales the decay: the edge
