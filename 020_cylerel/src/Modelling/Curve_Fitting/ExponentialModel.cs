@@ -61,9 +61,11 @@ namespace cylerel.Modelling.Curve_Fitting
             // The start for a scales the span between the first and last y by xFirst/xLast. For
             // example x from 1 to 10 and y from 2 to 20 give 2 - 0.1*18 = 0.2.
             double b = dataY[0] - (((dataX[0] / dataX[dataX.Length - 1]) * (dataY[dataX.Length - 1] - dataY[0])));
-            // The start for b solves y0 = a*e^(b*x0) for b. It needs a nonzero a, a nonzero first
-            // x and a nonzero first y.
-            double c = (System.Math.Log((System.Math.Abs(dataY[0] / b)))) / dataX[0];
+            // The start for b solves y0 = a*e^(b*x0) for b. It needs a nonzero a and a nonzero
+            // first y. When the first x is zero it solves yLast = a*e^(b*xLast) instead.
+            double c = (dataX[0] != 0.0)
+                ? (System.Math.Log((System.Math.Abs(dataY[0] / b)))) / dataX[0]
+                : (System.Math.Log((System.Math.Abs(dataY[dataX.Length - 1] / b)))) / dataX[dataX.Length - 1];
 
             m_regressionParameters[0] = new Parameter(b);
             m_regressionParameters[1] = new Parameter(c);
