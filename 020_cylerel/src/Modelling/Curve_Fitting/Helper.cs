@@ -110,9 +110,8 @@ namespace cylerel.Modelling.Curve_Fitting
         /// <summary> Searches through an array to find Maximum Value.</summary>
         public static double Max(ref double[] data)
         {
-            // Starts from 0, so an empty array returns 0, and so does an array whose values are
-            // all negative.
-            double max = 0.0;
+            // Starts from the first value, so an empty array returns 0.
+            double max = data.Length > 0 ? data[0] : 0.0;
             for(int i = 0; i < data.Length; i++)
             {
                 max = Math.Max(max, data[i]);
