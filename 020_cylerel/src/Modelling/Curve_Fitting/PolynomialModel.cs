@@ -151,8 +151,13 @@ namespace cylerel.Modelling.Curve_Fitting
             // least degree + 1 distinct x values.
             MatrixNumeric arraySolved = Temp.SolveFor(arrayFinal);
 
-            // Stores degree + 1 coefficients, lowest power first. m_regressionParameters was sized
-            // from the constructor's degree.
+            // Stores degree + 1 coefficients, lowest power first. m_regressionParameters is resized
+            // when the degree differs from its current size.
+            if(m_regressionParameters.Length != m_degree + 1)
+            {
+                m_numRegressionParameters = m_degree + 1;
+                m_regressionParameters = new Parameter[m_numRegressionParameters];
+            }
             for(int i = 0; i < m_degree + 1; i++)
             {
                 RegressionParameters[i] = new Parameter(arraySolved[i, 0]);
