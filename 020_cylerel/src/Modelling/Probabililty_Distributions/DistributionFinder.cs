@@ -222,11 +222,10 @@ namespace cylerel.Modelling.Probabililty_Distributions
                 }
                 else
                 {
-                    // The range is widened outward to whole numbers before sampling, whereas the
-                    // data histogram uses the exact min and max. Bin edges can therefore differ
-                    // between the two.
-                    float max = (float)Math.Ceiling(ArrayMax(ref data));
-                    float min = (float)Math.Floor(ArrayMin(ref data));
+                    // The range is the exact data min and max, as the data histogram uses, so
+                    // the bin edges match between the two.
+                    float max = ArrayMax(ref data);
+                    float min = ArrayMin(ref data);
 
                     for (int i = 0; i < bins; i++)
                     {
@@ -302,8 +301,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
         {
             List<float> bins = new List<float>();
 
-            // Bins are half-open [lo, hi). A value exactly equal to max falls in no bin, so the
-            // top sample is dropped when max is the data maximum.
+            // Bins are half-open [lo, hi), except the last bin, which also includes max.
             float increment = (max - min) / nBins;
             for (int i = 1; i < nBins + 1; i++)
             {
@@ -311,7 +309,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
                 // One pass over the data per bin, so the cost is nBins * data.Length.
                 for (int j = 0; j < data.Length; j++)
                 {
-                    if (data[j] >= min + (i - 1) * increment && data[j] < min + i * increment)
+                    if (data[j] >= min + (i - 1) * increment && (data[j] < min + i * increment || (i == nBins && data[j] <= max)))
                     {
                         count++;
                     }
