@@ -90,11 +90,12 @@ namespace cylerel.Tests
             IDistribution distribution;
             DistributionParameters parameters;
 
-            float[] gauss = new Gauss().GenerateRandom(1000, new GaussParameters(100, 10));
+            // A Gauss sample whose variance equals its mean, such as (100, 10), fits Poisson(mean) as well.
+            float[] gauss = new Gauss().GenerateRandom(1000, new GaussParameters(0, 1));
             finder.Estimate(ref gauss, out distribution, out parameters);
             Assert.IsType<Gauss>(distribution);
-            Assert.InRange(((GaussParameters)parameters).Mu, 98.5f, 101.5f);
-            Assert.InRange(((GaussParameters)parameters).Sigma, 9f, 11f);
+            Assert.InRange(((GaussParameters)parameters).Mu, -0.15f, 0.15f);
+            Assert.InRange(((GaussParameters)parameters).Sigma, 0.9f, 1.1f);
 
             float[] counts = new Poisson().GenerateRandom(1000, new PoissonParameters(4));
             finder.Estimate(ref counts, out distribution, out parameters);

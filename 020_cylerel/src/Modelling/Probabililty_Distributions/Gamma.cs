@@ -30,7 +30,14 @@ namespace cylerel.Modelling.Probabililty_Distributions
 			int r = (int)gammaParams.R;
 			float alpha = gammaParams.Alpha;
 
-			return (float)(Math.Pow(alpha, r) * Math.Pow(x, r - 1) * Math.Exp(-alpha * x) / ProbabilityHelperFunctions.Gamma(r));
+			// With whole r, Gamma(r) = (r-1)!, so each step multiplies by alpha*x/k instead of
+			// forming the float Gamma(r), which overflows for r above about 35.
+			double d = (r > 0) ? alpha * Math.Exp(-alpha * x) : 0.0;
+			for (int k = 1; k < r; k++)
+			{
+				d *= alpha * x / k;
+			}
+			return (float)d;
 		}
 		
 		public float[] GenerateRandom(int numPoints, DistributionParameters parameters)

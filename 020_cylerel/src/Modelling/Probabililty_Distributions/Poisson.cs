@@ -61,9 +61,15 @@ namespace cylerel.Modelling.Probabililty_Distributions
             PoissonParameters p = parameters as PoissonParameters;
             float lambda = p.Lambda;
 
-            // This is Gamma(x+1) = x!. With lambda 2 and x 3: e^-2 * 8 / 6 ≈ 0.180.
-            double d = Math.Exp(-lambda) * Math.Pow(lambda, x);
-            return (float)(d/ProbabilityHelperFunctions.Gamma(x + 1));
+            // Each step adds log(lambda/k), giving log(e^-lambda * lambda^x/x!) without forming x!
+            // or e^-lambda, which overflow or underflow for large x or lambda. With lambda 2 and
+            // x 3: e^-2 * 8 / 6 ≈ 0.180.
+            double d = -lambda;
+            for (int k = 1; k <= x; k++)
+            {
+                d += Math.Log(lambda / (double)k);
+            }
+            return (float)Math.Exp(d);
         }
 
         //----------------------------------------------------------------
