@@ -395,8 +395,8 @@ namespace cylerel
                     // Linked mode scales every channel by the same factor, chosen so that the
                     // loudest channel reaches level and the relative balance is kept. For example,
                     // channel RMS values of 0.2 and 0.1 with level 0.5 give a factor of 2.5, which
-                    // is applied to both.
-                    float normalizer = level / rmsMaxValue;
+                    // is applied to both. A silent signal is left as it is.
+                    float normalizer = (rmsMaxValue == 0) ? 1 : level / rmsMaxValue;
 
                     for (uint i = 0; i < numFrames * channels; i++)
                     {
@@ -408,8 +408,8 @@ namespace cylerel
                     for (uint c = 0; c < channels; c++)
                     {
                         // Unlinked mode brings each channel to level on its own. A silent channel
-                        // has an RMS of 0, so its factor is infinite and its samples become NaN.
-                        float normalizer = level / rms[c];
+                        // has an RMS of 0, so it is left as it is.
+                        float normalizer = (rms[c] == 0) ? 1 : level / rms[c];
 
                         for (uint i = 0; i < numFrames; i++)
                         {

@@ -339,8 +339,9 @@ namespace cylerel
         public float NormalizeRMS( float targetRMSLevel )
         {
             float currentRMSLevel = CalculateRMSLevel();
-            // A silent signal gives an RMS of 0 and an infinite gain, so the samples become NaN or
-            // infinity.
+            // A silent signal gives an RMS of 0, so it is left untouched with a gain of 1.
+            if (currentRMSLevel == 0)
+                return 1f;
             float amplification = targetRMSLevel / currentRMSLevel;
             for (int i = 0; i < m_data.Length; i++)
                 m_data[i] *= amplification;
