@@ -67,7 +67,7 @@ namespace zenroVik.Modules
             }
 
             m_index++;
-            if (m_index == m_period)
+            if (m_index >= m_period)
             {
                 m_currentValue = m_nextValue;
                 m_nextValue = GetNextValue();
