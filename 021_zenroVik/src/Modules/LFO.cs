@@ -119,9 +119,9 @@ namespace zenroVik.Modules
 
 			switch (m_shape) {
 			case Shape.Sine:
-				// Sine uses the unwrapped m_index, with m_sineIndex tracking periods only for the
+				// Sine uses m_sineIndex, which wraps each period and also tracks periods for the
 				// event.
-				output = m_amp * (float)Math.Sin (2 * Math.PI * m_index * m_pitch / Settings.SampleRate + m_phaseAsAngle);
+				output = m_amp * (float)Math.Sin (2 * Math.PI * m_sineIndex * m_pitch / Settings.SampleRate + m_phaseAsAngle);
 				// Maps the sine into 0..1 so every shape enters the polarity stage in the same
 				// range (with amp 1).
 				output = (float)0.5 * (output + 1);
