@@ -55,7 +55,7 @@ namespace zenroVik.Modules
         double  wc = 1 - Math.Exp(-2 * Math.PI * m_freq);
 
         // Resonance feeds back 4 * m_res times the last stage's previous output.
-        double xa = ya1 + v * wc * Math.Tanh((inp - 4f * m_res * yd1) / v - wa1);
+        double xa = ya1 + v * wc * (Math.Tanh((inp - 4f * m_res * yd1) / v) - wa1);
         // These tanh results are cast to float before being stored, so the stage values keep only
         // float precision.
         double wa = (float) Math.Tanh(xa/v);
