@@ -222,6 +222,7 @@ namespace zenroVik.Modules
 
             // Rescales so the lowest level becomes 0 and the highest becomes 1, with minVal and
             // maxVal tracking every jittered point.
+            if (maxVal > minVal)
             for (i = 0; i <= numSegments; i++)
             {
                 m_segments[i].Level -= minVal;
@@ -377,9 +378,13 @@ namespace zenroVik.Modules
                 }
                 else
                 {
-                    // Writes the fields directly, so no "finished" event fires when the time runs
-                    // out.
+                    // Writes the fields directly, and reports "finished" unless the End segment
+                    // already reported it.
                     m_bKeyOn = false;
+                    if (m_currentSegment != m_segments.Count - 1)
+                    {
+                        RaiseEvent("finished", -1);
+                    }
                     m_currentSegment = -1;
                      
                 }
