@@ -21,6 +21,7 @@ namespace zenroVik.Modules
 			set {
 				m_table = value;
 				m_tableLength = m_table.Length;
+				m_index %= m_tableLength;
 				// Phase increment in table samples per output sample; e.g. 440 Hz, 2048 samples at
 				// 44100 Hz gives about 20.43.
 				m_inc = m_frequency * m_tableLength / Settings.SampleRate;
