@@ -15,7 +15,7 @@ namespace zenroVik.Modules
 			int top;
 			// Walks down from the Nyquist bin to the highest harmonic with non-negligible energy;
 			// that harmonic count sets how many tables get built.
-			for (top = numSamples / 2; Math.Abs (freqWaveRe [top]) + Math.Abs (freqWaveIm [top]) > 0.000001 && top != 0; top--) {
+			for (top = numSamples / 2; Math.Abs (freqWaveRe [top]) + Math.Abs (freqWaveIm [top]) < 0.000001 && top != 0; top--) {
 			}
 
 			// Top table's frequency limit in cycles per sample: with top harmonics, top * topFreq
@@ -80,7 +80,7 @@ namespace zenroVik.Modules
 			freqWaveIm [numSamples / 2] = freqWaveRe [numSamples / 2] = 0.0;
 
 			int top;
-			for (top = numSamples / 2; Math.Abs (freqWaveRe [top]) + Math.Abs (freqWaveIm [top]) > 0.000001 && top != 0; top--) {
+			for (top = numSamples / 2; Math.Abs (freqWaveRe [top]) + Math.Abs (freqWaveIm [top]) < 0.000001 && top != 0; top--) {
 			}
 
 			double topFreq = 2.0 / 3.0 / (double)top;
