@@ -508,7 +508,7 @@ namespace zenroVik
 			ws.Close();
 			
 			// allocate working buffer as float
-			m_data = new float[numSamplesToRead/m_channels];
+			m_data = new float[numFramesToRead];
 
 			int k;
 			float newVal;
@@ -594,7 +594,7 @@ namespace zenroVik
 						intSample2 += (uint)data[k4+1] << 8;
 						intSample2 += (uint)data[k4+2] << 16;
 						intSample2 += (uint)data[k4+3] << 24;
-						newVal4 += (int)intSample2/4294967296.0f;
+						newVal4 += (int)intSample2/2147483648.0f;
 					}
 					m_data[l] = newVal4/m_channels;
 				}
@@ -644,8 +644,9 @@ namespace zenroVik
 			char[] data = {'d','a','t','a'};
 			
 			// number of bytes in a complete frame
-			m_bitDepth = bitDepth;
-			uint frameSize = (uint)(m_channels*(m_bitDepth/8));
+			// After ReadData the buffer holds one mixed-down sample per frame.
+			ushort channels = m_numSamples == m_numFrames ? (ushort)1 : m_channels;
+			uint frameSize = (uint)(channels*(bitDepth/8));
 
 			// RIFF header calculations
 			// "total size of WAVE chunk minus field for chunk ID and size, 
@@ -656,25 +657,25 @@ namespace zenroVik
 			bw.Write(RIFF);
 			// 36 = 4 ("WAVE") + 24 (fmt chunk with header) + 8 (data header). For example, 22050
 			// mono 16-bit frames give 44100 + 36 = 44136.
-			bw.Write(m_numFrames*frameSize + 36);
+			bw.Write((uint)m_data.Length/channels*frameSize + 36);
 			bw.Write(WAVE);
 
 			bw.Write(fmt);
 			bw.Write((uint)16);
 			bw.Write((ushort)1);	// PCM
-			bw.Write(m_channels);
+			bw.Write(channels);
 			bw.Write(m_sampleRate);
 			bw.Write(m_sampleRate*frameSize);
 			bw.Write((ushort)frameSize);
-			bw.Write(m_bitDepth);
+			bw.Write(bitDepth);
 
 			bw.Write(data);
-			bw.Write(m_numFrames*frameSize);
+			bw.Write((uint)m_data.Length/channels*frameSize);
 
 			// data
 			int i;
 			for(i = 0; i < m_data.Length; i++) {
-				switch(m_bitDepth) {
+				switch(bitDepth) {
 					case 8:
 						// This maps -1..1 onto 0..255 with rounding: -1 gives 0.5, truncated to 0,
 						// and 1 gives 255.5, truncated to 255.
@@ -691,7 +692,7 @@ namespace zenroVik
 						bw.Write( (byte)((sample >> 16) & 0xff) );
 						break;
 					case 32:
-						bw.Write( m_data[i] );
+						bw.Write( (int)(-0.5 + 2147483647.5*m_data[i]) );
 						break;
 				}
 			}

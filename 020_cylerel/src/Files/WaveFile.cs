@@ -607,7 +607,7 @@ namespace cylerel.Files
 
             // now convert the data into the final output format, 32 bit floating point,
             // averaging all channels into one.
-            m_data = new float[readSamples / m_channels];
+            m_data = new float[readFrames];
 
             // The output holds one averaged value per frame, whatever the channel count.
             if (m_bitDepth == 8)
@@ -745,13 +745,9 @@ namespace cylerel.Files
             char[] ChunkFmt = { 'f', 'm', 't', ' ' };
             char[] ChunkData = { 'd', 'a', 't', 'a' };
 
-            // change member variables
-            m_bitDepth = bitDepth;
-
             // The data holds one (mixed-down) value per frame, so the file is mono: a frame is
-            // one sample; mono 24-bit gives 3 bytes. Write also leaves BitDepth set to the depth
-            // just written.
-            UInt32 bytesMono = (UInt32)(m_bitDepth / 8);
+            // one sample; mono 24-bit gives 3 bytes.
+            UInt32 bytesMono = (UInt32)(bitDepth / 8);
             UInt32 frames = (UInt32)m_data.Length;
 
             // write to the file
@@ -771,14 +767,14 @@ namespace cylerel.Files
             // Byte rate is sample rate times block align. For 44100 Hz mono 16-bit that is 88200.
             writer.Write(m_sampleRate * bytesMono);
             writer.Write((UInt16)bytesMono);
-            writer.Write(m_bitDepth);
+            writer.Write(bitDepth);
             writer.Write(ChunkData);
             writer.Write(frames * bytesMono);
 
             // write out the data in the proper bit depth format
             for (int i = 0; i < m_data.Length; i++)
             {
-                switch (m_bitDepth)
+                switch (bitDepth)
                 {
                     case 8:
                         // This maps [-1, 1] onto 0..255, with 0.5 added so truncation rounds. -1
