@@ -55,6 +55,19 @@ namespace Synths.Tests
             Assert.Empty(patch.Voices);
         }
 
+        [Fact]
+        public void TwoPatchesPlayingAtOnceKeepTheirOwnParameters()
+        {
+            Patch loud = Load(Blip);
+            Patch silent = Load(Blip.Replace("\"Osc1 Level\" value=\"1\"", "\"Osc1 Level\" value=\"0\""));
+            float[] data = new float[Frame(0.1)];
+            loud.Process(ref data, 2);
+            silent.Process(ref data, 2);
+            Assert.Equal(0f, ImpactsTests.Peak(data, 0, data.Length));
+            loud.Process(ref data, 2);
+            Assert.True(ImpactsTests.Peak(data, 0, data.Length) > 0.1f);
+        }
+
         static float Energy(string cutoff)
         {
             Patch patch = Load("<preset><patch name=\"Analog1Patch\"/><parameters>" +
