@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 using zenroVik;
 
@@ -23,6 +24,20 @@ namespace Synths.Tests
                 if (reverb == "On")
                     Assert.True(ImpactsTests.Peak(data, frames * 2, data.Length) > 0.0001f);
             }
+        }
+
+        [Fact]
+        public void ARandomizedEnvelopeRaisesItsEvents()
+        {
+            Patch patch = SynthLoader.Load("FMPatch");
+            patch.Randomize(new List<string> { "Osc1 Amp Env" }, 1);
+            Assert.True(patch.ActivateEvent("osc1 amp env - new segment", true));
+            List<string> raised = new List<string>();
+            patch.PatchEvent += (sender, e) => raised.Add(e.ObjectName + " - " + e.EventName);
+            patch.Init();
+            patch.StartVoice(0, ImpactsTests.Start());
+            patch.Render();
+            Assert.Contains("osc1 amp env - new segment", raised);
         }
     }
 }
