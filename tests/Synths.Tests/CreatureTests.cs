@@ -47,5 +47,20 @@ namespace Synths.Tests
             Assert.Equal(3, raised.Count(name => name == "osc amp env - new segment"));
             Assert.Equal(2, raised.Count(name => name == "osc2 amp env - new segment"));
         }
+
+        [Fact]
+        public void EachEnvelopeReportsFinishedOnceDuringTheReverbTail()
+        {
+            // The default Osc1 envelope reaches its End segment; Osc2's segments fill the whole
+            // Duration, so only its time running out in the tail ends it.
+            Patch patch = Read("<param name=\"Reverberation\" value=\"On\"/><param name=\"RoomSize\" value=\"0.5\"/>" +
+                "<param name=\"Osc2 Amp Env\"><Segment duration=\"0.5\" level=\"0\" type=\"Linear\"/><Segment duration=\"0.5\" level=\"1\" type=\"Linear\"/><Segment duration=\"0\" level=\"0\" type=\"End\"/></param>",
+                "<event name=\"osc amp env - finished\" active=\"True\"/><event name=\"osc2 amp env - finished\" active=\"True\"/>");
+            List<string> raised = new List<string>();
+            patch.PatchEvent += (sender, e) => raised.Add(e.ObjectName + " - " + e.EventName);
+            patch.Render();
+            Assert.Equal(1, raised.Count(name => name == "osc amp env - finished"));
+            Assert.Equal(1, raised.Count(name => name == "osc2 amp env - finished"));
+        }
     }
 }
