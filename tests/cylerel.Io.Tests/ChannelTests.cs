@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using cylerel.Io;
+using cylerel.Io.Metadata;
 using Xunit;
 
 namespace cylerel.Io.Tests
@@ -21,6 +22,31 @@ namespace cylerel.Io.Tests
                 Assert.Equal(2u, info.NumChannels);
                 Assert.Equal(FormatTests.Rate, info.SampleRate);
                 Assert.Equal((ulong)FormatTests.Rate, info.NumFrames);
+            }
+            File.Delete(path);
+        }
+
+        // Other software may leave the pad byte after an odd last chunk out of the RIFF length,
+        // or out of the file; either way the quick walk reaches the end and loads the tags.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void QuickHeaderInfoOfWaveFilesWithAnOddRiffLength(bool padded)
+        {
+            AudioFileMetadataFormatWave wave = new AudioFileMetadataFormatWave();
+            wave.UserDataChunks.Add(new AudioFileMetadataFormatWave.UserDataChunk { Id = 0x55534552, Data = new byte[] { 1, 2, 3 } });
+            byte[] file = FormatTests.Write(AudioFormat.Wave, FormatTests.Tone(), setUp: info => info.Metadata.AddMetadataFormat(wave)).ToArray();
+            BitConverter.GetBytes(file.Length - 9).CopyTo(file, 4);
+            if (!padded)
+                Array.Resize(ref file, file.Length - 1);
+            string path = Path.Combine(Path.GetTempPath(), "cylerelIo-quick-odd-" + padded + ".wav");
+            File.WriteAllBytes(path, file);
+            using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
+            {
+                AudioFileInfo info = AudioFileReader.GetAudioFileInfoQuick(stream, true);
+                Assert.Equal((ulong)FormatTests.Rate, info.NumFrames);
+                AudioFileMetadataFormatWave loaded = (AudioFileMetadataFormatWave)info.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave);
+                Assert.Equal(new byte[] { 1, 2, 3 }, loaded.UserDataChunks[0].Data);
             }
             File.Delete(path);
         }
