@@ -69,6 +69,15 @@ namespace cylerel.Io.Tests
             Assert.Equal("Weather", id3v1.Album);
         }
 
+        // The last id of the published ID3v1 list with its Winamp extensions, as other software
+        // writes it: every merged entry before it would shift it.
+        [Fact]
+        public void Id3v1GenreIdsFollowTheStandardList()
+        {
+            Assert.Equal("Synthpop", AudioFileMetadataFormatId3v1.GenreIdToString(new byte[] { 147 }));
+            Assert.Equal(147, AudioFileMetadataFormatId3v1.StringToGenreId("Synthpop")[0]);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac)]
         [InlineData(AudioFormat.OggVorbis)]
