@@ -93,6 +93,12 @@ namespace cylerel.Io.Tests
             Assert.Equal((ulong)Rate, info.NumFrames);
             for (int sample = 0; sample < tone.Length; sample++)
                 Assert.Equal(tone[sample], audio[sample], 1e-4f);
+
+            // A stream that ends inside a sample gives only the whole frames before it.
+            RawFileParameters mono = (ref uint channels, ref UncompressedBitDepth bitDepth) => { channels = 1; bitDepth = UncompressedBitDepth.Signed16; return true; };
+            AudioFile raw = AudioFileFactory.CreateAudioFile(new MemoryStream(new byte[] { 0, 64, 0, 32, 0 }), new ReaderBehaviour(new MultichannelBehaviour(), true, mono));
+            audio = new float[3];
+            Assert.Equal(2u, raw.Read(ref audio, 0, 3, null, out _));
         }
 
         [Fact]
