@@ -74,6 +74,12 @@ namespace cylerel.Controls.Tests
 			Assert.True(Near(b.GetPixel(350, 20), Color.Lime, 90));	// inside the region, in the region's colour
 			Assert.True(Near(b.GetPixel(350, 1), Color.Yellow));		// region background above the peaks
 			Assert.Contains(new[] { 99, 100 }, x => b.GetPixel(x, 20).R - b.GetPixel(x, 20).G > 100);	// the marker line at sample 1000
+
+			// Narrower, the 400 peaks kept from the first paint are drawn two to a pixel, and the
+			// region still starts at sample 3000, three quarters across.
+			b = Draw(display, 200, 100);
+			Assert.DoesNotContain(Enumerable.Range(100, 50), x => Near(b.GetPixel(x, 20), Color.Lime, 90));
+			Assert.Contains(Enumerable.Range(151, 49), x => Near(b.GetPixel(x, 20), Color.Lime, 90));
 		}
 
 		/// <summary>Columns where the wave (blue) reaches row 20 of 100, above 0.6.</summary>
