@@ -123,6 +123,7 @@ namespace cylerel.Controls.Tests
 		{
 			SpectrogramDisplay display = new SpectrogramDisplay();
 			display.ColorPalette = new Palette(Palettes.BlackAndWhite);
+			Raise(display, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 100, 50, 360));	// no spectrogram yet: nothing to zoom
 			// 2000 Hz is half way up to the Nyquist frequency (4000 Hz).
 			display.Spectrogram = new Spectrogram(Tone(16384, 0, 2000), 256, 128, Window.WindowType.Hanning, SampleRate);
 			int frames = display.Spectrogram.Frames.Length;
