@@ -142,6 +142,17 @@ namespace cylerel.Controls.Tests
 		}
 
 		[Fact]
+		public void SpectrogramDisplayRenderer_DrawsASpectrogramBelow44100HzWithTheDefaultFrequencyRange()
+		{
+			// The default range runs up to 22050 Hz, past this spectrogram's highest bin (4000 Hz).
+			SpectrogramDisplayParameters parameters = new SpectrogramDisplayParameters();
+			parameters.Spectrogram = new Spectrogram(Tone(16384, 0, 2000), 256, 128, Window.WindowType.Hanning, SampleRate);
+			parameters.MaxFrame = parameters.Spectrogram.Frames.Length;
+			Rectangle rc = new Rectangle(0, 0, 200, 100);
+			Assert.NotNull(SpectrogramDisplayRenderer.Render(Graphics.FromImage(new Bitmap(200, 100)), ref rc, ref parameters, 1));
+		}
+
+		[Fact]
 		public void SpectrogramDisplay_InWaterfallModeTakesAMouseMove()
 		{
 			SpectrogramDisplay display = new SpectrogramDisplay();
