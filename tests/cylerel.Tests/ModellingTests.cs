@@ -102,6 +102,13 @@ namespace cylerel.Tests
             Assert.IsType<Poisson>(distribution);
             Assert.InRange(((PoissonParameters)parameters).Lambda, 3.8f, 4.2f);
 
+            // Counts around 40 need the mass past x = 34, where a float Gamma(x + 1) overflows.
+            Assert.Equal(0.0629f, new Poisson().GenerateNext(40, new PoissonParameters(40)), 4);
+            counts = new Poisson().GenerateRandom(1000, new PoissonParameters(40));
+            finder.Estimate(ref counts, out distribution, out parameters);
+            Assert.IsType<Poisson>(distribution);
+            Assert.InRange(((PoissonParameters)parameters).Lambda, 39f, 41f);
+
             // The smallest non-zero value, here the first, is the histogram's unit.
             float[] data = { 0.5f, 1f, 1f, 1.5f };
             Assert.Equal(new float[] { 0, 1, 2, 1 }, finder.HistogramData(ref data, 4));
