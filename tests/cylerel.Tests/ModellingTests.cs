@@ -34,6 +34,7 @@ namespace cylerel.Tests
             Assert.Equal(CurveType.Polynomial, polynomial.CurveType);
             AssertParameters(Fit(polynomial, X, v => 1 - 2 * v + 0.5 * v * v), 1, -2, 0.5);
             AssertParameters(Fit(new ExponentialModel(), X, v => 2 * Math.Exp(0.3 * v)), 2, 0.3);
+            AssertParameters(Fit(new ExponentialModel(), X.Select(v => v - 0.5).ToArray(), v => 2 * Math.Exp(0.3 * v)), 2, 0.3);
             AssertParameters(Fit(new VaporPressureModel(), X, v => Math.Exp(1 - 2 / v + 0.5 * Math.Log(v))), 1, -2, 0.5);
             AssertParameters(Fit(new WeibullModel(), X, v => 5 - 4 * Math.Exp(-0.2 * Math.Pow(v, 1.5))), 5, 4, 0.2, 1.5);
             AssertParameters(Fit(new SinusoidalModel(), X.Select(v => v * 100).ToArray(), v => 3 + 2 * Math.Cos(0.002 * v + 0.3)), 3, 2, 0.002, 0.3);
