@@ -27,6 +27,11 @@ namespace cylerel.Tests
 
             copy.NormalizeRMS(0.1f);
             Assert.Equal(0.1f, copy.CalculateRMSLevel(), 5);
+
+            // Silence has no level to bring up, so it stays silent.
+            Signal silent = new Signal(new float[4], 100);
+            Assert.Equal(1f, silent.NormalizeRMS(0.1f));
+            Assert.Equal(new float[4], silent.Data);
         }
 
         [Fact]
@@ -48,6 +53,8 @@ namespace cylerel.Tests
             float[] stereo = { 0.2f, 0.1f, -0.2f, -0.1f };
             Assert.Equal(new[] { 0.5f, 0.25f, -0.5f, -0.25f }, P.Normalize(stereo, 2, P.ChannelsMode.Linked, 0.5f));
             Assert.Equal(new[] { 0.5f, 0.5f, -0.5f, -0.5f }, P.Normalize(stereo, 2, P.ChannelsMode.Unlinked, 0.5f));
+            Assert.Equal(new[] { 0.5f, 0f, -0.5f, 0f }, P.Normalize(new[] { 0.2f, 0f, -0.2f, 0f }, 2, P.ChannelsMode.Unlinked, 0.5f));
+            Assert.Equal(new float[4], P.Normalize(new float[4], 2, P.ChannelsMode.Linked, 0.5f));
 
             // 300 loud, 400 silent, 300 loud: the silence goes, less the 10 ms window's reach.
             float[] gap = new float[1000];
