@@ -29,6 +29,11 @@ namespace Norvevik.Tests
                     Assert.Equal("Fight", categories.CurrentSelectCategoryName);
                     Assert.Equal(2, PatchInfo.CurrentCategory);
 
+                    // Before a sound is chosen the export shortcuts do nothing, as their dark buttons.
+                    foreach (Keys key in new[] { Keys.W, Keys.G, Keys.E })
+                        User.Key(form, Keys.Control | key);
+                    Assert.Null(TestSupport.Field<Patch>(form, "m_patch"));
+
                     // Hovering a sound draws its hover image in its slot.
                     Point combo = User.Inside(form, Color.FromArgb(0, 2, 0));
                     User.Move(form, combo);
