@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Norvevik.Forms;
 using Norvevik.Managing;
 using Xunit;
@@ -99,6 +100,14 @@ namespace Norvevik.Tests
                 Assert.Equal(3u, restarted.NumVariations);
                 Assert.False(Program.Settings.AnimationEnabled);
                 Assert.False(restarted.AnimationEnabled);
+
+                // Without a stored exporter the one in force stays, and the other values are read.
+                using (RegistryKey paths = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Cylerel\DSP Anime\Settings\Paths", true))
+                    paths.DeleteValue("DefaultExporter");
+                restarted.NumVariations = 7;
+                restarted.Read();
+                Assert.Equal(Settings.Exporter.FMOD, restarted.DefaultExporter);
+                Assert.Equal(3u, restarted.NumVariations);
             }
             finally
             {
