@@ -41,7 +41,7 @@ namespace Norvevik.Tests
         public void EachFormatReadsBackAsNormalisedStereoOfThePatchDuration()
         {
             Program.Settings.NumVariations = 1;
-            foreach (string ext in new[] { ".wav", ".aif", ".flac", ".mp3", ".ogg", ".raw" })
+            foreach (string ext in new[] { ".wav", ".aif", ".aiff", ".flac", ".mp3", ".ogg", ".raw" })
             {
                 string file = Path.Combine(m_folder, "sound" + ext);
                 Saving(m_form, file, () => Menu(m_form, "ExportAudio"));
