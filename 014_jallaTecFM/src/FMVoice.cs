@@ -37,11 +37,10 @@ namespace jallaTec.FM
         float m_feedback;
 
         /// <summary>
-        /// This is static, so every FMVoice shares one patch and its envelopes. Init on any
-        /// instance replaces the patch for all of them, and every voice that ticks the envelopes
-        /// advances the same envelope state.
+        /// The patch from this voice's Init. Voices of the same patch share its envelopes, so
+        /// every voice that ticks them advances the same envelope state.
         /// </summary>
-        static FMPatch m_patch = null;
+        FMPatch m_patch = null;
 
         /// <summary>
         /// Pan-law level in dB at the centre position, read once when m_panScale is initialised.
@@ -241,7 +240,7 @@ namespace jallaTec.FM
                             ret = amp1 * modIndex1 * (float)Math.Sin(finalFreq1 * pi + amp2 * modIndex2 * (float)Math.Sin(finalFreq2 * pi)) + amp3 * modIndex3 * (float)Math.Sin(finalFreq3 * pi + amp4 * modIndex4 * (float)Math.Sin(finalFreq4 * pi + amp5 * modIndex5 * (float)Math.Sin(finalFreq5 * pi + m_feedback)));
                             break;
                         case 2:
-                            m_feedback = (float)(amp2 * modIndex6 * Math.Sin(finalFreq2 * pi + feedback * m_feedback));
+                            m_feedback = (float)(amp2 * modIndex2 * Math.Sin(finalFreq2 * pi + feedback * m_feedback));
                             ret = amp1 * modIndex1 * (float)Math.Sin(finalFreq1 * pi + m_feedback) + amp3 * modIndex3 * (float)Math.Sin(finalFreq3 * pi + amp4 * modIndex4 * (float)Math.Sin(finalFreq4 * pi + amp5 * modIndex5 * (float)Math.Sin(finalFreq5 * pi + amp6 * modIndex6 * (float)Math.Sin(finalFreq6 * pi))));
                             break;
                         case 3:

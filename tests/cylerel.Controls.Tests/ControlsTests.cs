@@ -74,6 +74,12 @@ namespace cylerel.Controls.Tests
 			Assert.True(Near(b.GetPixel(350, 20), Color.Lime, 90));	// inside the region, in the region's colour
 			Assert.True(Near(b.GetPixel(350, 1), Color.Yellow));		// region background above the peaks
 			Assert.Contains(new[] { 99, 100 }, x => b.GetPixel(x, 20).R - b.GetPixel(x, 20).G > 100);	// the marker line at sample 1000
+
+			// Narrower, the 400 peaks kept from the first paint are drawn two to a pixel, and the
+			// region still starts at sample 3000, three quarters across.
+			b = Draw(display, 200, 100);
+			Assert.DoesNotContain(Enumerable.Range(100, 50), x => Near(b.GetPixel(x, 20), Color.Lime, 90));
+			Assert.Contains(Enumerable.Range(151, 49), x => Near(b.GetPixel(x, 20), Color.Lime, 90));
 		}
 
 		/// <summary>Columns where the wave (blue) reaches row 20 of 100, above 0.6.</summary>
@@ -117,6 +123,7 @@ namespace cylerel.Controls.Tests
 		{
 			SpectrogramDisplay display = new SpectrogramDisplay();
 			display.ColorPalette = new Palette(Palettes.BlackAndWhite);
+			Raise(display, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 100, 50, 360));	// no spectrogram yet: nothing to zoom
 			// 2000 Hz is half way up to the Nyquist frequency (4000 Hz).
 			display.Spectrogram = new Spectrogram(Tone(16384, 0, 2000), 256, 128, Window.WindowType.Hanning, SampleRate);
 			int frames = display.Spectrogram.Frames.Length;
@@ -132,6 +139,17 @@ namespace cylerel.Controls.Tests
 			Assert.True(display.MaxFrame - display.MinFrame < frames);
 			Assert.True(display.MinFreq > 0 && display.MaxFreq < SampleRate / 2);
 			Assert.InRange(display.MinFrame + (display.MaxFrame - display.MinFrame) / 2, frames / 2 - 2, frames / 2 + 2);
+		}
+
+		[Fact]
+		public void SpectrogramDisplayRenderer_DrawsASpectrogramBelow44100HzWithTheDefaultFrequencyRange()
+		{
+			// The default range runs up to 22050 Hz, past this spectrogram's highest bin (4000 Hz).
+			SpectrogramDisplayParameters parameters = new SpectrogramDisplayParameters();
+			parameters.Spectrogram = new Spectrogram(Tone(16384, 0, 2000), 256, 128, Window.WindowType.Hanning, SampleRate);
+			parameters.MaxFrame = parameters.Spectrogram.Frames.Length;
+			Rectangle rc = new Rectangle(0, 0, 200, 100);
+			Assert.NotNull(SpectrogramDisplayRenderer.Render(Graphics.FromImage(new Bitmap(200, 100)), ref rc, ref parameters, 1));
 		}
 
 		[Fact]

@@ -34,6 +34,7 @@ namespace cylerel.Tests
             Assert.Equal(CurveType.Polynomial, polynomial.CurveType);
             AssertParameters(Fit(polynomial, X, v => 1 - 2 * v + 0.5 * v * v), 1, -2, 0.5);
             AssertParameters(Fit(new ExponentialModel(), X, v => 2 * Math.Exp(0.3 * v)), 2, 0.3);
+            AssertParameters(Fit(new ExponentialModel(), X.Select(v => v - 0.5).ToArray(), v => 2 * Math.Exp(0.3 * v)), 2, 0.3);
             AssertParameters(Fit(new VaporPressureModel(), X, v => Math.Exp(1 - 2 / v + 0.5 * Math.Log(v))), 1, -2, 0.5);
             AssertParameters(Fit(new WeibullModel(), X, v => 5 - 4 * Math.Exp(-0.2 * Math.Pow(v, 1.5))), 5, 4, 0.2, 1.5);
             AssertParameters(Fit(new SinusoidalModel(), X.Select(v => v * 100).ToArray(), v => 3 + 2 * Math.Cos(0.002 * v + 0.3)), 3, 2, 0.002, 0.3);
@@ -90,16 +91,24 @@ namespace cylerel.Tests
             IDistribution distribution;
             DistributionParameters parameters;
 
-            float[] gauss = new Gauss().GenerateRandom(1000, new GaussParameters(100, 10));
+            // A Gauss sample whose variance equals its mean, such as (100, 10), fits Poisson(mean) as well.
+            float[] gauss = new Gauss().GenerateRandom(1000, new GaussParameters(0, 1));
             finder.Estimate(ref gauss, out distribution, out parameters);
             Assert.IsType<Gauss>(distribution);
-            Assert.InRange(((GaussParameters)parameters).Mu, 98.5f, 101.5f);
-            Assert.InRange(((GaussParameters)parameters).Sigma, 9f, 11f);
+            Assert.InRange(((GaussParameters)parameters).Mu, -0.15f, 0.15f);
+            Assert.InRange(((GaussParameters)parameters).Sigma, 0.9f, 1.1f);
 
             float[] counts = new Poisson().GenerateRandom(1000, new PoissonParameters(4));
             finder.Estimate(ref counts, out distribution, out parameters);
             Assert.IsType<Poisson>(distribution);
             Assert.InRange(((PoissonParameters)parameters).Lambda, 3.8f, 4.2f);
+
+            // Counts around 40 need the mass past x = 34, where a float Gamma(x + 1) overflows.
+            Assert.Equal(0.0629f, new Poisson().GenerateNext(40, new PoissonParameters(40)), 4);
+            counts = new Poisson().GenerateRandom(1000, new PoissonParameters(40));
+            finder.Estimate(ref counts, out distribution, out parameters);
+            Assert.IsType<Poisson>(distribution);
+            Assert.InRange(((PoissonParameters)parameters).Lambda, 39f, 41f);
 
             // The smallest non-zero value, here the first, is the histogram's unit.
             float[] data = { 0.5f, 1f, 1f, 1.5f };

@@ -53,8 +53,14 @@ namespace cylerel.Io.Metadata
 
 		public override object[] GetConstructorParameters() {
 
-			// Only the default and the range are returned, which matches the three-argument range
-			// constructor.
+			// The parameters match the constructor that ran: the value list for discrete, the
+			// step for quantized, otherwise the default and the range.
+			if(Data.RangeStyle == RangeStyle.Discreet) {
+				return new object[] { Name, Data.Default, Data.DiscreetValues };
+			}
+			if(Data.RangeStyle == RangeStyle.Quantized) {
+				return new object[] { Name, Data.Default, Data.Minimum, Data.Maximum, Data.QuantizeStep };
+			}
 			return new object[] {
 				Name,
 				Data.Default,
@@ -120,8 +126,14 @@ namespace cylerel.Io.Metadata
 
 		public override object[] GetConstructorParameters() {
 
-			// Only the default and the range are returned, which matches the three-argument range
-			// constructor.
+			// The parameters match the constructor that ran: the value list for discrete, the
+			// step for quantized, otherwise the default and the range.
+			if(Data.RangeStyle == RangeStyle.Discreet) {
+				return new object[] { Name, Data.Default, Data.DiscreetValues };
+			}
+			if(Data.RangeStyle == RangeStyle.Quantized) {
+				return new object[] { Name, Data.Default, Data.Minimum, Data.Maximum, Data.QuantizeStep };
+			}
 			return new object[] {
 				Name,
 				Data.Default,
@@ -325,7 +337,7 @@ namespace cylerel.Io.Metadata
 				else if(i == stringArray.Length - 1) {
 					Maximum = DiscreetValues[i];
 				}
-				if(i == defaultValue) {
+				if(intArray[i] == defaultValue) {
 					Default = DiscreetValues[i];
 				}
 			}
@@ -685,10 +697,7 @@ namespace cylerel.Io.Metadata
 			// The property's type needs a public parameterless constructor. The instance is filled
 			// in before it is assigned, so the owner never holds a half-initialised object.
 			object classInstance = propertyInfo.PropertyType.GetConstructor(Type.EmptyTypes).Invoke(new object[]{});
-			PropertyInfo[] propertyInfoArray = classInstance.GetType().GetProperties();
-			for(int i = 0; i < propertyInfoArray.Length; i++) {
-				SetToDefault(classInstance, propertyInfoArray[i]);
-			}
+			SetObjectToDefault(classInstance);
 			propertyInfo.SetValue(value, classInstance, null);
 		}
 
