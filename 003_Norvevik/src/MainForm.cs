@@ -495,12 +495,9 @@ namespace Norvevik
             fontStream.Read(fontData, 0, fontData.Length);
             fontStream.Close();
             fontStream.Dispose();
-            unsafe
-            {
-                m_fontMemory = Marshal.AllocCoTaskMem(fontData.Length);
-                Marshal.Copy(fontData, 0, m_fontMemory, fontData.Length);
-                m_privateFontCollection.AddMemoryFont(m_fontMemory, fontData.Length);
-            }
+            m_fontMemory = Marshal.AllocCoTaskMem(fontData.Length);
+            Marshal.Copy(fontData, 0, m_fontMemory, fontData.Length);
+            m_privateFontCollection.AddMemoryFont(m_fontMemory, fontData.Length);
         }
 
         /// <summary>
