@@ -51,10 +51,7 @@ namespace cylerel.Io {
 		/// </summary>
 		public AudioFile(System.IO.Stream stream, cylerel.Io.AudioFileInfo newFileInfo, MultichannelAdapter multichannelAdapter)
 		{
-			bool isFileStream;
-
-			isFileStream = true;
-			this.m_isWriting = isFileStream;
+			this.m_isWriting = true;
 			if (stream == null)
 			{
 				throw new System.ArgumentNullException("AudioFile::AudioFile - stream is null");
@@ -70,9 +67,9 @@ namespace cylerel.Io {
 			this.m_underlyingStream = stream;
 			this.m_fileInfo = newFileInfo;
 			newFileInfo.NumFrames = 0;
-			// isFileStream is true here. The test holds only when the stream's runtime type is
-			// exactly FileStream; a subclass does not match.
-			if (isFileStream == stream.GetType().IsAssignableFrom(typeof(System.IO.FileStream)))
+			// The test holds only when the stream's runtime type is exactly FileStream; a subclass
+			// does not match.
+			if (stream.GetType().IsAssignableFrom(typeof(System.IO.FileStream)))
 			{
 				this.m_fileInfo.FilePath = ((System.IO.FileStream) stream).Name;
 			}
@@ -103,13 +100,10 @@ namespace cylerel.Io {
 		/// </summary>
 		public virtual void Close()
 		{
-			bool flag;
-
-			flag = true;
 			this.m_underlyingStream = null;
 			// GCHandle.Free throws on an unallocated handle, so this check lets Close run more
 			// than once.
-			if (this.m_gcHandleToThis.IsAllocated == flag)
+			if (this.m_gcHandleToThis.IsAllocated)
 			{
 				this.m_gcHandleToThis.Free();
 			}

@@ -69,7 +69,6 @@ namespace cylerel.Io
 		public AudioFileRaw(System.IO.Stream stream, System.IO.FileAccess fileAccess, ReaderBehaviour readerBehaviour)
             : base(stream, new MultichannelAdapter(readerBehaviour.MultichannelBehaviour, 1, 8))
         {
-            bool completed = true;
             bool passed = false;
 
             try
@@ -101,7 +100,7 @@ namespace cylerel.Io
 				}
 				FileInfo = new AudioFileInfo(AudioFormat.Raw);
 
-                if (stream.GetType().IsAssignableFrom(typeof(System.IO.FileStream)) == completed)
+                if (stream.GetType().IsAssignableFrom(typeof(System.IO.FileStream)))
                 {
                     FileInfo.FilePath = ((System.IO.FileStream)stream).Name;
                 }
@@ -192,8 +191,6 @@ namespace cylerel.Io
         /// </summary>
         public sealed override uint Read( ref float[] audio, uint offsetInFrames, uint dataRequiredInFrames, Progress progressCallback, out bool wasCancelled)
         {
-            bool isCancelled = true;
-
             if (audio == null)
             {
                 throw new System.ArgumentNullException("AudioFileRaw::Read - audio is null");
@@ -308,7 +305,7 @@ namespace cylerel.Io
                 
             // A cancelled read returns 0 and skips the adapter step, even though samples may
             // already sit in the buffer.
-            if (wasCancelled == isCancelled)
+            if (wasCancelled)
                 return 0;
 
             // Converts the native-channel frames just read into the caller's channel layout in
@@ -331,8 +328,6 @@ namespace cylerel.Io
 		/// </summary>
 		public sealed override uint Write(float[] audio, uint numFrames, Progress progressCallback, out bool wasCancelled)
 		{
-            bool isCancelled = true;
-
 			wasCancelled=false;
 
             if (m_underlyingStream.CanWrite == false)
@@ -417,7 +412,7 @@ namespace cylerel.Io
 
             // On cancel this returns 0, although the bytes for earlier frames have already been
             // written to the stream.
-            if (wasCancelled == isCancelled)
+            if (wasCancelled)
                 return 0;
 
             if (progressCallback != null)
