@@ -300,18 +300,14 @@ namespace cylerel.Io
 		// return a new AudioFileMetadataFormatGenericAiff with sensible defaults
         public static AudioFileMetadataFormat GetMetadataAsGenericMetadataFormat (AudioFileMetadata metadata)
         {
-            // Despite its name, this flag is simply true and serves as the comparison value in the
-            // checks below.
-            bool isByteSwap = true;
-
             // A stored Aiff format is used only when it exists and is enabled; otherwise defaults
             // are returned and the metadata is left unchanged.
-            if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Aiff) == isByteSwap)
+            if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Aiff))
             {
                 // Only the metadata read here; nothing in it is changed.
                 var audioMetadataFormatAiff = metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff);
 
-                if (audioMetadataFormatAiff.Enabled == isByteSwap)
+                if (audioMetadataFormatAiff.Enabled)
                     return audioMetadataFormatAiff.GetAsGenericMetadataFormat();
             }
 			
@@ -342,9 +338,6 @@ namespace cylerel.Io
 		// appropriate.
         public static void SetMetadataUsingGenericMetadataFormat (AudioFileMetadata metadata, AudioFileMetadataFormat genericMetadataFormat)
         {
-            // As in the getter, this flag is only the constant true used for comparisons.
-            bool isByteSwap = true;
-
             // The metadata argument is not checked for null; only the generic format is.
             if (genericMetadataFormat == null)
                 throw new ArgumentNullException("AudioFileAiff::SetMetadataUsingGenericMetadataFormat - genericMetadataFormat is null");
@@ -370,7 +363,7 @@ namespace cylerel.Io
             AudioFileMetadataFormat audioMetadataFormatAiff;
 
             // Update the metadata for the same format type otherwise add a new format
-            if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Aiff) == isByteSwap)
+            if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Aiff))
             {
                 // An existing Aiff format is overwritten in place, so there is never more than one
                 // Aiff format added by this method.
@@ -455,9 +448,6 @@ namespace cylerel.Io
 
         protected sealed override void LoadMetadata ()
         {
-            // This is always true, so IsLoaded is set even when the stream held no metadata.
-            bool isSuccessful = true;
-			
             // We are about to open the metadata so...
             FileInfo.Metadata.SupportedFormatTypes = AudioFileMetadataFormatType.Aiff;
 
@@ -490,11 +480,11 @@ namespace cylerel.Io
             audioMetadataFormatAiff.LoadMetadata(m_underlyingStream);
 
             // An empty result is dropped, so a file with no metadata chunks adds no Aiff format.
-            if (audioMetadataFormatAiff.ContainsData() == isSuccessful)
+            if (audioMetadataFormatAiff.ContainsData())
 				FileInfo.Metadata.AddMetadataFormat(audioMetadataFormatAiff);
 
             // Marks the metadata as loaded whether or not any format was added.
-            FileInfo.Metadata.IsLoaded = isSuccessful;
+            FileInfo.Metadata.IsLoaded = true;
 			
             // Not reached if parsing throws, so the position is then left wherever the parser
             // stopped.
@@ -515,18 +505,16 @@ namespace cylerel.Io
         /// </summary>
         protected sealed override void SaveMetadataFileEnd ()
         {
-            bool isByteSwap = true;
-
             // We are in writing mode when close-configuring otherwise we don't want metadata handling here
-            if (m_isWriting == isByteSwap)
+            if (m_isWriting)
             {
                 // Have to test because close-configuration may happen twice
-                if (FileInfo.Metadata != null && FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Aiff) == isByteSwap)
+                if (FileInfo.Metadata != null && FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Aiff))
                 {
                     // This format is only looked up here; nothing is created when saving.
                     var audioMetadataFormatAiff = FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff);
 
-                    if (audioMetadataFormatAiff.Enabled == isByteSwap)
+                    if (audioMetadataFormatAiff.Enabled)
                     {
                         // Metadata is written straight to the raw stream that libsndfile also
                         // writes to.

@@ -215,12 +215,10 @@ namespace cylerel.Io
 		/// </summary>
 		public static AudioFileMetadataFormat GetMetadataAsGenericMetadataFormat(AudioFileMetadata metadata)
 		{
-			bool compatible =		true;
-			
 			AudioFileMetadataFormat genericMetadataFormat =		null;
 			
-			if (	metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac) == compatible &&
-				metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis) == compatible)
+			if (	metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac) &&
+				metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
 			{
 				AudioFileMetadataFormat flacFormat =		metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac);
 				AudioFileMetadataFormatVorbis vorbisFormat =	(AudioFileMetadataFormatVorbis)metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
@@ -230,26 +228,26 @@ namespace cylerel.Io
 				else
 				{
 					// Runs only when at least one of the two forms is enabled.
-					if (flacFormat.Enabled == compatible)
+					if (flacFormat.Enabled)
 						genericMetadataFormat =		flacFormat.GetAsGenericMetadataFormat();
 					else
 						genericMetadataFormat =		GenerateDefaultGenericMetadataFormat();
-					if (vorbisFormat.Enabled == compatible)
+					if (vorbisFormat.Enabled)
 						vorbisFormat.AddToGenericMetadataFormat(genericMetadataFormat);
 				}
 			}
-			else if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac) == compatible)
+			else if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac))
 			{
 				AudioFileMetadataFormat flacFormat =	metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac);
-				if (flacFormat.Enabled == compatible)
+				if (flacFormat.Enabled)
 					genericMetadataFormat =		flacFormat.GetAsGenericMetadataFormat();
 				else
 					genericMetadataFormat =		GenerateDefaultGenericMetadataFormat();
 			}
-			else if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis) == compatible)
+			else if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
 			{
 				AudioFileMetadataFormat vorbisFormat =	metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
-				if (vorbisFormat.Enabled == compatible)
+				if (vorbisFormat.Enabled)
 					genericMetadataFormat =		vorbisFormat.GetAsGenericMetadataFormat();
 				else
 					genericMetadataFormat =		GenerateDefaultGenericMetadataFormat();
@@ -272,8 +270,6 @@ namespace cylerel.Io
 		/// </summary>
 		public static void SetMetadataUsingGenericMetadataFormat(AudioFileMetadata metadata, AudioFileMetadataFormat genericMetadataFormat)
 		{
-			bool compatible =		true;
-			
 			if (genericMetadataFormat == null)
 				throw new ArgumentNullException("AudioFileFlac::SetMetadataUsingGenericMetadataFormat - genericMetadataFormat is null");
 			if (genericMetadataFormat.GetType().Name != "AudioFileMetadataFormatGenericFlac")
@@ -282,7 +278,7 @@ namespace cylerel.Io
 				throw new Exception("AudioFileFlac::SetMetadataUsingGenericMetadataFormat - genericMetadataFormat is invalid");
 			
 			AudioFileMetadataFormat flacFormat;
-			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac) == compatible)
+			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Flac))
 				flacFormat =	metadata.GetMetadataFormat(AudioFileMetadataFormatType.Flac);
 			else
 			{
@@ -295,7 +291,7 @@ namespace cylerel.Io
 			
 			// The same generic form, with its markers, is also handed to the Vorbis form.
 			AudioFileMetadataFormat vorbisFormat;
-			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis) == compatible)
+			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
 				vorbisFormat =	metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
 			else
 			{

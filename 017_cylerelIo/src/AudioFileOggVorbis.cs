@@ -211,14 +211,12 @@ namespace cylerel.Io
 		/// </summary>
 		public static AudioFileMetadataFormat GetMetadataAsGenericMetadataFormat(AudioFileMetadata metadata)
 		{
-			bool compatible =		true;
-			
 			AudioFileMetadataFormat genericMetadataFormat;
 			
-			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis) == compatible)
+			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
 			{
 				AudioFileMetadataFormat vorbisFormat =	metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
-				if (vorbisFormat.Enabled == compatible)
+				if (vorbisFormat.Enabled)
 					genericMetadataFormat =		vorbisFormat.GetAsGenericMetadataFormat();
 				else
 					genericMetadataFormat =		GenerateDefaultGenericMetadataFormat();
@@ -241,8 +239,6 @@ namespace cylerel.Io
 		/// </summary>
 		public static void SetMetadataUsingGenericMetadataFormat(AudioFileMetadata metadata, AudioFileMetadataFormat genericMetadataFormat)
 		{
-			bool compatible =		true;
-			
 			if (genericMetadataFormat == null)
 				throw new ArgumentNullException("AudioFileOggVorbis::SetMetadataUsingGenericMetadataFormat - genericMetadataFormat is null");
 			if (genericMetadataFormat.GetType().Name != "AudioFileMetadataFormatGenericOggVorbis")
@@ -251,7 +247,7 @@ namespace cylerel.Io
 				throw new Exception("AudioFileOggVorbis::SetMetadataUsingGenericMetadataFormat - genericMetadataFormat is invalid");
 			
 			AudioFileMetadataFormat vorbisFormat;
-			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis) == compatible)
+			if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Vorbis))
 				vorbisFormat =	metadata.GetMetadataFormat(AudioFileMetadataFormatType.Vorbis);
 			else
 			{

@@ -184,17 +184,15 @@ namespace cylerel.Io {
         /// </summary>
         public static AudioFileMetadataFormat GetMetadataAsGenericMetadataFormat(AudioFileMetadata metadata)
         {
-            bool tr = true;
-
             AudioFileMetadataFormat format;
 
             // A wave format that is missing or disabled gives a fresh default description, never
             // null. Callers cannot tell it apart from stored metadata whose values match the
             // defaults.
-            if ((metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Wave)) == tr) {
+            if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Wave)) {
                 format = metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave);
 
-                if ((format.Enabled) == tr) {
+                if (format.Enabled) {
                     return format.GetAsGenericMetadataFormat();
                 }
                 else {
@@ -217,8 +215,6 @@ namespace cylerel.Io {
         /// </summary>
         public static void SetMetadataUsingGenericMetadataFormat(AudioFileMetadata metadata, AudioFileMetadataFormat genericMetadataFormat)
         {
-            bool tr = true;
-
             if ((genericMetadataFormat == null)) {
                 throw new System.ArgumentNullException("AudioFileWave::SetMetadataUsingGenericMetadataFormat - genericMetadataFormat is null");
             }
@@ -236,7 +232,7 @@ namespace cylerel.Io {
 
             AudioFileMetadataFormat format;
 
-            if ((metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Wave)) == tr) {
+            if (metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Wave)) {
                 format = metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave);
             }
             else {
@@ -256,7 +252,7 @@ namespace cylerel.Io {
             }
 
             // The metadata is marked loaded only after both validations pass.
-            metadata.IsLoaded = tr;
+            metadata.IsLoaded = true;
         }
 
         public sealed override void SetMetadataUsingGenericMetadataFormat(AudioFileMetadataFormat genericMetadataFormat)
@@ -286,8 +282,6 @@ namespace cylerel.Io {
 
         protected sealed override void LoadMetadata()
         {
-            bool tr = true;
-
             // This is set before any argument check, so it has already changed when a check below
             // throws.
             FileInfo.Metadata.SupportedFormatTypes = AudioFileMetadataFormatType.Wave;
@@ -329,13 +323,13 @@ namespace cylerel.Io {
             // A wave format is added only when the file holds some metadata. Files without any
             // leave the metadata with no wave format, and the generic getter then falls back to
             // the defaults.
-            if ((format.ContainsData()) == tr) {
+            if (format.ContainsData()) {
                 FileInfo.Metadata.AddMetadataFormat(format);
             }
 
             // This is set even when nothing was found, so an absence of metadata still counts as
             // loaded.
-            FileInfo.Metadata.IsLoaded = tr;
+            FileInfo.Metadata.IsLoaded = true;
 
             m_underlyingStream.Position = oldPosition;
         }
@@ -346,18 +340,16 @@ namespace cylerel.Io {
 
         protected sealed override void SaveMetadataFileEnd()
         {
-            bool tr = true;
-
             // Metadata is written only at the end of a file opened for writing, and only when a
             // wave format exists and is enabled. Otherwise the file gets no metadata from here.
-            if (m_isWriting == tr) {
+            if (m_isWriting) {
                 if (FileInfo.Metadata != null) {
-                    if ((FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Wave)) == tr) {
+                    if (FileInfo.Metadata.ContainsMetadataFormat(AudioFileMetadataFormatType.Wave)) {
                         AudioFileMetadataFormat format;
 
                         format = FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave);
 
-                        if ((format.Enabled) == tr) {
+                        if (format.Enabled) {
                             System.IO.Stream stream;
 
                             stream = m_underlyingStream;
