@@ -43,13 +43,12 @@ namespace cylerel.Io.Metadata
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
-			bool flag = true;
 			// A null value yields null rather than an exception.
 			if (value == null)
 			{
 				return null;
 			}
-			if (value.GetType().IsAssignableFrom(typeof(AudioFileMetadataFormat)) == flag)
+			if (value.GetType().IsAssignableFrom(typeof(AudioFileMetadataFormat)))
 			{
 				return null;
 			}
@@ -60,12 +59,11 @@ namespace cylerel.Io.Metadata
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 		{
-			bool flag = true;
 			if (value == null)
 			{
 				return null;
 			}
-			if (value.GetType().IsAssignableFrom(typeof(AudioFileMetadataFormat)) == flag)
+			if (value.GetType().IsAssignableFrom(typeof(AudioFileMetadataFormat)))
 			{
 				return null;
 			}

@@ -740,7 +740,6 @@ namespace cylerel.Io.Metadata
 		/// </summary>
 		private static AudioFileMetadataFormatWave AiffToWave(AudioFileMetadataFormatAiff Source)
 		{
-			bool done = true;
 			AudioFileMetadataFormatWave destination = new AudioFileMetadataFormatWave();
 			if (Source != null)
 			{
@@ -845,7 +844,7 @@ namespace cylerel.Io.Metadata
 									end_loop = Source.AiffMarkers[i].SampleOffset;
 									loop_end_set = true;
 								}
-								if (loop_begin_set == true && loop_end_set == done)
+								if (loop_begin_set && loop_end_set)
 								{
 									break;
 								}
@@ -853,7 +852,7 @@ namespace cylerel.Io.Metadata
 
 							// A loop is written only when both of its marker ids resolve to
 							// existing markers. A half-defined loop is dropped.
-							if (loop_begin_set == true && loop_end_set == done)
+							if (loop_begin_set && loop_end_set)
 							{
 								// Both the sustain loop and the release loop go into the first
 								// sampler chunk, which is created on demand.
@@ -912,13 +911,13 @@ namespace cylerel.Io.Metadata
 									end_loop = Source.AiffMarkers[i].SampleOffset;
 									loop_end_set = true;
 								}
-								if (loop_begin_set == true && loop_end_set == done)
+								if (loop_begin_set && loop_end_set)
 								{
 									break;
 								}
 							}
 
-							if (loop_begin_set == true && loop_end_set == done)
+							if (loop_begin_set && loop_end_set)
 							{
 								if (destination.SamplerChunks.Count == 0)
 								{
@@ -1594,7 +1593,6 @@ namespace cylerel.Io.Metadata
 		/// </summary>
 		private static AudioFileMetadataFormatAiff WaveToAiff(AudioFileMetadataFormatWave Source)
 		{
-			bool done = true;
 			AudioFileMetadataFormatAiff destination = new AudioFileMetadataFormatAiff();
 			if (Source != null)
 			{
@@ -1695,7 +1693,7 @@ namespace cylerel.Io.Metadata
 							break;
 						}
 					}
-					if (sustain_loop_set == done && release_loop_set == done)
+					if (sustain_loop_set && release_loop_set)
 					{
 						break;
 					}

@@ -208,36 +208,34 @@ namespace cylerel.Io.Metadata
 		/// </summary>
 		public bool ContainsData()
 		{
-			const bool isTrue = true;
-
 			if (_cuePoints != null && _cuePoints.Count > 0)
 			{
-				return isTrue;
+				return true;
 			}
 
 			if (_listInfos != null && _listInfos.Count > 0)
 			{
-				return isTrue;
+				return true;
 			}
 			
 			if (_samplerChunks != null && _samplerChunks.Count > 0)
 			{
-				return isTrue;
+				return true;
 			}
-			if (_instrument.IsSet == isTrue)
+			if (_instrument.IsSet)
 			{
-				return isTrue;
+				return true;
 			}
 			if (_userDataChunks != null && _userDataChunks.Count > 0)
 			{
-				return isTrue;
+				return true;
 			}
 			if (_broadcastExtension.State == PropertySetState.IsSet)
 			{
-				return isTrue;
+				return true;
 			}
 
-			return !isTrue;
+			return false;
 		}
 
 		[AudioFileMetadataList(
@@ -1235,8 +1233,6 @@ namespace cylerel.Io.Metadata
 		/// </summary>
 		internal override AudioFileMetadataFormat GetAsGenericMetadataFormat()
 		{
-			const bool propTrue = true;
-
 			AudioFileMetadataFormat genericMetadataFormat;
 
 			genericMetadataFormat = AudioFileWave.GenerateDefaultGenericMetadataFormat();
@@ -1244,25 +1240,25 @@ namespace cylerel.Io.Metadata
 			string listInfoValue;
 
 			listInfoValue = GetListInfoValue(AudioFileMetadataFormatWave.IartId);
-			if (genericMetadataFormat.PropertyExists("Artist") == propTrue)
+			if (genericMetadataFormat.PropertyExists("Artist"))
 			{
 				genericMetadataFormat.SetPropertyValue("Artist", listInfoValue, listInfoValue != "" ? PropertySetState.IsSet : PropertySetState.NotSet);
 			}
 
 			listInfoValue = GetListInfoValue(AudioFileMetadataFormatWave.InamId);
-			if (genericMetadataFormat.PropertyExists("Title") == propTrue)
+			if (genericMetadataFormat.PropertyExists("Title"))
 			{
 				genericMetadataFormat.SetPropertyValue("Title", listInfoValue, listInfoValue != "" ? PropertySetState.IsSet : PropertySetState.NotSet);
 			}
 
 			listInfoValue = GetListInfoValue(AudioFileMetadataFormatWave.IcrdId);
-			if (genericMetadataFormat.PropertyExists("Date") == propTrue)
+			if (genericMetadataFormat.PropertyExists("Date"))
 			{
 				genericMetadataFormat.SetPropertyValue("Date", listInfoValue, listInfoValue != "" ? PropertySetState.IsSet : PropertySetState.NotSet);
 			}
 
 			listInfoValue = GetListInfoValue(AudioFileMetadataFormatWave.IcmtId);
-			if (genericMetadataFormat.PropertyExists("Comment") == propTrue)
+			if (genericMetadataFormat.PropertyExists("Comment"))
 			{
 				genericMetadataFormat.SetPropertyValue("Comment", listInfoValue, listInfoValue != "" ? PropertySetState.IsSet : PropertySetState.NotSet);
 			}
@@ -1338,7 +1334,7 @@ namespace cylerel.Io.Metadata
 				rootNote = this._samplerChunks[0].MidiUnityNote;
 				rootNoteFound = true;
 			}
-			if (genericMetadataFormat.PropertyExists("RootNote") == propTrue)
+			if (genericMetadataFormat.PropertyExists("RootNote"))
 			{
 				genericMetadataFormat.SetPropertyValue("RootNote", rootNote, rootNoteFound ? PropertySetState.IsSet : PropertySetState.NotSet);
 			}

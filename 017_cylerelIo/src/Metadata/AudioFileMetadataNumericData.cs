@@ -78,13 +78,11 @@ namespace cylerel.Io.Metadata
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Validate(object value)
         {
-            bool isValidType = true;
-
             if ((value.GetType() == typeof(T)))
             {
                 T t = (T)value;
             }
-            else if ((value.GetType().IsGenericType == isValidType) && (value.GetType().GetGenericTypeDefinition() == typeof(AudioFileMetadataValue<>)) &&
+            else if ((value.GetType().IsGenericType) && (value.GetType().GetGenericTypeDefinition() == typeof(AudioFileMetadataValue<>)) &&
                      (value.GetType().GetGenericArguments()[0] == typeof(T)))
             {
                 {
