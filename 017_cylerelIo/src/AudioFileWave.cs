@@ -288,15 +288,11 @@ namespace cylerel.Io {
 
             AudioFileMetadataFormatWave format;
 
-            System.IO.Stream stream;
-
-            stream = m_underlyingStream;
-
-            if (stream == null) {
+            if (m_underlyingStream == null) {
                 throw new System.ArgumentNullException("AudioFileWave::LoadMetadata - stream is null");
             }
 
-            if (!stream.CanRead) {
+            if (!m_underlyingStream.CanRead) {
                 throw new System.ArgumentException("AudioFileWave::LoadMetadata - stream must be readable");
             }
 
@@ -350,13 +346,9 @@ namespace cylerel.Io {
                         format = FileInfo.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave);
 
                         if (format.Enabled) {
-                            System.IO.Stream stream;
-
-                            stream = m_underlyingStream;
-
                             // The metadata is written straight to the underlying stream, using the
                             // file info for the audio properties.
-                            format.SaveMetadata(stream, FileInfo);
+                            format.SaveMetadata(m_underlyingStream, FileInfo);
                         }
                     }
                 }
