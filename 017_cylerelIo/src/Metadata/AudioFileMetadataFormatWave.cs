@@ -531,7 +531,7 @@ namespace cylerel.Io.Metadata
 							{
 								for (int c = 0; c < _cuePoints.Count; c++)
 								{
-									if ((uint)_cuePoints[c].Id == cuePointId)
+									if (_cuePoints[c].Id == cuePointId)
 									{
 										_cuePoints[c].Length = numSamples;
 										_cuePoints[c].NumRepeats = numRepeats;
@@ -1428,9 +1428,9 @@ namespace cylerel.Io.Metadata
 			{
 				if (_cuePoints[c].Position < fileInfo.NumFrames)
 				{
-					if ((uint)_cuePoints[c].Length > 0)
+					if (_cuePoints[c].Length > 0)
 					{
-						if ((uint)_cuePoints[c].NumRepeats > 0)
+						if (_cuePoints[c].NumRepeats > 0)
 						{
 							numPlistRows++;
 						}
@@ -1457,9 +1457,9 @@ namespace cylerel.Io.Metadata
 				{
 					if (_cuePoints[c].Position < fileInfo.NumFrames)
 					{
-						if ((uint)_cuePoints[c].Length != 0)
+						if (_cuePoints[c].Length != 0)
 						{
-							if ((uint)_cuePoints[c].NumRepeats != 0)
+							if (_cuePoints[c].NumRepeats != 0)
 							{
 								binWriter.Write(_cuePoints[c].Id);
 								numSamples = _cuePoints[c].Length;
@@ -1685,7 +1685,7 @@ namespace cylerel.Io.Metadata
 				int numBytes = WriteString(stream, li.Value, out addedStringPaddingByte);
 				endPos = stream.Position;
 				stream.Seek(numBytesPos, SeekOrigin.Begin);
-				binWriter.Write((int)numBytes);
+				binWriter.Write(numBytes);
 				stream.Seek(endPos, SeekOrigin.Begin);
 				size += (addedStringPaddingByte == true ? 1 : 0) + numBytes + 4;
 			}
@@ -1990,7 +1990,7 @@ namespace cylerel.Io.Metadata
 
 			endPos = stream.Position;
 			stream.Seek(sizePos, SeekOrigin.Begin);
-			binWriter.Write((int)newSize - 8);
+			binWriter.Write(newSize - 8);
 			stream.Seek(endPos, SeekOrigin.Begin);
 			return newSize;
 		}
@@ -2868,7 +2868,7 @@ namespace cylerel.Io.Metadata
 			public uint Id
 			{
 				get { return _id; }
-				set { _id = (UInt32) value; }
+				set { _id = value; }
 			}
 
 			public Byte[] Data
