@@ -199,12 +199,19 @@ namespace Norvevik.Tests
         {
             var shown = new List<string>();
             int next = 0;
-            Form last = null;
+            Form last = null, seen = null;
             using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
             {
                 timer.Tick += (s, e) =>
                 {
                     Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                    // A window counts once it stays on top for two ticks, so the one under a dialog
+                    // that closes just before the next opens is not taken for a new window.
+                    if (top != seen)
+                    {
+                        seen = top;
+                        return;
+                    }
                     if (top == null || top == last) return;
                     last = top;
                     shown.Add(top.Text + ": " + string.Join(" ", Labels(top)));
