@@ -52,21 +52,7 @@ namespace cylerel.Io.Metadata
 		} //Continuous range of approved numeric values
 
 		public override object[] GetConstructorParameters() {
-
-			// The parameters match the constructor that ran: the value list for discrete, the
-			// step for quantized, otherwise the default and the range.
-			if(Data.RangeStyle == RangeStyle.Discreet) {
-				return new object[] { Name, Data.Default, Data.DiscreetValues };
-			}
-			if(Data.RangeStyle == RangeStyle.Quantized) {
-				return new object[] { Name, Data.Default, Data.Minimum, Data.Maximum, Data.QuantizeStep };
-			}
-			return new object[] {
-				Name,
-				Data.Default,
-				Data.Minimum,
-				Data.Maximum
-			};
+			return this.Data.GetConstructorParameters(this.Name);
 		}
 
 		[return:MarshalAs(UnmanagedType.U1)]
@@ -125,21 +111,7 @@ namespace cylerel.Io.Metadata
 		} //Continuous range of approved numeric values
 
 		public override object[] GetConstructorParameters() {
-
-			// The parameters match the constructor that ran: the value list for discrete, the
-			// step for quantized, otherwise the default and the range.
-			if(Data.RangeStyle == RangeStyle.Discreet) {
-				return new object[] { Name, Data.Default, Data.DiscreetValues };
-			}
-			if(Data.RangeStyle == RangeStyle.Quantized) {
-				return new object[] { Name, Data.Default, Data.Minimum, Data.Maximum, Data.QuantizeStep };
-			}
-			return new object[] {
-				Name,
-				Data.Default,
-				Data.Minimum,
-				Data.Maximum
-			};
+			return this.Data.GetConstructorParameters(this.Name);
 		}
 
 		[return:MarshalAs(UnmanagedType.U1)]

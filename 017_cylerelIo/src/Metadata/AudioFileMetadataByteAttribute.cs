@@ -37,14 +37,7 @@ namespace cylerel.Io.Metadata
         /// </summary>
         public override object[] GetConstructorParameters()
         {
-            if (this.Data.RangeStyle == RangeStyle.Discreet)
-                return new object[3] { this.Name, this.Data.Default, this.Data.DiscreetValues };
-            if (this.Data.RangeStyle == RangeStyle.Quantized)
-                return new object[5] { this.Name, this.Data.Default, this.Data.Minimum, this.Data.Maximum, this.Data.QuantizeStep };
-            return new object[4] {  this.Name, 
-                                                   this.Data.Default, 
-                                                   this.Data.Minimum, 
-                                                   this.Data.Maximum };
+            return this.Data.GetConstructorParameters(this.Name);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -25,6 +25,20 @@ namespace cylerel.Io.Metadata
         public T [] DiscreetValues { get { return discreetValues; } set { this.discreetValues = value; } }
         public T QuantizeStep { get { return quantizeStep; } set { this.quantizeStep = value; } }
 
+        /// <summary>
+        /// The parameters of an attribute named name that match the constructor which built this
+        /// data: the value list for discrete, the step for quantized, otherwise the default and
+        /// the range.
+        /// </summary>
+        public object[] GetConstructorParameters(string name)
+        {
+            if (rangeStyle == RangeStyle.Discreet)
+                return new object[] { name, defaultValue, discreetValues };
+            if (rangeStyle == RangeStyle.Quantized)
+                return new object[] { name, defaultValue, minimum, maximum, quantizeStep };
+            return new object[] { name, defaultValue, minimum, maximum };
+        }
+
         public AudioFileMetadataNumericData(T defaultValue, T minimum, T maximum)
         {
             this.defaultValue = defaultValue;
