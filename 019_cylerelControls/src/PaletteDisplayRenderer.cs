@@ -12,7 +12,7 @@ namespace cylerel.Controls
         public static Bitmap Render(Graphics g, ref Rectangle rc, ref PaletteDisplayParameters parameters)
         {
             Bitmap bmp = new Bitmap(rc.Width, rc.Height);
-            Graphics gfx = Graphics.FromImage(bmp);
+            using Graphics gfx = Graphics.FromImage(bmp);
 
             // draw palette gradient, one vertical line per column
             Palette palette = new Palette(parameters.Palette);

@@ -23,7 +23,7 @@ namespace cylerel.Controls
             // The bitmap has the client size but is drawn in rcClient coordinates, so a client
             // rectangle with a nonzero origin shifts the drawing off the bitmap.
             Bitmap bitmap = new Bitmap(rcClient.Width, rcClient.Height);
-            Graphics gBitmap = Graphics.FromImage(bitmap);
+            using Graphics gBitmap = Graphics.FromImage(bitmap);
 
             // Enable anti-aliasing
             gBitmap.SmoothingMode = SmoothingMode.AntiAlias;

@@ -14,7 +14,7 @@ namespace cylerel.Controls
 		public static Bitmap Render(Graphics g, ref Rectangle rc, ref SpectralBandsDisplayParameters parameters)
 		{
 			Bitmap im = new Bitmap(rc.Width, rc.Height);
-			Graphics gr = Graphics.FromImage(im);
+			using Graphics gr = Graphics.FromImage(im);
 			gr.SmoothingMode = SmoothingMode.AntiAlias;
 
 			// color background

@@ -82,7 +82,7 @@ namespace cylerel.Controls
 				if (parameters.FrequencyTracks != null && !parameters.HideFrequencyTracks)
 				{
 					// initialize our graphics device
-					Graphics g = Graphics.FromImage(bitmap);
+					using Graphics g = Graphics.FromImage(bitmap);
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 					g.SmoothingMode = SmoothingMode.AntiAlias;
 					
@@ -136,7 +136,7 @@ namespace cylerel.Controls
 				// draw markers and labels
 				if (parameters.Markers != null)
 				{
-					Graphics g = Graphics.FromImage(bitmap);
+					using Graphics g = Graphics.FromImage(bitmap);
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 					g.SmoothingMode = SmoothingMode.AntiAlias;
 
@@ -203,7 +203,7 @@ namespace cylerel.Controls
 
 				// create the new canvas
 				bitmap = new Bitmap(bitmapWidth, Math.Max(bitmapHeight, rc.Height));
-				Graphics g = Graphics.FromImage(bitmap);
+				using Graphics g = Graphics.FromImage(bitmap);
 
 				// create gradient brush
 				Color start = Color.Black;
