@@ -86,7 +86,8 @@ namespace cylerel.Controls
 					// The coefficient index is flipped so that coefficient 0 sits at the bottom of
 					// the image.
 					float y = (parameters.Cepstrogram.Frames[i].Magnitudes.Length - j - 1)*ymultiplier;
-					bmpGraphics.FillRectangle(new SolidBrush(palette[(int)(255 * parameters.Cepstrogram.Frames[i].Magnitudes[j])]), x, y, xmultiplier, ymultiplier);
+					using (SolidBrush cellBrush = new SolidBrush(palette[(int)(255 * parameters.Cepstrogram.Frames[i].Magnitudes[j])]))
+						bmpGraphics.FillRectangle(cellBrush, x, y, xmultiplier, ymultiplier);
 				}
 			}
 			bmpGraphics.Dispose();

@@ -20,9 +20,10 @@ namespace cylerel.Controls
             {
                 // For a width of 101, column 50 samples 50/100 = 0.5. With a width of 1 the
                 // divisor is 0, so 0/0 gives NaN.
-                gfx.DrawLine(new Pen(palette.GetColor((float)i / (float)(rc.Width - 1))), 
-                    new PointF((float)i, 0.0f), 
-                    new PointF((float)i, (float)rc.Height));
+                using (Pen pen = new Pen(palette.GetColor((float)i / (float)(rc.Width - 1))))
+                    gfx.DrawLine(pen, 
+                        new PointF((float)i, 0.0f), 
+                        new PointF((float)i, (float)rc.Height));
             }
             return bmp;
         }

@@ -227,11 +227,11 @@ namespace cylerel.Controls
                             // Selection colours take precedence over region colours when a sample
                             // lies in both.
                             if (bSelection)
-                                gBitmap.DrawLine(new Pen(parameters.SelectionParameters.SignalColor1), ppLower[pixel], ppUpper[pixel]);
+                                using (Pen pen = new Pen(parameters.SelectionParameters.SignalColor1)) gBitmap.DrawLine(pen, ppLower[pixel], ppUpper[pixel]);
                             else if (bRegion)
-                                gBitmap.DrawLine(new Pen(parameters.RegionParameters.SignalColor1), ppLower[pixel], ppUpper[pixel]);
+                                using (Pen pen = new Pen(parameters.RegionParameters.SignalColor1)) gBitmap.DrawLine(pen, ppLower[pixel], ppUpper[pixel]);
                             else
-                                gBitmap.DrawLine(new Pen(parameters.SignalColor1), ppLower[pixel], ppUpper[pixel]);
+                                using (Pen pen = new Pen(parameters.SignalColor1)) gBitmap.DrawLine(pen, ppLower[pixel], ppUpper[pixel]);
                             break;
 
                         // The gradient spans the full height, so a column's colour depends on its
@@ -306,6 +306,7 @@ namespace cylerel.Controls
                             Color c = featurePalette.GetColor(time);
                             Pen p = new Pen(c);
                             gBitmap.DrawLine(p, ppLower[pixel], ppUpper[pixel]);
+                            p.Dispose();
                             break;
                     }
                 }
@@ -372,11 +373,11 @@ namespace cylerel.Controls
                     {
                         case SignalDisplayParameters.FillingMode.Solid:
                             if (bSelection)
-                                gBitmap.DrawLine(new Pen(parameters.SelectionParameters.SignalColor1), ppLower[pixel], ppUpper[pixel]);
+                                using (Pen pen = new Pen(parameters.SelectionParameters.SignalColor1)) gBitmap.DrawLine(pen, ppLower[pixel], ppUpper[pixel]);
                             else if (bRegion)
-                                gBitmap.DrawLine(new Pen(parameters.RegionParameters.SignalColor1), ppLower[pixel], ppUpper[pixel]);
+                                using (Pen pen = new Pen(parameters.RegionParameters.SignalColor1)) gBitmap.DrawLine(pen, ppLower[pixel], ppUpper[pixel]);
                             else
-                                gBitmap.DrawLine(new Pen(parameters.SignalColor1), ppLower[pixel], ppUpper[pixel]);
+                                using (Pen pen = new Pen(parameters.SignalColor1)) gBitmap.DrawLine(pen, ppLower[pixel], ppUpper[pixel]);
                             break;
 
                         case SignalDisplayParameters.FillingMode.Gradient:
@@ -440,6 +441,7 @@ namespace cylerel.Controls
                             Color c = featurePalette.GetColor(time);
                             Pen p = new Pen(c);
                             gBitmap.DrawLine(p, ppLower[pixel], ppUpper[pixel]);
+                            p.Dispose();
                             break;
                     }
                 }

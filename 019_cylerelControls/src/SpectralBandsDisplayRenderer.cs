@@ -127,7 +127,8 @@ namespace cylerel.Controls
 			// Fill rectangles
 			if(parameters.BandFillingMode == SpectralBandsDisplayParameters.FillingMode.Solid)
 			{
-				gr.FillRectangles(new SolidBrush(parameters.BandColor), rects);
+				using (SolidBrush bandBrush = new SolidBrush(parameters.BandColor))
+					gr.FillRectangles(bandBrush, rects);
 			}
 			else
 			{
@@ -139,14 +140,16 @@ namespace cylerel.Controls
 						// height, so equal rows match across bars.
 						float k = (float)(rc.Height - 1 - j) / (float)(rc.Height - 1);
 						Color c = parameters.BandPalette.GetColor(1.0f - k);
-						gr.DrawLine(new Pen(c, 1), rects[i].Left, rc.Height - 1 - j - ymargin, rects[i].Right, rc.Height - 1 - j - ymargin);
+						using (Pen pen = new Pen(c, 1))
+							gr.DrawLine(pen, rects[i].Left, rc.Height - 1 - j - ymargin, rects[i].Right, rc.Height - 1 - j - ymargin);
 					}
 				}
 			}
 
 			// ---------------------------------------------------------------
 			// Draw rectangles borders
-			gr.DrawRectangles(new Pen(parameters.BorderColor, 1), rects);
+			using (Pen borderPen = new Pen(parameters.BorderColor, 1))
+				gr.DrawRectangles(borderPen, rects);
 
 			return im;
 		}

@@ -122,8 +122,9 @@ namespace cylerel.Controls
 						// draw point areas
 						for (int i = 0; i < points.Count; i++)
 						{
-							g.FillEllipse(new SolidBrush(parameters.FrequencyTrackPointColor), 
-								(int) points[i].X - 2, (int) points[i].Y - 2, 5, 5);
+							using (SolidBrush pointBrush = new SolidBrush(parameters.FrequencyTrackPointColor))
+								g.FillEllipse(pointBrush, 
+									(int) points[i].X - 2, (int) points[i].Y - 2, 5, 5);
 						}
 					}
 
@@ -231,7 +232,8 @@ namespace cylerel.Controls
 
 					// now we actually draw the line as a curve in the palette color
 					Color c = parameters.ColorPalette.GetColor((float) y / (float) (availableY - 1));
-					g.DrawCurve(new Pen(c), points);
+					using (Pen curvePen = new Pen(c))
+						g.DrawCurve(curvePen, points);
 				}
 
 				// draw frequency tracks if any
@@ -262,8 +264,9 @@ namespace cylerel.Controls
 						// draw point areas
 						for (int i = 0; i < track.Length; i++)
 						{
-							g.FillEllipse(new SolidBrush(parameters.FrequencyTrackPointColor), 
-								(int) transform[i].X - 2, (int) transform[i].Y - 2, 4, 4);
+							using (SolidBrush pointBrush = new SolidBrush(parameters.FrequencyTrackPointColor))
+								g.FillEllipse(pointBrush, 
+									(int) transform[i].X - 2, (int) transform[i].Y - 2, 4, 4);
 						}
 					}
 				}
