@@ -134,5 +134,20 @@ namespace cylerel.Tests
             gaussParameters.Write(ref writer);
             Assert.Equal(new byte[] { 7, 0, 0, 128, 63, 0, 0, 0, 64, 0, 0, 0 }, stream.ToArray());
         }
+
+        [Fact]
+        public void GammaSamplesAndDensityUseAFractionalShape()
+        {
+            // Variance 6 above the squared mean 2.25 gives shape 0.375, rate 0.25.
+            float[] data = { 0, 0, 0, 0, 1, 1, 3, 7 };
+            DistributionParameters parameters;
+            new Gamma().Estimate(ref data, out parameters);
+            Assert.InRange(new Gamma().GenerateRandom(20000, parameters).Average(), 1.42, 1.58);
+            Assert.InRange(new Gamma().GenerateRandom(20000, new GammaParameters(2.5f, 1f)).Average(), 2.45, 2.55);
+
+            Assert.Equal(0.2076f, new Gamma().GenerateNext(1, new GammaParameters(0.5f, 1f)), 4);
+            Assert.Equal(0.5759f, new Gamma().GenerateNext(1, new GammaParameters(2.5f, 2f)), 4);
+            Assert.Equal(0.5413f, new Gamma().GenerateNext(1, new GammaParameters(3f, 2f)), 4);
+        }
     }
 }

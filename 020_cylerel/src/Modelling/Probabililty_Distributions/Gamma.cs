@@ -19,24 +19,25 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		/// <summary>
 		/// Evaluates the gamma probability density at x
 		/// </summary>
-		/// <remarks>R is truncated to an integer</remarks>
 		public float GenerateNext(float x, DistributionParameters parameters)
 		{
 			// A null or non-gamma parameter object makes the cast null, which fails on the next
 			// line.
 			GammaParameters gammaParams = parameters as GammaParameters;
-			// R is truncated, so 2.7 is used as 2 and the density is that of an Erlang
-			// distribution.
-			int r = (int)gammaParams.R;
+			float r = gammaParams.R;
 			float alpha = gammaParams.Alpha;
 
-			// With whole r, Gamma(r) = (r-1)!, so each step multiplies by alpha*x/k instead of
-			// forming the float Gamma(r), which overflows for r above about 35.
+			// Gamma(r) = (r-1)(r-2)...(r-n) * Gamma(r-n), so each step down multiplies by alpha*x/k
+			// instead of forming the float Gamma(r), which overflows for r above about 35. A
+			// fractional part f of r (as in 2.7 or 0.5) leaves (alpha*x)^(f-1)/Gamma(f) to apply.
 			double d = (r > 0) ? alpha * Math.Exp(-alpha * x) : 0.0;
-			for (int k = 1; k < r; k++)
+			for (float k = r - 1; k > 0; k--)
 			{
 				d *= alpha * x / k;
 			}
+			float f = r - (int)r;
+			if (f > 0)
+				d *= Math.Pow(alpha * x, f - 1) / ProbabilityHelperFunctions.Gamma(f);
 			return (float)d;
 		}
 		
@@ -52,13 +53,13 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		}
 
 		/// <summary>
-		/// Sums r exponential draws of rate alpha, which gives a gamma value with integer shape r
-		/// and mean r/alpha.
+		/// Sums one exponential draw of rate alpha for each whole unit of r, plus a Gamma draw for
+		/// the fractional part of r, which gives a gamma value with shape r and mean r/alpha.
 		/// </summary>
 		public float GenerateNextRandom(DistributionParameters parameters)
 		{
 			GammaParameters gammaParams = parameters as GammaParameters;
-			int r = (int)gammaParams.R;
+			float r = gammaParams.R;
 			float alpha = gammaParams.Alpha;
 
 			if (r <= 0)
@@ -72,8 +73,22 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 			double sum = 0;
 
-			for (int i = 0; i < r; i++)
+			for (int i = 0; i < (int)r; i++)
 				sum += -Math.Log(rand.NextDouble()) * 1 / alpha;
+
+			// Johnk's method for the fractional part f: with u = U^(1/f) and v = V^(1/(1-f)) kept
+			// when u + v <= 1, an exponential draw times u/(u+v) is Gamma(f) distributed.
+			float f = r - (int)r;
+			if (f > 0)
+			{
+				double u, v;
+				do
+				{
+					u = Math.Pow(rand.NextDouble(), 1 / f);
+					v = Math.Pow(rand.NextDouble(), 1 / (1 - f));
+				} while (u + v > 1);
+				sum += -Math.Log(rand.NextDouble()) * u / (u + v) / alpha;
+			}
 
 			return (float)sum;
 		}
