@@ -123,8 +123,9 @@ namespace cylerel
             {
                 m_min = new float[numPeaksClamped];
                 m_max = new float[numPeaksClamped];
-                // For the full signal, each peak covers ceil(Length / numPeaks) samples, e.g. 1000
-                // samples and 300 peaks give 4. The final buckets may run past the data end.
+                // For the full signal, a peak covers at most ceil(Length / numPeaks) samples, e.g.
+                // 1000 samples and 300 peaks give 4; the loop below gives each peak its share of the
+                // range (3 or 4 samples here), so the last peak ends at the data end.
                 peakResolution = (uint)System.Math.Ceiling((float)(signals[0].Length) / (float)(numPeaksClamped));
                 if (offsetStart != 0 || offsetEnd != signals[0].Length)
                 {
@@ -150,8 +151,9 @@ namespace cylerel
                 float minPeak = float.MaxValue;
                 float maxPeak = float.MinValue;
                 float data = 0;
+                uint peakEnd = offsetStart + (uint)((ulong)(numPeak + 1) * (offsetEnd - offsetStart) / numPeaksClamped);
 
-                for (uint numSample = 0; numSample < peakResolution; ++numSample)
+                while (startSample < peakEnd)
                 {
                     foreach (Signal sig in signals)
                     {

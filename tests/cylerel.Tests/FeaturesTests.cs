@@ -40,6 +40,11 @@ namespace cylerel.Tests
             SignalPeaks peaks = new SignalPeaks(new Signal(data, 100), 4);
             Assert.Equal(new[] { 0f, 0f, -2f, -2f }, peaks.Min);
             Assert.Equal(new[] { 0.9f, 0.9f, -1.1f, -1.1f }, peaks.Max);
+
+            // 1000 samples over 300 peaks: the last peak holds samples 996 to 999 (values 997 to 1000).
+            peaks = new SignalPeaks(new Signal(Enumerable.Range(1, 1000).Select(i => (float)i).ToArray(), 100), 300);
+            Assert.Equal(997f, peaks.Min[299]);
+            Assert.Equal(1000f, peaks.Max[299]);
         }
     }
 }
