@@ -294,15 +294,15 @@ namespace cylerel
 
                 float result = 0;
 
-                // Copies are ranked so that the caller's arrays are not overwritten. The ref
-                // parameters are reassigned only locally.
-                x = (float[]) x.Clone();
-                y = (float[]) y.Clone();
+                // Local copies are ranked so that the caller's arrays and variables are left as
+                // they are.
+                float[] xRanks = (float[]) x.Clone();
+                float[] yRanks = (float[]) y.Clone();
 
-                Rank(ref x);
-                Rank(ref y);
+                Rank(ref xRanks);
+                Rank(ref yRanks);
                 // The Spearman coefficient is the Pearson coefficient computed on the ranks.
-                result = PearsonCoefficient(ref x, ref y);
+                result = PearsonCoefficient(ref xRanks, ref yRanks);
 
                 return result;
             }

@@ -111,6 +111,11 @@ namespace cylerel.Tests
                 Assert.InRange(acf[k] - sum * data.Length / (data.Length - k), -0.05, 0.05);
             }
             Assert.True(acf.Skip(1).Take(1000).All(v => v < acf[0] / 10));
+
+            // Ranks 1 3 2 4 against 1 2 4 3; the caller's arrays stay as given.
+            float[] a = { 0.5f, 3, 2, 4 }, b = { 10, 20, 40, 30 };
+            Assert.Equal(0.4f, Correlation.SpearmanCoefficent(ref a, ref b), 5);
+            Assert.Equal(new[] { 0.5f, 3, 2, 4 }, a);
         }
 
         [Fact]
