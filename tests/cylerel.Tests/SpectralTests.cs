@@ -36,6 +36,10 @@ namespace cylerel.Tests
             Spectrum ratio = doubled / s;
             Assert.Equal(2f, ratio.Magnitudes[128], 3);
             Assert.Equal(1024f, doubled.Magnitudes[128], 1);
+            Assert.Equal(256f, (s / 2f).Magnitudes[128], 1);
+            Assert.Equal(1024f, (ratio * s).Magnitudes[128], 1);
+            Assert.Equal(2f, ratio.Magnitudes[128], 3);
+            Assert.Equal(512f, s.Magnitudes[128], 1);
 
             // 1 Hz bins with centres at i + 0.5 Hz: the crossings of 0.6 lie at 1 and 3.75 Hz.
             Spectrum shape = new Spectrum(new[] { 0.2f, 1f, 1f, 0.8f, 0f }, new float[5]) { SampleRate = 8 };
