@@ -36,6 +36,10 @@ namespace cylerel.Tests
             Spectrum ratio = doubled / s;
             Assert.Equal(2f, ratio.Magnitudes[128], 3);
             Assert.Equal(1024f, doubled.Magnitudes[128], 1);
+            Assert.Equal(256f, (s / 2f).Magnitudes[128], 1);
+            Assert.Equal(1024f, (ratio * s).Magnitudes[128], 1);
+            Assert.Equal(2f, ratio.Magnitudes[128], 3);
+            Assert.Equal(512f, s.Magnitudes[128], 1);
 
             // 1 Hz bins with centres at i + 0.5 Hz: the crossings of 0.6 lie at 1 and 3.75 Hz.
             Spectrum shape = new Spectrum(new[] { 0.2f, 1f, 1f, 0.8f, 0f }, new float[5]) { SampleRate = 8 };
@@ -111,6 +115,11 @@ namespace cylerel.Tests
                 Assert.InRange(acf[k] - sum * data.Length / (data.Length - k), -0.05, 0.05);
             }
             Assert.True(acf.Skip(1).Take(1000).All(v => v < acf[0] / 10));
+
+            // Ranks 1 3 2 4 against 1 2 4 3; the caller's arrays stay as given.
+            float[] a = { 0.5f, 3, 2, 4 }, b = { 10, 20, 40, 30 };
+            Assert.Equal(0.4f, Correlation.SpearmanCoefficent(ref a, ref b), 5);
+            Assert.Equal(new[] { 0.5f, 3, 2, 4 }, a);
         }
 
         [Fact]
