@@ -169,6 +169,31 @@ namespace cylerel.Io.Tests
             Assert.Equal(new byte[] { 4, 5, 6 }, loaded.UserDataChunks[0].Data);
         }
 
+        // A wave file with a bext chunk of the given version and one coding history row.
+        private static MemoryStream WaveWithBroadcastExtension(short version, string description)
+        {
+            AudioFileMetadataFormatWave wave = new AudioFileMetadataFormatWave();
+            AudioFileMetadataFormatWave.BroadcastExtensionChunk bext = wave.BroadcastExtension.Value;
+            bext.Description = description;
+            bext.Version = version;
+            bext.LoudnessValue = -23f;
+            AudioFileMetadataFormatWave.BroadcastExtensionCodingHistoryRow row = new AudioFileMetadataFormatWave.BroadcastExtensionCodingHistoryRow();
+            row.Variables.Value.Add(new KeyValuePair<string, string>("A", "PCM"));
+            bext.CodingHistory.Value.Add(row);
+            wave.BroadcastExtension = new AudioFileMetadataValue<AudioFileMetadataFormatWave.BroadcastExtensionChunk>(bext, PropertySetState.IsSet);
+            return FormatTests.Write(AudioFormat.Wave, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(wave));
+        }
+
+        [Fact]
+        public void WaveBroadcastExtensionOfALaterVersionKeepsItsLayout()
+        {
+            FormatTests.Read(WaveWithBroadcastExtension(3, "Thunder"), out AudioFileInfo read);
+            AudioFileMetadataFormatWave.BroadcastExtensionChunk loaded = ((AudioFileMetadataFormatWave)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave)).BroadcastExtension.Value;
+            Assert.Equal((short)3, loaded.Version.Value);
+            Assert.Equal(-23f, loaded.LoudnessValue.Value);
+            Assert.Equal("PCM", loaded.CodingHistory.Value[0].Variables.Value[0].Value);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

@@ -1920,8 +1920,9 @@ namespace cylerel.Io.Metadata
 				binWriter.Write(stringByteArray);
 				newSize = 602 + 8;
 			}
-			else if (_broadcastExtension.Value.Version.Value == 2)
+			else if (_broadcastExtension.Value.Version.Value >= 2)
 			{
+				// Any version of 2 or above is written with the version 2 layout, as it is read.
 				binWriter.Write((Int16)_broadcastExtension.Value.Version.Value);
 				if (_broadcastExtension.Value.Umid.State == PropertySetState.IsSet)
 				{
