@@ -194,6 +194,19 @@ namespace cylerel.Io.Tests
             Assert.Equal("PCM", loaded.CodingHistory.Value[0].Variables.Value[0].Value);
         }
 
+        // Loading into a copy leaves the original's broadcast extension as it was.
+        [Fact]
+        public void CopiedWaveMetadataOwnsItsBroadcastExtension()
+        {
+            AudioFileMetadataFormatWave original = new AudioFileMetadataFormatWave();
+            original.BroadcastExtension.Value.Description = "Rain";
+            AudioFileMetadataFormatWave copy = new AudioFileMetadataFormatWave(original);
+            copy.LoadMetadata(WaveWithBroadcastExtension(2, "Thunder"));
+            Assert.Equal("Thunder", copy.BroadcastExtension.Value.Description.Value);
+            Assert.Equal("Rain", original.BroadcastExtension.Value.Description.Value);
+            Assert.Empty(original.BroadcastExtension.Value.CodingHistory.Value);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

@@ -337,9 +337,9 @@ namespace cylerel.Io.Metadata
 		}
 
 		/// <summary>
-		/// List entries are copied through their copy constructors, and the instrument is copied in
-		/// place. rhs must be exactly AudioFileMetadataFormatWave, so a subclass also fails the
-		/// GetType test.
+		/// List entries and the broadcast extension are copied through their copy constructors, and
+		/// the instrument is copied in place. rhs must be exactly AudioFileMetadataFormatWave, so a
+		/// subclass also fails the GetType test.
 		/// </summary>
 		public override AudioFileMetadataFormat op_Assign(AudioFileMetadataFormat rhs)
 		{
@@ -378,7 +378,9 @@ namespace cylerel.Io.Metadata
 					_userDataChunks.Add(new UserDataChunk(rhsUserData));
 				}
 
-				_broadcastExtension = rhsAsAudioFileMetadataFormatWave._broadcastExtension;
+				_broadcastExtension = new AudioFileMetadataValue<BroadcastExtensionChunk>(
+					new BroadcastExtensionChunk(rhsAsAudioFileMetadataFormatWave._broadcastExtension.Value),
+					rhsAsAudioFileMetadataFormatWave._broadcastExtension.State);
 			}
 			return this;
 		}
@@ -2649,7 +2651,8 @@ namespace cylerel.Io.Metadata
 					_maxTruePeakLevel = rhs._maxTruePeakLevel;
 					_maxMomentaryLoudness = rhs._maxMomentaryLoudness;
 					_maxShortTermLoudness = rhs._maxShortTermLoudness;
-					_codingHistory = rhs._codingHistory;
+					_codingHistory = new AudioFileMetadataValue<List<BroadcastExtensionCodingHistoryRow>>(
+						new List<BroadcastExtensionCodingHistoryRow>(rhs._codingHistory.Value), rhs._codingHistory.State);
 				}
 				return this;
 			}
