@@ -207,6 +207,20 @@ namespace cylerel.Io.Tests
             Assert.Empty(original.BroadcastExtension.Value.CodingHistory.Value);
         }
 
+        // An instrument chunk detuned by -50 cents, as another program writes it, is read, kept
+        // valid and saved again.
+        [Fact]
+        public void AiffKeepsANegativeDetune()
+        {
+            AudioFileMetadataFormatAiff aiff = new AudioFileMetadataFormatAiff { Instrument = new Instrument() };
+            byte[] file = FormatTests.Write(AudioFormat.Aiff, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(aiff)).ToArray();
+            file[Encoding.ASCII.GetString(file).IndexOf("INST") + 9] = unchecked((byte)-50);
+            FormatTests.Read(new MemoryStream(file), out AudioFileInfo read);
+            AudioFileMetadataFormatAiff loaded = (AudioFileMetadataFormatAiff)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff);
+            FormatTests.Read(FormatTests.Write(AudioFormat.Aiff, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(loaded)), out read);
+            Assert.Equal(-50, (sbyte)((AudioFileMetadataFormatAiff)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff)).Instrument.Detune);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

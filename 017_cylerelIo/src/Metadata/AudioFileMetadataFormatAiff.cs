@@ -696,7 +696,8 @@ namespace cylerel.Io.Metadata
                 {
                     return false;
                 }
-                if (instrument.Detune < -50 || instrument.Detune > 50)
+                // Detune holds the chunk's signed byte unsigned, as read: -50 arrives as 206.
+                if ((sbyte)instrument.Detune < -50 || (sbyte)instrument.Detune > 50)
                 {
                     return false;
                 }
