@@ -221,6 +221,14 @@ namespace cylerel.Io.Tests
             Assert.Equal(-50, (sbyte)((AudioFileMetadataFormatAiff)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff)).Instrument.Detune);
         }
 
+        [Fact]
+        public void MetadataRefusesAFormatItDoesNotSupport()
+        {
+            AudioFileMetadata metadata = new AudioFileMetadata { SupportedFormatTypes = AudioFileMetadataFormatType.Wave };
+            metadata.Formats.Add(new AudioFileMetadataFormatAiff());
+            Assert.False(metadata.Validate());
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

@@ -344,7 +344,7 @@ namespace cylerel.Io.Metadata
 			for (int index = 0; index < m_metadataFormats.Count; index++)
 			{
 				// A format passes this check if at least one of its Type bits is supported.
-				if ((m_metadataFormats[index].Type & m_supportedFormatTypes) == AudioFileMetadataFormatType.None)
+				if ((m_metadataFormats[index].Type & m_supportedFormatTypes) == 0)
 				{
 					return false;
 				}
