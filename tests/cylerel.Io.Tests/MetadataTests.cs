@@ -229,6 +229,15 @@ namespace cylerel.Io.Tests
             Assert.False(metadata.Validate());
         }
 
+        [Fact]
+        public void DiscreteNumericFieldsAcceptTheirListedValues()
+        {
+            AudioFileMetadataUInt32Attribute rate = new AudioFileMetadataUInt32Attribute("Rate", 44100u, new uint[] { 44100u, 48000u });
+            Assert.True(rate.Validate(48000u));
+            Assert.True(rate.Validate((AudioFileMetadataValue<uint>)48000u));
+            Assert.False(rate.Validate(22050u));
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

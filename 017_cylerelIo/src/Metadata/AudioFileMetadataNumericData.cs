@@ -111,7 +111,7 @@ namespace cylerel.Io.Metadata
                         else
                         {
                             {
-                                T v = sv.Value;
+                                value = sv.Value;
                             }
                         }
                     }
@@ -122,9 +122,9 @@ namespace cylerel.Io.Metadata
                 return false;
             }
 
-            // A type match passes for Continuous and Quantized styles and fails for Discreet, with
-            // no range, step or list check.
-            return (rangeStyle != RangeStyle.Discreet) ? true : false;
+            // A type match passes for Continuous and Quantized styles, with no range or step check;
+            // Discreet passes only a value in its list.
+            return (rangeStyle != RangeStyle.Discreet) ? true : Array.IndexOf(discreetValues, (T)value) >= 0;
         }
     }
 }
