@@ -238,6 +238,12 @@ namespace cylerel.Io.Tests
             Assert.False(rate.Validate(22050u));
         }
 
+        [Fact]
+        public void CommercialFrameWithoutLogoCopies()
+        {
+            Assert.Null(new Commercial(new Commercial()).Logo);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]

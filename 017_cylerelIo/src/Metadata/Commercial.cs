@@ -15,8 +15,7 @@ namespace cylerel.Io.Metadata
         }
         /// <summary>
         /// Copies the strings and the ReceivedAs value, then clones the logo bytes into a new array
-        /// so the logo is not shared. rhs.Logo must not be null, even when there is no logo, or
-        /// reading Length throws; an empty array is fine. Returns this.
+        /// so the logo is not shared; a null logo (no logo) stays null. Returns this.
         /// </summary>
         public Commercial op_Assign(Commercial rhs)
         {
@@ -30,8 +29,8 @@ namespace cylerel.Io.Metadata
                 m_SellerName = rhs.m_SellerName;
                 m_Description = rhs.m_Description;
                 m_MimeType = rhs.m_MimeType;
-                m_Logo = new byte[rhs.m_Logo.Length];
-                rhs.m_Logo.CopyTo(m_Logo, 0);
+                m_Logo = rhs.m_Logo == null ? null : new byte[rhs.m_Logo.Length];
+                rhs.m_Logo?.CopyTo(m_Logo, 0);
             }
             return this;
         }
