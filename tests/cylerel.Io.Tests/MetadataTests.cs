@@ -169,6 +169,81 @@ namespace cylerel.Io.Tests
             Assert.Equal(new byte[] { 4, 5, 6 }, loaded.UserDataChunks[0].Data);
         }
 
+        // A wave file with a bext chunk of the given version and one coding history row.
+        private static MemoryStream WaveWithBroadcastExtension(short version, string description)
+        {
+            AudioFileMetadataFormatWave wave = new AudioFileMetadataFormatWave();
+            AudioFileMetadataFormatWave.BroadcastExtensionChunk bext = wave.BroadcastExtension.Value;
+            bext.Description = description;
+            bext.Version = version;
+            bext.LoudnessValue = -23f;
+            AudioFileMetadataFormatWave.BroadcastExtensionCodingHistoryRow row = new AudioFileMetadataFormatWave.BroadcastExtensionCodingHistoryRow();
+            row.Variables.Value.Add(new KeyValuePair<string, string>("A", "PCM"));
+            bext.CodingHistory.Value.Add(row);
+            wave.BroadcastExtension = new AudioFileMetadataValue<AudioFileMetadataFormatWave.BroadcastExtensionChunk>(bext, PropertySetState.IsSet);
+            return FormatTests.Write(AudioFormat.Wave, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(wave));
+        }
+
+        [Fact]
+        public void WaveBroadcastExtensionOfALaterVersionKeepsItsLayout()
+        {
+            FormatTests.Read(WaveWithBroadcastExtension(3, "Thunder"), out AudioFileInfo read);
+            AudioFileMetadataFormatWave.BroadcastExtensionChunk loaded = ((AudioFileMetadataFormatWave)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Wave)).BroadcastExtension.Value;
+            Assert.Equal((short)3, loaded.Version.Value);
+            Assert.Equal(-23f, loaded.LoudnessValue.Value);
+            Assert.Equal("PCM", loaded.CodingHistory.Value[0].Variables.Value[0].Value);
+        }
+
+        // Loading into a copy leaves the original's broadcast extension as it was.
+        [Fact]
+        public void CopiedWaveMetadataOwnsItsBroadcastExtension()
+        {
+            AudioFileMetadataFormatWave original = new AudioFileMetadataFormatWave();
+            original.BroadcastExtension.Value.Description = "Rain";
+            AudioFileMetadataFormatWave copy = new AudioFileMetadataFormatWave(original);
+            copy.LoadMetadata(WaveWithBroadcastExtension(2, "Thunder"));
+            Assert.Equal("Thunder", copy.BroadcastExtension.Value.Description.Value);
+            Assert.Equal("Rain", original.BroadcastExtension.Value.Description.Value);
+            Assert.Empty(original.BroadcastExtension.Value.CodingHistory.Value);
+        }
+
+        // An instrument chunk detuned by -50 cents, as another program writes it, is read, kept
+        // valid and saved again.
+        [Fact]
+        public void AiffKeepsANegativeDetune()
+        {
+            AudioFileMetadataFormatAiff aiff = new AudioFileMetadataFormatAiff { Instrument = new Instrument() };
+            byte[] file = FormatTests.Write(AudioFormat.Aiff, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(aiff)).ToArray();
+            file[Encoding.ASCII.GetString(file).IndexOf("INST") + 9] = unchecked((byte)-50);
+            FormatTests.Read(new MemoryStream(file), out AudioFileInfo read);
+            AudioFileMetadataFormatAiff loaded = (AudioFileMetadataFormatAiff)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff);
+            FormatTests.Read(FormatTests.Write(AudioFormat.Aiff, FormatTests.Tone(2, 4410), setUp: info => info.Metadata.AddMetadataFormat(loaded)), out read);
+            Assert.Equal(-50, (sbyte)((AudioFileMetadataFormatAiff)read.Metadata.GetMetadataFormat(AudioFileMetadataFormatType.Aiff)).Instrument.Detune);
+        }
+
+        [Fact]
+        public void MetadataRefusesAFormatItDoesNotSupport()
+        {
+            AudioFileMetadata metadata = new AudioFileMetadata { SupportedFormatTypes = AudioFileMetadataFormatType.Wave };
+            metadata.Formats.Add(new AudioFileMetadataFormatAiff());
+            Assert.False(metadata.Validate());
+        }
+
+        [Fact]
+        public void DiscreteNumericFieldsAcceptTheirListedValues()
+        {
+            AudioFileMetadataUInt32Attribute rate = new AudioFileMetadataUInt32Attribute("Rate", 44100u, new uint[] { 44100u, 48000u });
+            Assert.True(rate.Validate(48000u));
+            Assert.True(rate.Validate((AudioFileMetadataValue<uint>)48000u));
+            Assert.False(rate.Validate(22050u));
+        }
+
+        [Fact]
+        public void CommercialFrameWithoutLogoCopies()
+        {
+            Assert.Null(new Commercial(new Commercial()).Logo);
+        }
+
         [Theory]
         [InlineData(AudioFormat.Flac, AudioFormat.Mp3)]
         [InlineData(AudioFormat.Mp3, AudioFormat.OggVorbis)]
