@@ -239,9 +239,20 @@ namespace cylerel.Io.Tests
         }
 
         [Fact]
-        public void CommercialFrameWithoutLogoCopies()
+        public void Id3v2FramesWithoutTheirBytesCopy()
         {
             Assert.Null(new Commercial(new Commercial()).Logo);
+            Assert.Null(new AudioEncryption(new AudioEncryption()).Data);
+            Assert.Null(new EncapsulatedObject(new EncapsulatedObject()).Data);
+            Assert.Null(new EncryptionMethodRegistration(new EncryptionMethodRegistration()).EncryptionData);
+            Assert.Null(new GroupIdentificationRegistration(new GroupIdentificationRegistration()).GroupDependentData);
+            Assert.Null(new LinkedInformation(new LinkedInformation()).IdAndAdditionalData);
+            Assert.Null(new PictureId3v2(new PictureId3v2()).Data);
+            Assert.Null(new PlayCounter(new PlayCounter()).Count);
+            Assert.Null(new Popularimeter(new Popularimeter()).Count);
+            Assert.Null(new PrivateFrame(new PrivateFrame()).PrivateData);
+            Assert.Null(new SignatureFrame(new SignatureFrame()).Signature);
+            Assert.Null(new UniqueFileIdentifier(new UniqueFileIdentifier()).Data);
         }
 
         [Theory]

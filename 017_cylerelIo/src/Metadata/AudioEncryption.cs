@@ -15,7 +15,7 @@ namespace cylerel.Io.Metadata
         }
         /// <summary>
         /// Copies the owner and preview values, and clones the data bytes into a new array so the
-        /// copy owns them. rhs.Data must not be null, or reading Length throws. Returns this.
+        /// copy owns them; a null Data stays null. Returns this.
         /// </summary>
         public AudioEncryption op_Assign(AudioEncryption rhs)
         {
@@ -24,8 +24,8 @@ namespace cylerel.Io.Metadata
                 m_OwnerIdentifier = rhs.m_OwnerIdentifier;
                 m_PreviewStart = rhs.m_PreviewStart;
                 m_PreviewLength = rhs.m_PreviewLength;
-                m_Data = new byte[rhs.m_Data.Length];
-                rhs.m_Data.CopyTo(m_Data, 0);
+                m_Data = rhs.m_Data == null ? null : new byte[rhs.m_Data.Length];
+                rhs.m_Data?.CopyTo(m_Data, 0);
             }
             return this;
         }

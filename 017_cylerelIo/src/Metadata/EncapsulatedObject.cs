@@ -15,7 +15,7 @@ namespace cylerel.Io.Metadata
         }
         /// <summary>
         /// Copies the strings and clones the data bytes into a new array, so the copy owns its own
-        /// bytes. rhs.Data must not be null, or reading Length throws. Returns this; assigning an
+        /// bytes; a null Data stays null. Returns this; assigning an
         /// instance to itself changes nothing.
         /// </summary>
         public EncapsulatedObject op_Assign(EncapsulatedObject rhs)
@@ -26,8 +26,8 @@ namespace cylerel.Io.Metadata
                 m_MimeType = rhs.m_MimeType;
                 m_Filename = rhs.m_Filename;
                 m_Description = rhs.m_Description;
-                m_Data = new byte[rhs.m_Data.Length];
-                rhs.m_Data.CopyTo(m_Data, 0);
+                m_Data = rhs.m_Data == null ? null : new byte[rhs.m_Data.Length];
+                rhs.m_Data?.CopyTo(m_Data, 0);
 
             }
             return this;

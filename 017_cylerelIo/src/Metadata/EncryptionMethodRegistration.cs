@@ -14,8 +14,8 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Copies the owner and symbol, and clones the data bytes into a new array. rhs's array
-        /// must not be null, or reading Length throws. Returns this; assigning an instance to
+        /// Copies the owner and symbol, and clones the data bytes into a new array. A null
+        /// array stays null. Returns this; assigning an instance to
         /// itself changes nothing.
         /// </summary>
         public EncryptionMethodRegistration op_Assign(EncryptionMethodRegistration rhs)
@@ -24,8 +24,8 @@ namespace cylerel.Io.Metadata
             {
                 m_OwnerIdentifier = rhs.m_OwnerIdentifier;
                 m_MethodSymbol = rhs.m_MethodSymbol;
-                m_EncryptionData = new byte[rhs.m_EncryptionData.Length];
-                rhs.m_EncryptionData.CopyTo(m_EncryptionData, 0);
+                m_EncryptionData = rhs.m_EncryptionData == null ? null : new byte[rhs.m_EncryptionData.Length];
+                rhs.m_EncryptionData?.CopyTo(m_EncryptionData, 0);
             }
             return this;
         }

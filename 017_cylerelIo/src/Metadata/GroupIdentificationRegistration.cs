@@ -14,8 +14,8 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Copies the owner and symbol, and clones the data bytes into a new array. rhs's array
-        /// must not be null, or reading Length throws. Returns this; assigning an instance to
+        /// Copies the owner and symbol, and clones the data bytes into a new array. A null
+        /// array stays null. Returns this; assigning an instance to
         /// itself changes nothing.
         /// </summary>
         public GroupIdentificationRegistration op_Assign(GroupIdentificationRegistration rhs)
@@ -24,8 +24,8 @@ namespace cylerel.Io.Metadata
             {
                 m_OwnerIdentifier = rhs.m_OwnerIdentifier;
                 m_GroupSymbol = rhs.m_GroupSymbol;
-                m_GroupDependentData = new byte[rhs.m_GroupDependentData.Length];
-                rhs.m_GroupDependentData.CopyTo(m_GroupDependentData, 0);
+                m_GroupDependentData = rhs.m_GroupDependentData == null ? null : new byte[rhs.m_GroupDependentData.Length];
+                rhs.m_GroupDependentData?.CopyTo(m_GroupDependentData, 0);
             }
             return this;
         }

@@ -14,8 +14,8 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Copies the identifier and URL, and clones the byte array into a new one. rhs's array
-        /// must not be null, or reading Length throws. Returns this.
+        /// Copies the identifier and URL, and clones the byte array into a new one. A null
+        /// array stays null. Returns this.
         /// </summary>
         public LinkedInformation op_Assign(LinkedInformation rhs)
         {
@@ -23,8 +23,8 @@ namespace cylerel.Io.Metadata
             {
                 m_FrameIdentifier = rhs.m_FrameIdentifier;
                 m_Url = rhs.m_Url;
-                m_IdAndAdditionalData = new byte[rhs.m_IdAndAdditionalData.Length];
-                rhs.m_IdAndAdditionalData.CopyTo(m_IdAndAdditionalData, 0);
+                m_IdAndAdditionalData = rhs.m_IdAndAdditionalData == null ? null : new byte[rhs.m_IdAndAdditionalData.Length];
+                rhs.m_IdAndAdditionalData?.CopyTo(m_IdAndAdditionalData, 0);
             }
             return this;
         }

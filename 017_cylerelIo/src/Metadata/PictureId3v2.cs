@@ -15,7 +15,7 @@ namespace cylerel.Io.Metadata
         }
         /// <summary>
         /// Copies the text fields and clones the image bytes into a new array, so neither instance
-        /// can change the other's image. rhs's image must not be null, or reading Length throws.
+        /// can change the other's image. A null image stays null.
         /// Returns this.
         /// </summary>
         public PictureId3v2 op_Assign(PictureId3v2 rhs)
@@ -26,8 +26,8 @@ namespace cylerel.Io.Metadata
                 m_MimeType = rhs.m_MimeType;
                 m_Type = rhs.m_Type;
                 m_Description = rhs.m_Description;
-                m_Image = new byte[rhs.m_Image.Length];
-                rhs.m_Image.CopyTo(m_Image, 0);
+                m_Image = rhs.m_Image == null ? null : new byte[rhs.m_Image.Length];
+                rhs.m_Image?.CopyTo(m_Image, 0);
             }
             return this;
         }

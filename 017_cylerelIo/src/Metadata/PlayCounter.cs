@@ -13,15 +13,14 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Clones the count bytes into a new array. rhs.Count must not be null, or reading Length
-        /// throws.
+        /// Clones the count bytes into a new array. A null Count stays null.
         /// </summary>
         public PlayCounter op_Assign(PlayCounter rhs)
         {
             if (this != rhs)
             {
-                m_Count = new byte[rhs.m_Count.Length];
-                rhs.m_Count.CopyTo(m_Count, 0);
+                m_Count = rhs.m_Count == null ? null : new byte[rhs.m_Count.Length];
+                rhs.m_Count?.CopyTo(m_Count, 0);
             }
             return this;
         }

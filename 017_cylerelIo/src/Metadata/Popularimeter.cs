@@ -14,8 +14,8 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Copies the string and rating, and clones the count bytes into a new array. rhs.Count
-        /// must not be null, or reading Length throws. Returns this.
+        /// Copies the string and rating, and clones the count bytes into a new array. A null
+        /// Count stays null. Returns this.
         /// </summary>
         public Popularimeter op_Assign(Popularimeter rhs)
         {
@@ -23,8 +23,8 @@ namespace cylerel.Io.Metadata
             {
                 m_EmailToUser = rhs.m_EmailToUser;
                 m_Rating = rhs.m_Rating;
-                m_Count = new byte[rhs.m_Count.Length];
-                rhs.m_Count.CopyTo(m_Count, 0);
+                m_Count = rhs.m_Count == null ? null : new byte[rhs.m_Count.Length];
+                rhs.m_Count?.CopyTo(m_Count, 0);
             }
             return this;
         }

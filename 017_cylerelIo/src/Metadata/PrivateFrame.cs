@@ -13,16 +13,16 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Clones the private bytes into a new array, so the copy owns them. rhs's array must not
-        /// be null, or reading Length throws. Returns this.
+        /// Clones the private bytes into a new array, so the copy owns them. A null array
+        /// stays null. Returns this.
         /// </summary>
         public PrivateFrame op_Assign(PrivateFrame rhs)
         {
             if (this != rhs)
             {
                 m_OwnerIdentifier = rhs.m_OwnerIdentifier;
-                m_PrivateData = new byte[rhs.m_PrivateData.Length];
-                rhs.m_PrivateData.CopyTo(m_PrivateData, 0);
+                m_PrivateData = rhs.m_PrivateData == null ? null : new byte[rhs.m_PrivateData.Length];
+                rhs.m_PrivateData?.CopyTo(m_PrivateData, 0);
             }
             return this;
         }

@@ -13,16 +13,16 @@ namespace cylerel.Io.Metadata
         {
         }
         /// <summary>
-        /// Clones the signature bytes into a new array, so the copy owns them. rhs's array must not
-        /// be null, or reading Length throws. Returns this.
+        /// Clones the signature bytes into a new array, so the copy owns them. A null array
+        /// stays null. Returns this.
         /// </summary>
         public SignatureFrame op_Assign(SignatureFrame rhs)
         {
             if (this != rhs)
             {
                 m_GroupSymbol = rhs.m_GroupSymbol;
-                m_Signature = new byte[rhs.m_Signature.Length];
-                rhs.m_Signature.CopyTo(m_Signature, 0);
+                m_Signature = rhs.m_Signature == null ? null : new byte[rhs.m_Signature.Length];
+                rhs.m_Signature?.CopyTo(m_Signature, 0);
             }
             return this;
         }

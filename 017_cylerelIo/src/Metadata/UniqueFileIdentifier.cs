@@ -22,16 +22,16 @@ namespace cylerel.Io.Metadata
         }
 
         /// <summary>
-        /// Throws if rhs or its Data is null. Self-assignment is skipped, so the array is never
-        /// replaced by a copy of itself.
+        /// Throws if rhs is null; a null Data stays null. Self-assignment is skipped, so the array
+        /// is never replaced by a copy of itself.
         /// </summary>
         public UniqueFileIdentifier op_Assign(UniqueFileIdentifier rhs)
         {
             if ((object)this != (object)rhs)
             {
                 ownerIdentifier_ = rhs.ownerIdentifier_;
-                Data = new byte[rhs.Data.Length];
-                rhs.Data.CopyTo(Data, 0);
+                Data = rhs.Data == null ? null : new byte[rhs.Data.Length];
+                rhs.Data?.CopyTo(Data, 0);
             }
             return this;
         }
