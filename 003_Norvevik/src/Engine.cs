@@ -65,7 +65,7 @@ namespace Norvevik
 				if(callbackBuffer.Length < frameCount * 2)
 					callbackBuffer = new float[frameCount * 2];
 
-				// While rendering, or with no patch, the buffer is sent out without processing.
+				// While rendering, or with no patch, silence is sent out without processing.
 				// The program's thread starts, stops and swaps voices under the same lock
 				// (MainForm StartPatch, StopPreviousPatch, KeyOn, KeyOff).
 				lock (this)
@@ -73,6 +73,10 @@ namespace Norvevik
 					if((m_patch != null) && (!m_bRendering))
 					{
 						m_patch.Process(ref callbackBuffer, 2);
+					}
+					else
+					{
+						Array.Clear(callbackBuffer, 0, callbackBuffer.Length);
 					}
 				}
 				System.Runtime.InteropServices.Marshal.Copy(callbackBuffer, 0, output, (int)frameCount * 2);

@@ -60,6 +60,41 @@ namespace Norvevik.Tests
             }
         }
 
+        [Fact]
+        public void WhileRenderingTheDeviceGetsSilenceNotTheLastBlock()
+        {
+            NorvevikSound sound = TestSupport.Category("Fight").SoundDictionay.Values.First();
+            var synths = new SynthManager();
+            synths.RegisterSynthesizers();
+            Patch patch = synths.LoadPatch(sound.Synth, sound.Data);
+            patch.Init();
+            var start = new StartVoiceParams();
+            start.StartParameters.Add("Velocity", 1.0f);
+            start.StartParameters.Add("Pitch", 0.0f);
+            patch.StartVoice(0, start);
+            var engine = new Engine { Patch = patch };
+            var time = new PortAudioSharp.PortAudio.PaStreamCallbackTimeInfo();
+            float[] played = new float[Block];
+            IntPtr output = System.Runtime.InteropServices.Marshal.AllocHGlobal(Block * 4);
+            try
+            {
+                for (int i = 0; i < 12 && played.Max(s => Math.Abs(s)) == 0; i++)
+                {
+                    engine.myPaStreamCallback(IntPtr.Zero, output, Block / 2, ref time, 0, IntPtr.Zero);
+                    System.Runtime.InteropServices.Marshal.Copy(output, played, 0, Block);
+                }
+                Assert.True(played.Max(s => Math.Abs(s)) > 0, "nothing played");
+                engine.Rendering = true;
+                engine.myPaStreamCallback(IntPtr.Zero, output, Block / 2, ref time, 0, IntPtr.Zero);
+                System.Runtime.InteropServices.Marshal.Copy(output, played, 0, Block);
+                Assert.Equal(0f, played.Max(s => Math.Abs(s)));
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(output);
+            }
+        }
+
         /// <summary>
         /// From the first sounding block after mark, the next blocks played equal the chosen
         /// sound's offline render, block by block, with the sliders' values.
