@@ -53,5 +53,18 @@ namespace Synths.Tests
             float[] data = Render("2", "5", "");
             Assert.True(ImpactsTests.Peak(data, data.Length - 20000, data.Length) > 0.05f);
         }
+
+        [Fact]
+        public void EveryLayerRecordingHasItsNameAndListEntry()
+        {
+            Patch patch = SynthLoader.Load("AmbientPatch");
+            Type sample = patch.GetType().Assembly.GetType("jallaTec.Ambient.LayerSample");
+            int recordings = ((System.Collections.IList)patch.GetType().GetField("LayersSampleData").GetValue(null)).Count;
+            // None, then one name per recording in load order: the last kitchen recording is the last.
+            Assert.Equal(recordings, (int)Enum.Parse(sample, "Ramen_Kitchen_Ambience3"));
+            Assert.Equal(recordings + 1, Enum.GetValues(sample).Length);
+            Assert.All(patch.ParameterDefinitions.FindAll(d => d.m_group.StartsWith("Layer") && d.m_name.Contains(" Sample")), d =>
+                Assert.Equal("Ramen_Kitchen_Ambience1", d.m_valueNames[(int)Enum.Parse(sample, "Ramen_Kitchen_Ambience1")]));
+        }
     }
 }

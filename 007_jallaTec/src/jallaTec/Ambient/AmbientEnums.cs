@@ -55,6 +55,7 @@ namespace jallaTec.Ambient
         Ramen_Ambience1,
         Ramen_Ambience2,
         Ramen_Ambience3,
+        Ramen_Ambience4,
         Ramen_Kitchen_Ambience1,
         Ramen_Kitchen_Ambience2,
         Ramen_Kitchen_Ambience3

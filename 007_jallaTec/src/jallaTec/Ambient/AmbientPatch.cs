@@ -129,59 +129,59 @@ namespace jallaTec.Ambient
         #region Patch Parameters
 
         /// <summary>
-        /// Layer sample list: "None" followed by 32 recording names, 33 entries in all, which is
-        /// why the range ends at 32. The same literal list is repeated on all fifteen layer sample
+        /// Layer sample list: "None" followed by 33 recording names, 34 entries in all, which is
+        /// why the range ends at 33. The same literal list is repeated on all fifteen layer sample
         /// parameters, so any change to it has to be made in every one of them.
         /// </summary>
-        [PatchParameter("L1 Sample1", "Layer1", "Global", "", ParameterType.List, 0,0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L1 Sample1", "Layer1", "Global", "", ParameterType.List, 0,0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer1Sample1
         {
             get { return m_layer1Sample1; }
             set { m_layer1Sample1 = value; }
         }
 
-        [PatchParameter("L1 Sample2", "Layer1", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L1 Sample2", "Layer1", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer1Sample2
         {
             get { return m_layer1Sample2; }
             set { m_layer1Sample2 = value; }
         }
 
-        [PatchParameter("L1 Sample3", "Layer1", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L1 Sample3", "Layer1", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer1Sample3
         {
             get { return m_layer1Sample3; }
             set { m_layer1Sample3 = value; }
         }
 
-        [PatchParameter("L1 Sample4", "Layer1", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L1 Sample4", "Layer1", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer1Sample4
         {
             get { return m_layer1Sample4; }
             set { m_layer1Sample4 = value; }
         }
 
-        [PatchParameter("L1 Sample5", "Layer1", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L1 Sample5", "Layer1", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer1Sample5
         {
             get { return m_layer1Sample5; }
@@ -222,55 +222,55 @@ namespace jallaTec.Ambient
 
         //-------------------------
 
-        [PatchParameter("L2 Sample1", "Layer2", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L2 Sample1", "Layer2", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer2Sample1
         {
             get { return m_layer2Sample1; }
             set { m_layer2Sample1 = value; }
         }
 
-        [PatchParameter("L2 Sample2", "Layer2", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L2 Sample2", "Layer2", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer2Sample2
         {
             get { return m_layer2Sample2; }
             set { m_layer2Sample2 = value; }
         }
 
-        [PatchParameter("L2 Sample3", "Layer2", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L2 Sample3", "Layer2", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer2Sample3
         {
             get { return m_layer2Sample3; }
             set { m_layer2Sample3 = value; }
         }
 
-        [PatchParameter("L2 Sample4", "Layer2", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L2 Sample4", "Layer2", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer2Sample4
         {
             get { return m_layer2Sample4; }
             set { m_layer2Sample4 = value; }
         }
 
-        [PatchParameter("L2 Sample5", "Layer2", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L2 Sample5", "Layer2", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer2Sample5
         {
             get { return m_layer2Sample5; }
@@ -300,55 +300,55 @@ namespace jallaTec.Ambient
 
         //-----------------------
 
-        [PatchParameter("L3 Sample1", "Layer3", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L3 Sample1", "Layer3", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer3Sample1
         {
             get { return m_layer3Sample1; }
             set { m_layer3Sample1 = value; }
         }
 
-        [PatchParameter("L3 Sample2", "Layer3", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L3 Sample2", "Layer3", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer3Sample2
         {
             get { return m_layer3Sample2; }
             set { m_layer3Sample2 = value; }
         }
 
-        [PatchParameter("L3 Sample3", "Layer3", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L3 Sample3", "Layer3", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer3Sample3
         {
             get { return m_layer3Sample3; }
             set { m_layer3Sample3 = value; }
         }
 
-        [PatchParameter("L3 Sample4", "Layer3", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L3 Sample4", "Layer3", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer3Sample4
         {
             get { return m_layer3Sample4; }
             set { m_layer3Sample4 = value; }
         }
 
-        [PatchParameter("L3 Sample5", "Layer3", "Global", "", ParameterType.List, 0, 0, 32, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
+        [PatchParameter("L3 Sample5", "Layer3", "Global", "", ParameterType.List, 0, 0, 33, "None", "Park-Ambience1", "Park-Ambience2", "Park-Ambience3",
             "Park-Cicadas", "Station-Ambience1", "Station-Ambience2", "Station-Ambience3", "Station-Ambience4", "Station-Ambience5", "Station-Busy1", 
             "Station-Busy2", "Station-Busy3", "Station-Busy4", "Station-Busy5","Station-Train_Cycle","School-Ambience1", "School-Ambience2", "School-Ambience3",
             "School-BlahBlah1", "School-BlahBlah2", "School-BlahBlah3", "School-BlahBlah4", "School-BlahBlah5", "Office_Ambience1", "Office_Ambience2",
-            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
+            "Office_Ambience3","Ramen_Ambience1","Ramen_Ambience2","Ramen_Ambience3","Ramen_Ambience4","Ramen_Kitchen_Ambience1","Ramen_Kitchen_Ambience2","Ramen_Kitchen_Ambience3")]
         public LayerSample Layer3Sample5
         {
             get { return m_layer3Sample5; }
@@ -1022,7 +1022,7 @@ namespace jallaTec.Ambient
                     else if (param.m_type == ParameterType.List)
                     {
                         // Draws over every list entry, including "None" at index 0. A layer sample
-                        // list has 33 entries, so the result is 0 to 32. An event sample list has
+                        // list has 34 entries, so the result is 0 to 33. An event sample list has
                         // 28 entries, giving 0 to 27. A mode list has two entries, giving 0 or 1.
                         this[index] = r.Next(param.m_valueNames.Length);
                     }
