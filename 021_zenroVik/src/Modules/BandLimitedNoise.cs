@@ -32,11 +32,11 @@ namespace zenroVik.Modules
              // Corners are capped at 22040 Hz and divided by the sample rate, since Biquad takes
              // Fc as a fraction of it. Q is 1; these filter types do not read the gain argument.
              m_lowpass = new Biquad(Biquad.Type.Lowpass,
-                 Math.Min(m_lowFrequency, 22040f) / Settings.SampleRate,
+                 Math.Min(m_highFrequency, 22040f) / Settings.SampleRate,
                  1, 1);
 
              m_highpass = new Biquad(Biquad.Type.Highpass,
-                 Math.Min(m_highFrequency, 22040f) / Settings.SampleRate,
+                 Math.Min(m_lowFrequency, 22040f) / Settings.SampleRate,
                   1, 1);
         }
 
