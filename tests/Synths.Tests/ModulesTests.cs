@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 using zenroVik;
 using zenroVik.Modules;
@@ -18,6 +19,21 @@ namespace Synths.Tests
                 power += x * x;
             }
             Assert.InRange(power / Settings.SampleRate, 0.01, 0.05);
+        }
+
+        [Fact]
+        public void AnLfoFadesInOnceOverItsPeriods()
+        {
+            // A 10 Hz saw with a fade of 0.5 s (five periods) swings fully once the fade is over.
+            var lfo = new LFO { Waveform = LFO.Shape.SawUp, Pol = LFO.Polarity.Positive, Pitch = 10, FadeIn = 0.5f };
+            float top = 0;
+            for (int i = 0; i < Settings.SampleRate; i++)
+            {
+                float x = lfo.Tick();
+                if (i > 0.6 * Settings.SampleRate)
+                    top = Math.Max(top, x);
+            }
+            Assert.True(top > 0.99f, top.ToString());
         }
     }
 }

@@ -61,6 +61,7 @@ namespace zenroVik.Modules
 
 
 		private float m_index = 0;
+		private float m_fadeIndex = 0;
 		private float m_sineIndex = 0;
 		private float m_period = 0;
 		private float m_phaseAsRatio = 0;
@@ -78,6 +79,7 @@ namespace zenroVik.Modules
 		public void Retrigger ()
 		{
 			m_index = 0;
+			m_fadeIndex = 0;
 			m_sineIndex = 0;
 			m_lastSHValue = (float)m_random.NextDouble ();
 			m_numPeriods = 0;
@@ -197,13 +199,14 @@ namespace zenroVik.Modules
 				break;
 			}
 
-			// Fade-in ramps linearly over m_fadeIn seconds, measured by m_index, which wraps each
-			// period for most shapes, so the fade may repeat.
-			if (m_fadeIn > 0 && m_index < m_fadeIn * Settings.SampleRate) {
-				output *= m_index / (m_fadeIn * Settings.SampleRate);
+			// Fade-in ramps linearly over m_fadeIn seconds, measured by m_fadeIndex, which counts
+			// every tick since construction or Retrigger, so the fade runs once.
+			if (m_fadeIn > 0 && m_fadeIndex < m_fadeIn * Settings.SampleRate) {
+				output *= m_fadeIndex / (m_fadeIn * Settings.SampleRate);
 			}
 
 			m_index++;
+			m_fadeIndex++;
 
 			return output;
 		}
