@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 using zenroVik;
 
@@ -53,6 +54,24 @@ namespace Synths.Tests
             Assert.True(ImpactsTests.Peak(data, Frame(0.37), Frame(0.38)) < 0.8f * holdEnd);
             Assert.Equal(0f, ImpactsTests.Peak(data, Frame(0.411), data.Length));
             Assert.Empty(patch.Voices);
+        }
+
+        [Fact]
+        public void NoteOffReleasesEveryEnvelope()
+        {
+            Patch patch = Load(Blip);
+            float[] data = new float[Frame(0.05)];
+            patch.Process(ref data, 2);
+            patch.StopAllVoices(0, new StopVoiceParams());
+            // The amp, filter 1 to 4 and modulation 1 and 2 envelopes.
+            Voice voice = patch.Voices[0];
+            var envelopes = voice.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.Name.StartsWith("m_ads")).ToList();
+            Assert.Equal(7, envelopes.Count);
+            foreach (var envelope in envelopes)
+            {
+                object value = envelope.GetValue(voice);
+                Assert.Equal("ADSR_ENV_RELEASE", value.GetType().GetMethod("GetState").Invoke(value, null).ToString());
+            }
         }
 
         [Fact]

@@ -880,14 +880,20 @@ namespace jallaTec.Analog1
         }
 
         /// <summary>
-        /// Only the amp envelope is released; the other envelopes stay gated, and IsFinished
-        /// depends only on the amp envelope becoming idle.
+        /// Every envelope is released; IsFinished depends only on the amp envelope becoming
+        /// idle.
         /// </summary>
         public override void Stop(StopVoiceParams stopParams)
         {
             if (m_adshrAmp != null)
             {
                 m_adshrAmp.Gate(false);
+                m_adsr1.Gate(false);
+                m_adsr2.Gate(false);
+                m_adsrFilter1.Gate(false);
+                m_adsrFilter2.Gate(false);
+                m_adsrFilter3.Gate(false);
+                m_adsrFilter4.Gate(false);
             }
         }
 
