@@ -40,9 +40,9 @@ namespace zenroVik
         private List<Voice> m_voices = new List<Voice>();
         private uint m_patchTick;
 
-        // A dictionary {startTick, startParams} that gives the next voice that needs to be started
-        // and keeps it in a sorted order, with the tick as the lookup key
-        private SortedDictionary<uint, StartVoiceParams> m_voicesToStart = new SortedDictionary<uint, StartVoiceParams>();
+        // A dictionary {startTick, startParams} that gives the next voices that need to be started
+        // and keeps them in a sorted order, with the tick as the lookup key
+        private SortedDictionary<uint, List<StartVoiceParams>> m_voicesToStart = new SortedDictionary<uint, List<StartVoiceParams>>();
 
         private List<MetaParameter> m_metaParameters = new List<MetaParameter>();
 
@@ -285,27 +285,30 @@ namespace zenroVik
                 // Started ticks are collected and removed after the loop, because the sorted
                 // dictionary cannot be changed while it is being enumerated.
                 List<uint> voicesFound = new List<uint>();
-                foreach (KeyValuePair<uint, StartVoiceParams> p in m_voicesToStart)
+                foreach (KeyValuePair<uint, List<StartVoiceParams>> p in m_voicesToStart)
                 {
                     // Ticks count frames, and a stereo block holds two floats per frame. With 512
                     // floats and m_patchTick = 1000, any voice due at tick 1256 or earlier starts
                     // in this block.
                     if (p.Key <= m_patchTick + (data.Length / 2))
                     {
-                        // Connect: 'patch' - 'start voice'
-                        RaiseEvent("patch", "start voice", null);
+                        foreach (StartVoiceParams startParams in p.Value)
+                        {
+                            // Connect: 'patch' - 'start voice'
+                            RaiseEvent("patch", "start voice", null);
 
-                        Voice v = CreateNewVoice();
-                        v.Init(this);
+                            Voice v = CreateNewVoice();
+                            v.Init(this);
 
-                        v.Start(p.Value);
+                            v.Start(startParams);
 
-                        m_voices.Add(v);
-                        // The offset places the voice at its start frame within the block. A voice
-                        // due at 1100 with m_patchTick = 1000 begins 100 frames in. A key already
-                        // in the past still gives a wrapped offset, because both values are
-                        // unsigned.
-                        v.Process(p.Key - m_patchTick, ref data, 2);
+                            m_voices.Add(v);
+                            // The offset places the voice at its start frame within the block.
+                            // A voice due at 1100 with m_patchTick = 1000 begins 100 frames in. A
+                            // key already in the past still gives a wrapped offset, because both
+                            // values are unsigned.
+                            v.Process(p.Key - m_patchTick, ref data, 2);
+                        }
                         voicesFound.Add(p.Key);
                     }
                 }
@@ -423,9 +426,13 @@ namespace zenroVik
                 }
             }
 
-            // The key is an absolute tick. A second request for the same tick throws, because
-            // SortedDictionary.Add does not accept a duplicate key.
-            m_voicesToStart.Add(startTick + m_patchTick, startParams);
+            // The key is an absolute tick. Requests for the same tick, such as a chord, share its
+            // list and start together.
+            if (!m_voicesToStart.ContainsKey(startTick + m_patchTick))
+            {
+                m_voicesToStart.Add(startTick + m_patchTick, new List<StartVoiceParams>());
+            }
+            m_voicesToStart[startTick + m_patchTick].Add(startParams);
             return null;
         }
 

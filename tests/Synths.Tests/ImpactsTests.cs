@@ -96,6 +96,19 @@ namespace Synths.Tests
         }
 
         [Fact]
+        public void VoicesStartedAtTheSameTickAllPlay()
+        {
+            // As for a chord: two voices asked for at one tick both start.
+            Patch patch = Read("<param name=\"ModalLevel\" value=\"1\"/>");
+            patch.Init();
+            patch.StartVoice(300, Start());
+            patch.StartVoice(300, Start());
+            float[] block = new float[2048];
+            patch.Process(ref block, 2);
+            Assert.Equal(2, patch.Voices.Count);
+        }
+
+        [Fact]
         public void MetaParameterStepsSpanEachVariationRange()
         {
             string meta = "<metaparameters><metaparameter name=\"Hit\" steps=\"10\" type=\"Real\" min=\"0\" max=\"1\" default=\"0\" strings=\"\"><variations>" +
