@@ -109,13 +109,12 @@ namespace cylerel
             uint numPeaksClamped = numPeaks;
             uint peakResolution = 0;
             uint startSample = 0;
-            //if we have less bytes than numPeaks, adjust numPeaks and peakResolution
+            //if we have less bytes than numPeaks, adjust numPeaks
             if (offsetEnd - offsetStart < numPeaksClamped)
             {
                 numPeaksClamped = offsetEnd - offsetStart;
                 m_min = new float[numPeaksClamped];
                 m_max = new float[numPeaksClamped];
-                peakResolution = 1;
                 startSample = offsetStart;
             }
 
@@ -123,10 +122,6 @@ namespace cylerel
             {
                 m_min = new float[numPeaksClamped];
                 m_max = new float[numPeaksClamped];
-                // For the full signal, a peak covers at most ceil(Length / numPeaks) samples, e.g.
-                // 1000 samples and 300 peaks give 4; the loop below gives each peak its share of the
-                // range (3 or 4 samples here), so the last peak ends at the data end.
-                peakResolution = (uint)System.Math.Ceiling((float)(signals[0].Length) / (float)(numPeaksClamped));
                 if (offsetStart != 0 || offsetEnd != signals[0].Length)
                 {
                     //adjust peakResolution accordingly
@@ -151,6 +146,8 @@ namespace cylerel
                 float minPeak = float.MaxValue;
                 float maxPeak = float.MinValue;
                 float data = 0;
+                // Each peak takes its share of the range, e.g. 3 or 4 of 1000 samples over 300 peaks,
+                // so the last peak ends at offsetEnd.
                 uint peakEnd = offsetStart + (uint)((ulong)(numPeak + 1) * (offsetEnd - offsetStart) / numPeaksClamped);
 
                 while (startSample < peakEnd)
