@@ -28,6 +28,12 @@ namespace cylerel.Tests
             Assert.Equal(2000f, peaks[1].frequency, 0);
             Assert.Equal(256f, peaks[1].magnitude, 0);
             Assert.True(peaks[0].binWidth > 0);
+            // A flat top after an earlier peak moves that peak to its middle, 3.5 to 3.75 bins,
+            // and as the last peak it gets its width at the end.
+            Spectrum flat = new Spectrum(new[] { 0f, 1f, 0f, 3f, 3f, 0f }, new float[6]) { SampleRate = 10 };
+            Spectrum.SpectralPeak last = flat.GetPeaks(0.5f, 5, 5, Spectrum.PeakPickingMethod.FirstPeaks)[1];
+            Assert.Equal(3.75f, last.binPos, 4);
+            Assert.Equal(1, last.binWidth);
 
             // Operators leave their operands alone.
             Spectrum doubled = s * 2f;
